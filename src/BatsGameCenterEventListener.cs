@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; has no behaviour of its own.
+/// </summary>
+public class BatsGameCenterEventListener : CBaseComponent
+{
+}

@@ -1,0 +1,17 @@
+/// <summary> Enumerators for the charms and curses.</summary>
+public enum ECharmCurse
+{
+  Nil = -1,
+  ArmoredHeart,
+  Rejuvenation,
+  LivreFree,
+  Truffle,
+  MaxCharm,
+  /// <summary>
+  /// HolyWater shares MaxCharm's value of 4; TinyBladder is then 5, and Count is 7.
+  /// </summary>
+  HolyWater = MaxCharm,
+  TinyBladder,
+  BaconExplosion,
+  Count
+};

@@ -1,0 +1,10 @@
+/// <summary> Enumerators for the different formats.</summary>
+public enum EProfileFormat
+{
+  /// <summary>
+  /// Int is 0, so an unset format value reads as Int.
+  /// </summary>
+  Int,
+  Float,
+  Time
+};
