@@ -1,0 +1,8 @@
+// Stand-in for Unity's immediate-mode GUI: nothing is drawn here.
+namespace UnityEngine
+{
+	public static class GUI
+	{
+		public static void Label(Rect position, string text) { }
+	}
+}
