@@ -32,7 +32,7 @@ public class AnimationFunctions
 		&& poAnimationState.time > ( poAnimationState.length - fCrossFadeTime ) );
 	}
 	
-	public static bool bPlay( Animation poAnimation, AnimationClip poAnimationClip, AnimationEventList poAnimationEventList, WrapMode eWrapMode, float fCrossFadeTime )
+	public static bool bPlay( Animation poAnimation, AnimationClip poAnimationClip, AnimationEventList poAnimationEventList, WrapMode eWrapMode, float fCrossFadeTime = 0.0f )
 	{
 		if ( !poAnimation
 		|| !poAnimationClip )

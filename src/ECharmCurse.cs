@@ -13,5 +13,10 @@ public enum ECharmCurse
   HolyWater = MaxCharm,
   TinyBladder,
   BaconExplosion,
-  Count
+  Count,
+  BabyMonsters = MaxCharm,
+  /// <summary>
+  /// The "Life" gift grants a Rejuvenation potion, the item that buys another life in RejuvDialog.
+  /// </summary>
+  PowerUpDoubler = Rejuvenation
 };

@@ -25,5 +25,6 @@ public enum EClothesColor
   /// <summary>
   /// Max is 20, the palette size, because Normal starts at 0 and Nil lies outside.
   /// </summary>
-  Max
+  Max,
+  _Size = Max
 };

@@ -15,5 +15,6 @@ public enum EHatType
   /// <summary>
   /// Max is 10, the hat count, and Nil at -1 lies outside the range.
   /// </summary>
-  Max
+  Max,
+  _Size = Max
 };

@@ -25,5 +25,6 @@ public enum ESkinColor
   /// Black takes index 19, where the clothes palette has Purple; earlier indexes match.
   /// </summary>
   Black,
-  Max
+  Max,
+  _Size = Max
 };

@@ -72,4 +72,5 @@ public enum EStat
     /// Count equals the number of members before it, so it must stay last.
     /// </summary>
     Count,
+    Num = Count,
 }

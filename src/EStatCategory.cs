@@ -1,6 +1,7 @@
 /// <summary> Enumerators for the different categories.</summary>
 public enum EStatCategory
 {
+  None = -1,
   PersonalBests,
   PowerupUse,
   Totals,
@@ -9,5 +10,6 @@ public enum EStatCategory
   /// <summary>
   /// Count is 5 and must stay last to equal the category total.
   /// </summary>
-  Count
+  Count,
+  Num = Count
 };

@@ -60,7 +60,7 @@ public class FullscreenFade : CBaseComponent
 		}
 	}
 	
-	public static void FadeToBlack(string callWhenFinished, GameObject eventReceiver, float duration)
+	public static void FadeToBlack(string callWhenFinished = "", GameObject eventReceiver = null, float duration = 0f)
 	{
 		if (string.IsNullOrEmpty(callWhenFinished))
 			callWhenFinished = "FadeFromBlackDefaultCallback";
@@ -87,7 +87,7 @@ public class FullscreenFade : CBaseComponent
 		}
 	}
 	
-	public static void FadeFromBlack(string callWhenFinished, GameObject eventReceiver, float duration)
+	public static void FadeFromBlack(string callWhenFinished = "", GameObject eventReceiver = null, float duration = 0f)
 	{
 		FadeFrom(Color.black, duration, callWhenFinished, eventReceiver);
 	}

@@ -166,7 +166,7 @@ public class LeWurst : CBaseComponent, ICallbackListener, IStateMachineOwner, IT
 	{
 		// The pin timer starts at the achievement goal and counts down while pinned. If the kill
 		// happens before it reaches zero, the achievement is earned in vStateInitDie.
-		m_PinTimer = SocialManager.fGetAchievementGoal (ref m_AchievementUnderYourThumb, EAchievement.UnderYourThumb);
+		m_PinTimer = (float)SocialManager.fGetAchievementGoal (ref m_AchievementUnderYourThumb, EAchievement.UnderYourThumb);
 		m_Attacked = false;
 		m_DropSoundPlayed = false;
 		m_FramesAlive = 0;

@@ -91,7 +91,7 @@ public class Mob : CBaseComponent
         // coroutine steps it.
         m_BatsCharacterMotor.enabled = false;
         m_BatsCharacterMotor.vReset();
-        m_BatsCharacterMotor.vSetMovementRequestFlags((int)(BatsCharacterMotor.EMovementRequest.HorizonMove | BatsCharacterMotor.EMovementRequest.VerticalMove));
+        m_BatsCharacterMotor.vSetMovementRequestFlags((int)EMovementRequest.DetectGround);
         m_BatsCharacterMotor.vSetGravity(new Vector3(0, m_Gravity, 0));
 
         m_VFXInstanceDust = null;
@@ -182,7 +182,7 @@ public class Mob : CBaseComponent
             bool bAirborn = false;
 
             // on ground
-            if ((mMovementResult & ((int)CharacterMotor.EMovementResult.Grounded)) != 0)
+            if ((mMovementResult & ((int)EMovementResult.Ground)) != 0)
             {
                 PhysicMaterial poLastTouchedMaterial = m_BatsCharacterMotor.poGetLastTouchedGroundMaterial();
                 // The match uses the runtime copy's name, since Unity adds " (Instance)" to

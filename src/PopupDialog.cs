@@ -317,8 +317,7 @@ public class PopupDialog : IgnoreTimeScale
 		{
 			m_confirmationTween.Play(false);
 			m_ghostTween.Play(false);
-			// This callback name differs from the UnloadPopupDialog method below.
-			m_ghostTween.callWhenFinished = "UnloadingPopupDialog";
+			m_ghostTween.callWhenFinished = "UnloadPopupDialog";
 			m_ghostTween.eventReceiver = gameObject;
 		}
 		else

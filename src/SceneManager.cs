@@ -16,6 +16,18 @@ public class SceneManager : CBaseComponent
 		Max,
 		Nil = -1
 	}
+
+	/// <summary>
+	/// Scene names, equal to the names the other scripts pass as strings.
+	/// </summary>
+	public static class Scene
+	{
+		public const string Frontend = "Frontend";
+		public const string GiftingInbox = "GiftingInbox";
+		public const string GiftingFriendsList = "GiftingFriendsList";
+		public const string ProfileScreenWithClipping = "ProfileScreenWithClipping";
+		public const string TutorialScreen = "TutorialScreen";
+	}
 	
 	private static Dictionary<string, RootManager> m_LoadedScenes = new Dictionary<string, RootManager>();
 	private static SceneManager instance = null;

@@ -7,7 +7,7 @@ using UnityEngine.SocialPlatforms;
 /// <summary>
 /// Copy of a platform score that can be sorted by value.
 /// </summary>
-public class ScoreInfo : IComparable
+public class ScoreInfo : IComparable, IScore
 {
 	public ScoreInfo(IScore score)
 	{

@@ -662,6 +662,12 @@ public class SocialManager : CBaseComponent
 		m_ScoresLoaded = true;
 	}
 
+	// Hands the scores loaded last (kept in m_LoadedScores) to the callback, with no request made.
+	static public void LoadOfflineLeaderboard( System.Action<IScore[]> callback )
+	{
+		callback( new List<ScoreInfo>( m_LoadedScores.Values ).ToArray() );
+	}
+
 	//===========
 	static public ScoreInfo GetLeaderboardInfo( string playerID )
 	{

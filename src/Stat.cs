@@ -27,6 +27,8 @@ public class Stat
 	public	string			m_FlurryParameterValue	 				= string.Empty;
 	public	string			m_LeaderboardBest		 				= string.Empty;
 	public	string			m_LeaderboardTotal		 				= string.Empty;
+	public	string			m_LeaderboardBestGoogle	 				= string.Empty;
+	public	string			m_LeaderboardTotalGoogle 				= string.Empty;
 	public	string			m_ProfileUnitsLookup		 			= string.Empty;
 
 	// level data

@@ -184,7 +184,7 @@ public class TriggerDirect : ELREBEXTrigger
     }
     
     //------------------------------------------------------------------------
-    public static TriggerDirect poSetListener(string szTriggerGameObject, Transform poListenerTransform, ITriggerListener poListener, bool bEnabled)
+    public static TriggerDirect poSetListener(string szTriggerGameObject, Transform poListenerTransform, ITriggerListener poListener, bool bEnabled = true)
     {
         TriggerDirect   po01Trigger     = poGetTrigger(szTriggerGameObject, poListenerTransform);
 

@@ -341,7 +341,7 @@ public class TutorialScreenInGame : IgnoreTimeScale
 					 m_currentSubjectEnum == ETutorialObject.Jitterbean ||
 					 m_currentSubjectEnum == ETutorialObject.Sunblock)
 			{
-				ePowerUpType powerupType = TutorialManager.eConvertTutorialObjectToPowerUp(m_currentSubjectEnum);
+				EPowerUp powerupType = TutorialManager.eConvertTutorialObjectToPowerUp(m_currentSubjectEnum);
 				// Slot 1 is used if it holds this power-up, otherwise slot 0.
 				int powerupSlot = (PowerUpManager.eGetPowerUpInSlot(1) == powerupType) ? 1 : 0;
 				

@@ -87,7 +87,7 @@ public class VFXManager: CBaseComponent
 		return poObjectTransform;
 	}
 	
-	public static Transform poPlayAttached( UnityEngine.Object poPrefab, Transform poParentTransform, bool bAutoDestruct )
+	public static Transform poPlayAttached( UnityEngine.Object poPrefab, Transform poParentTransform, bool bAutoDestruct = false )
 	{
 		if( !poPrefab || !poParentTransform )
 		{

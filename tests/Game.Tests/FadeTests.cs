@@ -50,5 +50,17 @@ namespace Game.Tests
 			Assert.Equal(1, receiver.m_nCalls);
 			Assert.Equal(Color.black, sprite.color);
 		}
+
+		[Fact]
+		public void FadeToBlackWithoutReceiverFadesBackIn()
+		{
+			UISprite sprite = CreateFade();
+
+			FullscreenFade.FadeToBlack();
+
+			// The default fade out (1 s), then the default fade in (0.5 s).
+			Assert.True(FrameLoop.RunUntil(() => sprite.color == Color.black, 90));
+			Assert.True(FrameLoop.RunUntil(() => sprite.color == Color.clear, 60));
+		}
 	}
 }

@@ -1,0 +1,5 @@
+// Mob and PastryPile say `using AnimationControl;` but use nothing from it: the namespace only has
+// to exist.
+namespace AnimationControl
+{
+}
