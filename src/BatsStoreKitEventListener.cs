@@ -197,7 +197,6 @@ public class BatsStoreKitEventListener : CBaseComponent
    //--
    private IEnumerator Start()
    {
-      OnEnable();
       Initialize();
       Debug.Log("Le Vamp will try using Google Play IAB!");
       while (!m_fHasHeardBackYet) yield return null;

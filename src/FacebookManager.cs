@@ -45,6 +45,9 @@ public class FacebookManager : CBaseComponent
 	protected string lastResponse = string.Empty;
 	int m_internetCheckCount = 0;
 	
+	// Host HasInternet looks up as its connection test; set it (e.g. "localhost") on a closed network.
+	public static string m_szConnectionTestHost = "www.google.com";
+	
 	public static FacebookManager poGetInstance ()
 	{
 		return s_poSingleton;
@@ -820,7 +823,7 @@ public class FacebookManager : CBaseComponent
 		{
 			// A DNS lookup stands in for the connection test. It blocks the calling thread until
 			// it finishes, and any exception counts as offline.
-			System.Net.Dns.GetHostEntry("www.google.com");
+			System.Net.Dns.GetHostEntry(m_szConnectionTestHost);
 			return true;
 		}
 		catch

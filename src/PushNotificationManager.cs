@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class PushNotificationManager : MonoBehaviour
 {
-    private string pushNotifRequestURL = "http://203.0.113.10/leVampPush/android/leVampPushAndroid.php";
-    private string databaseRegisterURL = "http://203.0.113.10/leVampPush/android/leVampDatabaseAddAndroid.php";
+    public string m_pushNotifRequestURL = "http://203.0.113.10/leVampPush/android/leVampPushAndroid.php";
+    public string m_databaseRegisterURL = "http://203.0.113.10/leVampPush/android/leVampDatabaseAddAndroid.php";
 
     private string appID = "YOUR_GCM_SENDER_ID";
 
@@ -96,7 +96,7 @@ public class PushNotificationManager : MonoBehaviour
         pushNotifForm.AddField("senderName", p_senderName);
 
         // Post the push notification request to the server
-        WWW pushNotifSend = new WWW(pushNotifRequestURL, pushNotifForm);
+        WWW pushNotifSend = new WWW(m_pushNotifRequestURL, pushNotifForm);
 
         // Wait for the results to come back
         yield return pushNotifSend;
@@ -134,7 +134,7 @@ public class PushNotificationManager : MonoBehaviour
         databaseAddForm.AddField("facebookID", p_facebookID);
 
         // Post the device registration to the server
-        WWW databaseAdd = new WWW(databaseRegisterURL, databaseAddForm);
+        WWW databaseAdd = new WWW(m_databaseRegisterURL, databaseAddForm);
 
         // Wait for the results to come back
         yield return databaseAdd;

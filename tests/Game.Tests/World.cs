@@ -16,6 +16,7 @@ namespace Game.Tests
 		protected World()
 		{
 			FrameLoop.Reset();
+			vResetPlugins();
 			m_DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(m_DataPath);
 			System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_DataPath);
@@ -24,7 +25,21 @@ namespace Game.Tests
 		public virtual void Dispose()
 		{
 			FrameLoop.Reset();
+			vResetPlugins();
 			try { Directory.Delete(m_DataPath, true); } catch (IOException) { }
+		}
+
+		/// The plug-in stand-ins keep their state in statics: nothing bought, signed in, logged in
+		/// or registered, and nothing logged.
+		private static void vResetPlugins()
+		{
+			GoogleIAB.vTestReset();
+			PlayGameServices.vTestReset();
+			FB.vTestReset();
+			GCM.vTestReset();
+			FlurryAgent.vTestReset();
+			AdMob.vTestReset();
+			Chartboost.vTestReset();
 		}
 	}
 }
