@@ -20,12 +20,10 @@ public static class Program
 			// The connection test and the push server's addresses point at this machine.
 			FacebookManager.m_szConnectionTestHost = "localhost";
 
-			GameObject[] apoRoots = { poBuildRootStartup(), poBuildPersistentObjects(poPushServer), poBuildBatsInit() };
-			// A scene load wakes its objects once they all exist, with their settings in place.
-			foreach (GameObject poRoot in apoRoots)
-			{
-				poRoot.SetActive(true);
-			}
+			GameObject[] apoRoots = apoBuildStartup(poPushServer.RegisterURL, poPushServer.SendURL);
+			// The genuine check is part of the scene: once DeviceManager is awake, no scene loads.
+			poNew("DeviceManager", apoRoots[1].transform).AddComponent<DeviceManager>();
+			vWake(apoRoots);
 
 			bool bReady = FrameLoop.RunUntil(() => PersistentData.isLoaded && (BatsInit.m_bInitialVideoStarted || BatsInit.m_bIntroCinemaDone), c_nMaxFrames);
 			if (!bReady)
@@ -48,6 +46,23 @@ public static class Program
 		}
 		Debug.Log("[Host] Quit.");
 		return 0;
+	}
+
+	/// The Startup scene's roots (Root_Startup, PersistentObjects, BatsInit), asleep, with their
+	/// inspector settings; the push manager posts to the given addresses. The tests build the first
+	/// scene with it too (a test may leave DeviceManager out).
+	public static GameObject[] apoBuildStartup(string szPushRegisterURL, string szPushSendURL)
+	{
+		return new GameObject[] { poBuildRootStartup(), poBuildPersistentObjects(szPushRegisterURL, szPushSendURL), poBuildBatsInit() };
+	}
+
+	/// A scene load wakes its objects once they all exist, with their settings in place.
+	public static void vWake(GameObject[] apoRoots)
+	{
+		foreach (GameObject poRoot in apoRoots)
+		{
+			poRoot.SetActive(true);
+		}
 	}
 
 	/// An object of the scene, inactive until the scene wakes.
@@ -73,13 +88,12 @@ public static class Program
 		return poRoot;
 	}
 
-	private static GameObject poBuildPersistentObjects(PushServer poPushServer)
+	private static GameObject poBuildPersistentObjects(string szPushRegisterURL, string szPushSendURL)
 	{
 		GameObject poRoot = poNew("PersistentObjects", null);
 		Transform poParent = poRoot.transform;
 
 		poNew("PersistentData", poParent).AddComponent<PersistentData>();
-		poNew("DeviceManager", poParent).AddComponent<DeviceManager>();
 		poNew("SaveLoadProcess", poParent).AddComponent<SaveLoadProcess>();
 		poNew("SocialManager", poParent).AddComponent<SocialManager>();
 		poNew("CharmCurseManager", poParent).AddComponent<CharmCurseManager>();
@@ -93,7 +107,7 @@ public static class Program
 		poNew("StatManager", poParent).AddComponent<StatManager>();
 		poNew("AudioManager", poParent).AddComponent<AudioManager>();
 		poNew("TutorialManager", poParent).AddComponent<TutorialManager>();
-		poBuildCameras(poParent);
+		vBuildCameras(poParent);
 
 		// One icon per content pack the store sells (iap08 to iap15); the icons are art, so blank
 		// sprites stand in for them.
@@ -107,14 +121,14 @@ public static class Program
 		poNew("FacebookManager", poParent).AddComponent<FacebookManager>();
 		poNew("AdsManager", poParent).AddComponent<AdsManager>();
 		PushNotificationManager poPush = poNew("PushNotificationManager", poParent).AddComponent<PushNotificationManager>();
-		poPush.m_databaseRegisterURL = poPushServer.RegisterURL;
-		poPush.m_pushNotifRequestURL = poPushServer.SendURL;
+		poPush.m_databaseRegisterURL = szPushRegisterURL;
+		poPush.m_pushNotifRequestURL = szPushSendURL;
 		poNew("LocalNotificationManager", poParent).AddComponent<LocalNotificationManager>();
 		return poRoot;
 	}
 
 	/// The cameras the screens switch between by name, and the main camera, which stays on.
-	private static void poBuildCameras(Transform poParent)
+	private static void vBuildCameras(Transform poParent)
 	{
 		GameObject poManager = poNew("CameraManager", poParent);
 		GameObject poMain = poNew("Main Camera", poManager.transform);

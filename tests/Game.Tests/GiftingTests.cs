@@ -35,30 +35,6 @@ namespace Game.Tests
 			return go.AddComponent<T>();
 		}
 
-		/// The persistent managers the gifting path calls, as the Startup scene has them.
-		private void StartGame()
-		{
-			GameObject persistent = new GameObject("PersistentObjects");
-			Add<FacebookManager>(persistent, "FacebookManager");
-			GameObject pushObject = new GameObject("PushNotificationManager");
-			pushObject.SetActive(false);
-			PushNotificationManager push = pushObject.AddComponent<PushNotificationManager>();
-			push.m_databaseRegisterURL = m_Server.RegisterURL;
-			push.m_pushNotifRequestURL = m_Server.SendURL;
-			pushObject.transform.parent = persistent.transform;
-			pushObject.SetActive(true);
-			CharmCurseManager.vInitPersistentData();
-
-			// The menus' cameras, which a gifting screen switches back to when it closes.
-			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
-			GameObject cameras = new GameObject("CameraManager");
-			cameras.SetActive(false);
-			CameraManager cameraManager = cameras.AddComponent<CameraManager>();
-			cameraManager.defaultCamera = new GameObject("Menu Camera");
-			cameraManager.defaultCamera.transform.parent = cameras.transform;
-			cameras.SetActive(true);
-		}
-
 		/// The GiftingFriendsList scene: a row per friend, made from the template row.
 		private static GiftingFriendsList OpenFriendsList()
 		{
@@ -112,7 +88,7 @@ namespace Game.Tests
 			// Alice is logged in when the game starts, and FacebookManager fetches her friends.
 			FB.vTestLogIn(AliceID, "Alice");
 			FB.vTestAddFriend(BobID, "Bob");
-			StartGame();
+			apoStartGame(m_Server);
 			Assert.True(FrameLoop.RunUntil(() => FacebookManager.GetUserID() == AliceID, 20));
 			Assert.Equal(new[] { BobID }, FacebookManager.GetFriendIDList());
 

@@ -11,38 +11,11 @@ namespace Game.Tests
 		private string MainFile { get { return Path.Combine(m_DataPath, "levamp.pd2"); } }
 		private string BackupFile { get { return Path.Combine(m_DataPath, "levamp.ppd2"); } }
 
-		/// The Startup scene's PersistentObjects: PersistentData and the eight managers its load
-		/// waits for, with empty inspector lists. They wake together as a scene load wakes them, and
-		/// frames run until the save is loaded (or has failed to the defaults).
-		private static void StartGame()
-		{
-			GameObject root = new GameObject("PersistentObjects");
-			root.SetActive(false);
-			Add<PersistentData>("PersistentData", root);
-			Add<SocialManager>("SocialManager", root);
-			Add<CharmCurseManager>("CharmCurseManager", root);
-			Add<MissionManager>("MissionManager", root);
-			Add<ChallengeManager>("ChallengeManager", root);
-			Add<ClothingManager>("ClothingManager", root);
-			Add<RankManager>("RankManager", root);
-			Add<UpgradeManager>("UpgradeManager", root);
-			Add<StatManager>("StatManager", root);
-			root.SetActive(true);
-			Assert.True(FrameLoop.RunUntil(() => PersistentData.isLoaded, 60));
-		}
-
-		private static void Add<T>(string name, GameObject parent) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			go.AddComponent<T>();
-		}
-
 		/// A new process: every object goes, and the next start loads the file.
 		private static void Restart()
 		{
 			FrameLoop.Reset();
-			StartGame();
+			apoStartGame();
 		}
 
 		/// Coins, a flag, and entries of the int, float and string arrays; the load resets each of
@@ -90,7 +63,7 @@ namespace Game.Tests
 		[Fact]
 		public void SavedProgressIsReadBackAtTheNextStart()
 		{
-			StartGame();
+			apoStartGame();
 			SetProgress();
 
 			PersistentData.vSave();
@@ -104,7 +77,7 @@ namespace Game.Tests
 		[Fact]
 		public void ChangedByteIsCaughtByTheChecksumAndTheBackupThenTheDefaultsAreLoaded()
 		{
-			StartGame();
+			apoStartGame();
 			SetProgress();
 			PersistentData.vSave();
 

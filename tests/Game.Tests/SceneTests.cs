@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,39 +7,6 @@ namespace Game.Tests
 	/// scene name, and SceneManager loads, enables and unloads scenes by that name.
 	public class SceneTests : World
 	{
-		public SceneTests()
-		{
-			NewProcess();
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			NewProcess();
-		}
-
-		/// The registry and DeviceManager's genuine check live in statics that only a new process
-		/// clears (DeviceManager never resets its own, and a test elsewhere may have woken one):
-		/// they are set back as a new process has them, so no test here depends on the order tests
-		/// run in, and the refusal test leaves nothing behind.
-		private static void NewProcess()
-		{
-			BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
-			typeof(DeviceManager).GetField("m_bGenuineTestDone", flags).SetValue(null, false);
-			typeof(DeviceManager).GetField("m_bGenuine", flags).SetValue(null, false);
-			typeof(SceneManager).GetMethod("Reset", flags).Invoke(null, null);
-		}
-
-		/// The first scene's root, which holds the SceneManager.
-		private static void StartGame()
-		{
-			GameObject root = new GameObject("Root_Startup");
-			root.SetActive(false);
-			root.AddComponent<RootManager>();
-			root.AddComponent<SceneManager>();
-			root.SetActive(true);
-		}
-
 		/// A scene's objects as its scene file holds them, woken together as a scene load does.
 		private static GameObject LoadSceneObjects(string rootName)
 		{
@@ -55,7 +21,7 @@ namespace Game.Tests
 		[Fact]
 		public void RootRegistersUnderItsSceneName()
 		{
-			StartGame();
+			apoStartGame();
 			SceneManager.LoadScene("Frontend");
 			Assert.True(SceneManager.isSceneLoading("Frontend"));
 			Assert.False(SceneManager.isSceneLoaded("Frontend"));
@@ -70,7 +36,7 @@ namespace Game.Tests
 		[Fact]
 		public void LoadSceneOfARegisteredSceneEnablesItAgain()
 		{
-			StartGame();
+			apoStartGame();
 			GameObject root = LoadSceneObjects("Root_Frontend");
 			SceneManager.DisableScene("Frontend");
 			Assert.False(root.activeSelf);
@@ -85,7 +51,7 @@ namespace Game.Tests
 		[Fact]
 		public void UnloadSceneDestroysItAtTheEndOfTheFrame()
 		{
-			StartGame();
+			apoStartGame();
 			GameObject root = LoadSceneObjects("Root_Frontend");
 			GameObject screen = root.transform.Find("Screen").gameObject;
 
@@ -105,7 +71,7 @@ namespace Game.Tests
 		[Fact]
 		public void FailedGenuineCheckStopsLoadScene()
 		{
-			StartGame();
+			apoStartGame();
 			GameObject root = LoadSceneObjects("Root_Frontend");
 			SceneManager.DisableScene("Frontend");
 
