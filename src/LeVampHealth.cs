@@ -148,9 +148,8 @@ public class LeVampHealth : Health
 	
 	public override bool bGetHurt(SDamageInfo oDamageInfo)
 	{
-		// Invincibility and god mode block every kind of damage here. Because of this, the later
-		// invincibility checks inside the switch never take effect.
-		if (!bCanBeHurtBy(oDamageInfo.m_poAttackerComponent) || m_GodMode || m_Invincible)
+		// God mode blocks every kind of damage here; invincibility is handled per kind below.
+		if (!bCanBeHurtBy(oDamageInfo.m_poAttackerComponent) || m_GodMode)
 			return false;
 
 		// Remember if we were alive at the start of this event.

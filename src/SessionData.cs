@@ -290,9 +290,8 @@ public class SessionData : CBaseComponent
 		
 		m_CurseScoreBonus = CharmCurseManager.rGetScoreBonus();
 		
-		// After a reset the multiplier starts at the curse bonus, not at 1; fGetStandardMultiplier
-		// still reports at least 1.
-		m_Multiplier = m_CurseScoreBonus;
+		// After a reset the multiplier starts at the curse bonus, and at least at 1.
+		m_Multiplier = fGetCurseBonus();
 
 		m_multiplierStep = 0.0f;
 	}
