@@ -1,0 +1,242 @@
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// The end of a run (J16): once the runner's death has faded the screen to black, LeVamp's
+	/// TransitionFromDeath leaves the Gameplay scene for the mission ceremony, the challenge reward
+	/// or the after-action report (AARScreen), which counts the game, saves and counts the score up.
+	public class AARTests : MenuAndRunWorld
+	{
+		private const int SessionScore = 1234;
+		private const string ReachDistance = "MissionReachNDistance";
+
+		public AARTests()
+		{
+			// Score keeps the stat it looks up in a static, which only a new process clears.
+			typeof(Score).GetField("m_StatScore", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+
+		/// The Startup scene's StatManager keeps the score, and TutorialManager knows the store's
+		/// tutorial (already done unless asked otherwise).
+		private static void SetUpStartup(bool storeTutorialDone)
+		{
+			StatManager.poGetInstance().m_Stats = new[] { new Stat { m_Stat = EStat.Score } };
+			TutorialManager.TutorialData store = new TutorialManager.TutorialData();
+			store.m_TutorialObject = ETutorialObject.Store;
+			store.m_TriggerScreenPercentX = 1f;
+			GameObject.Find("TutorialManager").GetComponent<TutorialManager>().m_TutorialData = new[] { store };
+			PersistentData.m_TutorialComplete[(int)ETutorialObject.Store] = storeTutorialDone;
+		}
+
+		/// A run started from the menu, with the scenes the death sequence preloads, and the
+		/// session's score as SessionData keeps it.
+		private static AARScreen RunUntilDeath(bool storeTutorialDone)
+		{
+			SetUpStartup(storeTutorialDone);
+			MainMenuScreen menu = LoadFrontendScene();
+			LoadGameplayScene();
+			StartRun(menu);
+			AARScreen aar = LoadPostRunScenes();
+			Stat score = null;
+			StatManager.vSetStat(ref score, EStat.Score, SessionScore);
+			return aar;
+		}
+
+		/// The scenes the death sequence preloads: each disables itself as soon as it is loaded,
+		/// until the end of the run enables one. The AAR has its lists' animations, its replay and
+		/// menu buttons, and the score.
+		private static AARScreen LoadPostRunScenes()
+		{
+			foreach (string scene in new[] { "ChallengeComplete", "MissionCompleteScreen" })
+			{
+				GameObject root = SceneRoot(scene);
+				root.GetComponent<RootManager>().m_DisableOnAwake = true;
+				root.SetActive(true);
+			}
+			GameObject aarRoot = SceneRoot("AAR");
+			aarRoot.GetComponent<RootManager>().m_DisableOnAwake = true;
+			GameObject go = Child("AARScreen", aarRoot);
+			AARScreen aar = go.AddComponent<AARScreen>();
+			aar.m_animLeaderboard = AddAnimation(Child("Leaderboard", go), "LeaderboardShow");
+			aar.m_animMissionList = AddAnimation(Child("MissionList", go), "MissionListShow", "MissionListHide");
+			aar.m_animChallengeList = AddAnimation(Child("ChallengeList", go), "MissionListShow", "MissionListHide");
+			aar.m_underScoreLabel = Add<UILabel>("UnderScore", go).gameObject.AddComponent<UILocalize>();
+			aar.m_possibleGroundedText = new[] { "AAR_Grounded" };
+			aar.m_replayButton = Button("ReplayButton", go, go, "RestartLevel");
+			aar.m_replayButton.AddComponent<UIButtonPlayAnimation>().clipName = "MissionListHide";
+			Button("MenuButton", go, go, "PrepareToReturnToMainMenu");
+			Add<Score>("Score", go);
+			aarRoot.SetActive(true);
+			Assert.False(aarRoot.activeSelf);
+			return aar;
+		}
+
+		/// The first scene, whose managers' inspector data hold a mission and a friend challenge:
+		/// one rank dealing one-point missions into one slot, and one challenge slot. PersistentData
+		/// sizes its mission and challenge arrays once, from the first managers it meets.
+		private static void StartGameWithAMissionAndAChallenge()
+		{
+			PersistentData.m_MissionActive = null;
+			PersistentData.m_MissionAvailable = null;
+			PersistentData.m_MissionProgress = null;
+			PersistentData.m_ChallengeActive = null;
+			PersistentData.m_ChallengeProgress = null;
+			PersistentData.m_RankManagerRankValueIndex = null;
+			GameObject[] roots = Program.apoBuildStartup("http://127.0.0.1:9/register", "http://127.0.0.1:9/send");
+			Transform managers = roots[1].transform;
+			RankManager.Rank rank = new RankManager.Rank();
+			rank.m_MissionValues = new[] { 1, 1 };
+			managers.Find("RankManager").GetComponent<RankManager>().m_Ranks = new[] { rank };
+			MissionManager missions = managers.Find("MissionManager").GetComponent<MissionManager>();
+			missions.m_MaxActiveMissions = 1;
+			missions.m_Missions = new[] { new Mission { m_Lookup = ReachDistance, m_Goal = 500f } };
+			ChallengeManager challenges = managers.Find("ChallengeManager").GetComponent<ChallengeManager>();
+			challenges.m_MaxActiveChallenges = 1;
+			challenges.m_Challenges = new[] { new Challenge { m_Lookup = ReachDistance, m_Goal = 500f } };
+			Program.vWake(new[] { roots[0], roots[1] });
+			Assert.True(FrameLoop.RunUntil(() => PersistentData.isLoaded, 60));
+			CompleteStartup(roots);
+			Assert.Equal(1, MissionManager.nGetActiveMissions());
+		}
+
+		/// The end of the death sequence: its fade to black calls LeVamp back by this name.
+		private static void EndOfDeath()
+		{
+			LeVamp.poGetGameObject().SendMessage("TransitionFromDeath");
+		}
+
+		private static bool SceneOn(string scene)
+		{
+			return GameObject.Find("Root_" + scene) != null;
+		}
+
+		[Fact]
+		public void DeathLeadsToTheAARWhichCountsTheGameSavesAndCountsTheScoreUp()
+		{
+			StartGame();
+			AARScreen aar = RunUntilDeath(true);
+			UILabel score = aar.GetComponentInChildren<Score>(true).GetComponent<UILabel>();
+			Collider replay = aar.m_replayButton.GetComponent<Collider>();
+			DeleteSave();
+
+			EndOfDeath();
+			Assert.False(SceneOn("Gameplay"));
+			Assert.True(SceneOn("AAR"));
+			Assert.False(SceneOn("MissionCompleteScreen"));
+			Assert.False(SceneOn("ChallengeComplete"));
+			Assert.False(EnvironmentManager.poGetInstance().gameObject.activeSelf);
+			Assert.Equal(1, PersistentData.nGamesPlayed);
+			Assert.True(File.Exists(SaveFile));
+
+			// The score counts up from 0 in 2 s, the buttons staying off until it is done.
+			Assert.Equal("0", score.text);
+			FrameLoop.Run(60);
+			Assert.InRange(int.Parse(score.text), SessionScore / 4, 3 * SessionScore / 4);
+			Assert.False(replay.enabled);
+			Assert.True(FrameLoop.RunUntil(() => score.text == SessionScore.ToString(), 65));
+			Assert.True(FrameLoop.RunUntil(() => replay.enabled, 5));
+
+			// The next start reads the count back.
+			FrameLoop.Reset();
+			PersistentData.nGamesPlayed = 0;
+			StartGame();
+			Assert.Equal(1, PersistentData.nGamesPlayed);
+		}
+
+		/// What the runner does with ScreenClose's report (LeVamp.vScreenClosed, whose flag only the
+		/// death coroutine reads, and that coroutine needs the runner's art to start).
+		private class ScreenClosedReceiver : MonoBehaviour
+		{
+			public ScreenClose m_Report;
+
+			private void vScreenClosed(ScreenClose screenClose)
+			{
+				m_Report = screenClose;
+			}
+		}
+
+		[Fact]
+		public void DeathScreenClosesInOnTheRunnerThenTellsIt()
+		{
+			StartGame();
+			GameObject runner = new GameObject("LeVamp");
+			runner.transform.position = Camera.main.transform.position + 10f * Vector3.forward;
+			ScreenClosedReceiver receiver = runner.AddComponent<ScreenClosedReceiver>();
+			GameObject go = new GameObject("ScreenClose");
+			go.SetActive(false);
+			ScreenClose screenClose = go.AddComponent<ScreenClose>();
+			screenClose.m_Target = runner;
+			screenClose.m_TargetCallback = "vScreenClosed";
+			screenClose.m_Distance = 2f;
+			screenClose.m_Duration = 0.5f;
+			screenClose.m_StartScale = 4f;
+			screenClose.m_EndScale = 1f;
+
+			// The runner's death turns it on: it sits between the camera and the runner, and
+			// shrinks onto the runner in half a second.
+			go.SetActive(true);
+			Assert.Equal(Camera.main.transform.position + 2f * Vector3.forward, go.transform.position);
+			FrameLoop.Run(15);
+			Assert.InRange(go.transform.localScale.x, 2f, 3f);
+			Assert.Null(receiver.m_Report);
+			Assert.True(FrameLoop.RunUntil(() => receiver.m_Report == screenClose, 20));
+			Assert.Equal(Vector3.one, go.transform.localScale);
+		}
+
+		[Fact]
+		public void CompletedChallengeAndMissionAreCelebratedBeforeTheAAR()
+		{
+			StartGameWithAMissionAndAChallenge();
+			RunUntilDeath(true);
+
+			// A friend's challenge completed in the run: its reward comes instead of the AAR.
+			Challenge challenge = null;
+			Assert.Equal(0, ChallengeManager.nActivateChallenge(ReachDistance));
+			ChallengeManager.vSetComplete(ref challenge, ReachDistance);
+			EndOfDeath();
+			Assert.True(SceneOn("ChallengeComplete"));
+			Assert.False(SceneOn("AAR"));
+			Assert.False(SceneOn("Gameplay"));
+			Assert.Equal(0, PersistentData.nGamesPlayed);
+
+			// The next run completes the challenge again, and the mission: its ceremony comes
+			// first.
+			SceneManager.DisableScene("ChallengeComplete");
+			SceneManager.EnableScene("Gameplay");
+			ChallengeManager.vSetComplete(ref challenge, ReachDistance);
+			Mission mission = null;
+			MissionManager.vSetComplete(ref mission, ReachDistance);
+			EndOfDeath();
+			Assert.True(SceneOn("MissionCompleteScreen"));
+			Assert.False(SceneOn("ChallengeComplete"));
+			Assert.False(SceneOn("AAR"));
+		}
+
+		[Fact]
+		public void StoreTutorialAfterTheFirstScoreOffersTheCrypt()
+		{
+			StartGame();
+			AARScreen aar = RunUntilDeath(false);
+			EndOfDeath();
+
+			// Once the score is counted, the store's tutorial asks.
+			Assert.True(FrameLoop.RunUntil(() => SceneManager.isSceneLoading("PopupDialog"), 150));
+			PopupDialog dialog = LoadPopupDialogScene();
+			Assert.Equal("Tutorial_Store", dialog.m_message.GetComponent<UILabel>().text);
+			Assert.False(aar.m_replayButton.GetComponent<Collider>().enabled);
+
+			// Yes: back to the menu, which opens the crypt; the tutorial is done.
+			Click(dialog.m_buttons[0]);
+			Assert.True(PersistentData.m_TutorialComplete[(int)ETutorialObject.Store]);
+			Assert.False(TutorialManager.bTutorialPaused());
+			Assert.False(SceneOn("AAR"));
+			Assert.True(SceneOn("Frontend"));
+			Assert.True(SceneManager.isSceneLoading("LeCryptMenuScreen"));
+			Assert.Equal("Menu Camera", CameraManager.Instance().GetActiveCamera().name);
+			Assert.False(SessionData.bGameReady());
+		}
+	}
+}
