@@ -376,7 +376,7 @@ public class GeneralStore : CBaseComponent
 				{
 					// The row is handed to the store listener, so it can be updated outside this
 					// method.
-					BatsStoreKitEventListener.SetIAPStoreItem( iapUpgradeName, m_listItems[i] );
+					BatsStoreKitEventListener.SetIAPStoreItem( BatsStoreKitEventListener.Products[i].SKU, m_listItems[i] );
 					
 					Upgrade upgrade = UpgradeManager.poGetUpgrade(iapUpgradeName);
 					
