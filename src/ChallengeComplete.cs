@@ -30,17 +30,17 @@ public class ChallengeComplete : CBaseComponent
 		// Init new list.
 		m_panelList = new List<GameObject>();
 
-		// Check for active challenges.
-		int nActiveChallenges = ChallengeManager.nGetActiveChallenges();
+		// Check every challenge slot: a freed slot can sit before one still running.
+		int nSlots = ChallengeManager.poGetInstance().m_MaxActiveChallenges;
 		// The loop index is passed on as the slot, so each panel later deactivates the matching
 		// active challenge.
-		for (int i = 0; i < nActiveChallenges; i++)
+		for (int i = 0; i < nSlots; i++)
 		{
 			// Get active challenge.
 			Challenge poChallenge = ChallengeManager.poGetActiveChallenges(i);
 
 			// Create panel for challenge that has been completed.
-			if (poChallenge.bComplete())
+			if (poChallenge != null && poChallenge.bComplete())
 			{
 				// Only completed challenges get a panel; if none are complete, no panel is shown
 				// and the screen never advances on its own.

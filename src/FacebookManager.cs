@@ -668,6 +668,9 @@ public class FacebookManager : CBaseComponent
 						ca_comp.ExitScreen();
 					}
 					
+					// Only CallFBLogin sets the menu; a session restored at start finds it here.
+					if (!m_mainMenuScreen)
+						m_mainMenuScreen = GameObject.Find("MainMenuScreen").GetComponent<MainMenuScreen>();
 					m_mainMenuScreen.ForceShowInProgressChallenges();
 					
 					// end checking connection 
@@ -710,6 +713,8 @@ public class FacebookManager : CBaseComponent
 					SetCheckConnectionStatus(true);
 					
 					// to refresh challenge ids
+					if (!m_mainMenuScreen)
+						m_mainMenuScreen = GameObject.Find("MainMenuScreen").GetComponent<MainMenuScreen>();
 					m_mainMenuScreen.m_challengeList.InitNewChallenges();
 					
 					m_challengeUniqueIDToDelete = null;
