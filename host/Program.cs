@@ -108,6 +108,7 @@ public static class Program
 		poNew("AudioManager", poParent).AddComponent<AudioManager>();
 		poNew("TutorialManager", poParent).AddComponent<TutorialManager>();
 		vBuildCameras(poParent);
+		poNew("FullscreenFade", poParent).AddComponent<FullscreenFade>();
 
 		// One icon per content pack the store sells (iap08 to iap15); the icons are art, so blank
 		// sprites stand in for them.
@@ -127,13 +128,17 @@ public static class Program
 		return poRoot;
 	}
 
-	/// The cameras the screens switch between by name, and the main camera, which stays on.
+	/// The cameras the screens switch between by name, and the main camera, which stays on and
+	/// plays the menu's camera moves.
 	private static void vBuildCameras(Transform poParent)
 	{
 		GameObject poManager = poNew("CameraManager", poParent);
 		GameObject poMain = poNew("Main Camera", poManager.transform);
 		poMain.tag = "MainCamera";
 		poMain.AddComponent<Camera>();
+		// Its clips (the menu's camera moves, the damage pulse) are art: none here.
+		poMain.AddComponent<Animation>();
+		poMain.AddComponent<MainCameraAnimationEvents>();
 		GameObject poMenu = poNew("Menu Camera", poManager.transform);
 		poMenu.AddComponent<Camera>();
 		poNew("Gameplay Camera", poManager.transform).AddComponent<Camera>();

@@ -285,16 +285,31 @@ namespace UnityEngine
 		private static bool bIsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
 		/// Unity never leaves a serialized field null: strings are empty, arrays and lists empty,
-		/// serializable classes made.
+		/// serializable classes made, in arrays too.
 		private static void vInitSerializedDefaults(object target, int nDepth)
 		{
 			if (nDepth > c_nMaxSerializationDepth)
 				return;
 			foreach (FieldInfo f in lstSerializedFields(target.GetType()))
 			{
-				if (f.GetValue(target) != null)
-					continue;
 				Type t = f.FieldType;
+				object current = f.GetValue(target);
+				if (current is Array && bIsSerializableClass(t.GetElementType()) && nDepth < c_nMaxSerializationDepth)
+				{
+					// Nor an element of an array of serializable classes.
+					Array items = (Array)current;
+					for (int i = 0; i < items.Length; ++i)
+					{
+						if (items.GetValue(i) == null)
+						{
+							object item = Activator.CreateInstance(t.GetElementType(), true);
+							vInitSerializedDefaults(item, nDepth + 1);
+							items.SetValue(item, i);
+						}
+					}
+				}
+				if (current != null)
+					continue;
 				if (t == typeof(string))
 					f.SetValue(target, string.Empty);
 				else if (t.IsArray && t.GetArrayRank() == 1)
@@ -694,6 +709,8 @@ namespace UnityEngine
 			s_Destroys.Clear();
 			Time.vReset();
 			PlayerPrefs.vReset();
+			AudioListener.pause = false;
+			AudioListener.volume = 1f;
 		}
 		#endregion
 	}

@@ -30,7 +30,8 @@ namespace UnityEngine
 			return condition();
 		}
 
-		/// Destroys every object, drops every coroutine and invoke, and sets the clock back to zero.
+		/// Destroys every object, drops every coroutine and invoke, sets the clock back to zero and
+		/// forgets unsaved PlayerPrefs and the listener's pause and volume, as a new process would.
 		public static void Reset() { Engine.vReset(); }
 	}
 }

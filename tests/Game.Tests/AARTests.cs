@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,12 +11,6 @@ namespace Game.Tests
 	{
 		private const int SessionScore = 1234;
 		private const string ReachDistance = "MissionReachNDistance";
-
-		public AARTests()
-		{
-			// Score keeps the stat it looks up in a static, which only a new process clears.
-			typeof(Score).GetField("m_StatScore", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		}
 
 		/// The Startup scene's StatManager keeps the score, and TutorialManager knows the store's
 		/// tutorial (already done unless asked otherwise).
@@ -60,9 +53,9 @@ namespace Game.Tests
 			aarRoot.GetComponent<RootManager>().m_DisableOnAwake = true;
 			GameObject go = Child("AARScreen", aarRoot);
 			AARScreen aar = go.AddComponent<AARScreen>();
-			aar.m_animLeaderboard = AddAnimation(Child("Leaderboard", go), "LeaderboardShow");
-			aar.m_animMissionList = AddAnimation(Child("MissionList", go), "MissionListShow", "MissionListHide");
-			aar.m_animChallengeList = AddAnimation(Child("ChallengeList", go), "MissionListShow", "MissionListHide");
+			aar.m_animLeaderboard = AddClips(Child("Leaderboard", go), 0.5f, "LeaderboardShow");
+			aar.m_animMissionList = AddClips(Child("MissionList", go), 0.5f, "MissionListShow", "MissionListHide");
+			aar.m_animChallengeList = AddClips(Child("ChallengeList", go), 0.5f, "MissionListShow", "MissionListHide");
 			aar.m_underScoreLabel = Add<UILabel>("UnderScore", go).gameObject.AddComponent<UILocalize>();
 			aar.m_possibleGroundedText = new[] { "AAR_Grounded" };
 			aar.m_replayButton = Button("ReplayButton", go, go, "RestartLevel");
@@ -77,28 +70,21 @@ namespace Game.Tests
 		/// The first scene, whose managers' inspector data hold a mission and a friend challenge:
 		/// one rank dealing one-point missions into one slot, and one challenge slot. PersistentData
 		/// sizes its mission and challenge arrays once, from the first managers it meets.
-		private static void StartGameWithAMissionAndAChallenge()
+		private void StartGameWithAMissionAndAChallenge()
 		{
-			PersistentData.m_MissionActive = null;
-			PersistentData.m_MissionAvailable = null;
-			PersistentData.m_MissionProgress = null;
-			PersistentData.m_ChallengeActive = null;
-			PersistentData.m_ChallengeProgress = null;
-			PersistentData.m_RankManagerRankValueIndex = null;
-			GameObject[] roots = Program.apoBuildStartup("http://127.0.0.1:9/register", "http://127.0.0.1:9/send");
-			Transform managers = roots[1].transform;
-			RankManager.Rank rank = new RankManager.Rank();
-			rank.m_MissionValues = new[] { 1, 1 };
-			managers.Find("RankManager").GetComponent<RankManager>().m_Ranks = new[] { rank };
-			MissionManager missions = managers.Find("MissionManager").GetComponent<MissionManager>();
-			missions.m_MaxActiveMissions = 1;
-			missions.m_Missions = new[] { new Mission { m_Lookup = ReachDistance, m_Goal = 500f } };
-			ChallengeManager challenges = managers.Find("ChallengeManager").GetComponent<ChallengeManager>();
-			challenges.m_MaxActiveChallenges = 1;
-			challenges.m_Challenges = new[] { new Challenge { m_Lookup = ReachDistance, m_Goal = 500f } };
-			Program.vWake(new[] { roots[0], roots[1] });
-			Assert.True(FrameLoop.RunUntil(() => PersistentData.isLoaded, 60));
-			CompleteStartup(roots);
+			apoStartGame(managers =>
+			{
+				RankManager.Rank rank = new RankManager.Rank();
+				rank.m_MissionValues = new[] { 1, 1 };
+				Manager<RankManager>(managers).m_Ranks = new[] { rank };
+				MissionManager missions = Manager<MissionManager>(managers);
+				missions.m_MaxActiveMissions = 1;
+				missions.m_Missions = new[] { new Mission { m_Lookup = ReachDistance, m_Goal = 500f } };
+				ChallengeManager challenges = Manager<ChallengeManager>(managers);
+				challenges.m_MaxActiveChallenges = 1;
+				challenges.m_Challenges = new[] { new Challenge { m_Lookup = ReachDistance, m_Goal = 500f } };
+			});
+			AddMainCameraClips();
 			Assert.Equal(1, MissionManager.nGetActiveMissions());
 		}
 
@@ -140,8 +126,7 @@ namespace Game.Tests
 			Assert.True(FrameLoop.RunUntil(() => replay.enabled, 5));
 
 			// The next start reads the count back.
-			FrameLoop.Reset();
-			PersistentData.nGamesPlayed = 0;
+			vRestart();
 			StartGame();
 			Assert.Equal(1, PersistentData.nGamesPlayed);
 		}

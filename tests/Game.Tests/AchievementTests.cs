@@ -13,29 +13,18 @@ namespace Game.Tests
 		private const string TotalDistanceBoard = "ELREBEX_LeVamp_2";
 		private const string PlayerID = "g-1001";
 
-		public AchievementTests()
-		{
-			ProgressStartup.NewProcess();
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			ProgressStartup.NewProcess();
-		}
-
 		/// The Startup scene's SocialManager and StatManager with their inspector data: two
 		/// achievements, and two stats with a leaderboard each (the best score, the total distance).
-		private static void StartGame()
+		private void StartGame()
 		{
-			ProgressStartup.StartGame(delegate(Transform persistent)
+			apoStartGame(delegate(Transform persistent)
 			{
-				ProgressStartup.Manager<SocialManager>(persistent).m_AchievementDefinitions = new AchievementDefinition[]
+				Manager<SocialManager>(persistent).m_AchievementDefinitions = new AchievementDefinition[]
 				{
 					new AchievementDefinition { m_AchievementEnum = EAchievement.SidePork, m_GameCenterID = "CgkI_side_pork", m_Goal = 1 },
 					new AchievementDefinition { m_AchievementEnum = EAchievement.LetsBeFranc, m_GameCenterID = "CgkI_lets_be_franc", m_Goal = 10 },
 				};
-				ProgressStartup.Manager<StatManager>(persistent).m_Stats = new Stat[]
+				Manager<StatManager>(persistent).m_Stats = new Stat[]
 				{
 					new Stat { m_Stat = EStat.Score, m_LeaderboardBest = BestScoreBoard },
 					new Stat { m_Stat = EStat.DistanceTravelled, m_LeaderboardTotal = TotalDistanceBoard },
@@ -174,27 +163,19 @@ namespace Game.Tests
 			GameObject go = new GameObject("LeaderboardMenu");
 			go.SetActive(false);
 			LeaderboardMenu menu = go.AddComponent<LeaderboardMenu>();
-			menu.m_titleLabel = AddLabel(go, "Title");
+			menu.m_titleLabel = Add<UILabel>("Title", go);
 			menu.m_itemTable = new GameObject("Table").AddComponent<UITable>();
 			menu.m_itemTable.transform.parent = go.transform;
-			GameObject row = new GameObject("Row");
-			row.transform.parent = go.transform;
+			GameObject row = Child("Row", go);
 			row.SetActive(false);
 			LeaderboardListItem item = row.AddComponent<LeaderboardListItem>();
-			item.m_rank = AddLabel(row, "Rank");
-			item.m_name = AddLabel(row, "Name");
-			item.m_date = AddLabel(row, "Date");
-			item.m_score = AddLabel(row, "Score");
+			item.m_rank = Add<UILabel>("Rank", row);
+			item.m_name = Add<UILabel>("Name", row);
+			item.m_date = Add<UILabel>("Date", row);
+			item.m_score = Add<UILabel>("Score", row);
 			menu.m_goTemplate = row;
 			go.SetActive(true);
 			return menu;
-		}
-
-		private static UILabel AddLabel(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<UILabel>();
 		}
 
 		[Fact]

@@ -7,13 +7,6 @@ namespace Game.Tests
 	/// interstitial; the screens ask it for the banner, which shows only while ads are on.
 	public class AdsTests : World
 	{
-		public override void Dispose()
-		{
-			// The flag is a static: a new process starts with ads removed.
-			PersistentData.bHasRemovedAds = true;
-			base.Dispose();
-		}
-
 		/// The store's original-version check, which native code sends to PersistentData.
 		private static void CheckOriginalAppVersion(string version)
 		{

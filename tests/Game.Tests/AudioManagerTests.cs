@@ -13,7 +13,7 @@ namespace Game.Tests
 			AudioManager.vSetSoundEnabled(false);
 
 			// A restart: every object goes, and PlayerPrefs are read back from their file.
-			FrameLoop.Reset();
+			vRestart();
 			new GameObject("AudioManager").AddComponent<AudioManager>();
 			AudioSource poSource = new GameObject("Source").AddComponent<AudioSource>();
 			AudioManager.vRegisterAudioSource(poSource);

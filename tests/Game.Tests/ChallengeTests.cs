@@ -9,14 +9,6 @@ namespace Game.Tests
 	{
 		private const string CollectFrancs = "MissionCollectNFrancs";
 
-		public ChallengeTests()
-		{
-			// PersistentData keeps its arrays in statics, and vInitPersistentData allocates them only
-			// when they are missing: start each test without them.
-			PersistentData.m_ChallengeActive = null;
-			PersistentData.m_ChallengeProgress = null;
-		}
-
 		private static T Add<T>(string name) where T : Component
 		{
 			return new GameObject(name).AddComponent<T>();

@@ -9,8 +9,6 @@ namespace Game.Tests
 		public CharmCurseTests()
 		{
 			new GameObject("PersistentObjects").AddComponent<CharmCurseManager>();
-			CharmCurseManager.vInitPersistentData();
-			CharmCurseManager.vResetLevel();
 		}
 
 		[Fact]

@@ -15,7 +15,7 @@ namespace Game.Tests
 		/// Presses the picker's item as NGUI does: OnClick on the item's button.
 		private void vPick(ECharmCurse eItem)
 		{
-			poPickerItem(eItem).SendMessage("OnClick");
+			Click(poPickerItem(eItem).gameObject);
 		}
 
 		/// Runs until the picker, set to stay open for the first 3 m, has closed: a few seconds

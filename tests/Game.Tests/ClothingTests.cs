@@ -13,26 +13,9 @@ namespace Game.Tests
 		private const string ClothesColor = "_ClothesColor";
 		private const string SkinColor = "_SkinColor";
 
-		private readonly GeneralStore.eStoreType m_SelectedStore = LeCryptMenuScreen.selectedStore;
-
 		public ClothingTests()
 		{
-			ProgressStartup.NewProcess();
 			apoStartGame();
-		}
-
-		public override void Dispose()
-		{
-			LeCryptMenuScreen.selectedStore = m_SelectedStore;
-			base.Dispose();
-			ProgressStartup.NewProcess();
-		}
-
-		private static T Add<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
 		}
 
 		/// LeVamp as the Gameplay scene holds it: its hats (the hat variants swap them by name)
@@ -41,12 +24,10 @@ namespace Game.Tests
 		{
 			GameObject go = new GameObject("LeVamp");
 			go.SetActive(false);
-			GameObject normalHat = new GameObject("HatNormal");
-			normalHat.transform.parent = go.transform;
-			GameObject beret = new GameObject("HatBeret");
-			beret.transform.parent = go.transform;
+			GameObject normalHat = Child("HatNormal", go);
+			GameObject beret = Child("HatBeret", go);
 			beret.SetActive(false);
-			Material body = Add<SkinnedMeshRenderer>(go, "Body").material;
+			Material body = Add<SkinnedMeshRenderer>("Body", go).material;
 			body.SetColor(ClothesColor, Color.white);
 			body.SetColor(SkinColor, Color.white);
 
@@ -89,7 +70,7 @@ namespace Game.Tests
 			GameObject go = new GameObject("GeneralStore");
 			go.SetActive(false);
 			GeneralStore store = go.AddComponent<GeneralStore>();
-			store.m_itemTable = Add<UITable>(go, "Table");
+			store.m_itemTable = Add<UITable>("Table", go);
 			store.m_HatIcons = new UISprite[(int)EHatType._Size];
 			store.m_ClothesColorIcons = new UISprite[(int)EClothesColor._Size];
 			store.m_SkinColorIcons = new UISprite[(int)ESkinColor._Size];
@@ -97,29 +78,21 @@ namespace Game.Tests
 			// The template is an asset: it is kept under an object that never wakes.
 			GameObject prefabs = new GameObject("Prefabs");
 			prefabs.SetActive(false);
-			StoreListItem row = Add<StoreListItem>(prefabs, "StoreListItem");
+			StoreListItem row = Add<StoreListItem>("StoreListItem", prefabs);
 			row.gameObject.AddComponent<UICheckbox>().startsChecked = false;
-			row.m_name = Add<UILabel>(row.gameObject, "Name");
-			row.m_description = Add<UILabel>(row.gameObject, "Description");
-			row.m_price = Add<UILabel>(row.gameObject, "Price");
-			row.m_buyButton = AddButton(row.gameObject, "BuyButton", "PurchaseItem");
-			row.m_buyLabel = Add<UILabel>(row.m_buyButton.gameObject, "Label");
+			row.m_name = Add<UILabel>("Name", row.gameObject);
+			row.m_description = Add<UILabel>("Description", row.gameObject);
+			row.m_price = Add<UILabel>("Price", row.gameObject);
+			row.m_buyButton = Button("BuyButton", row.gameObject, null, "PurchaseItem").AddComponent<UIButton>();
+			row.m_buyLabel = Add<UILabel>("Label", row.m_buyButton.gameObject);
 			row.m_buyLabel.gameObject.AddComponent<UILocalize>();
-			row.m_equipButton = AddButton(row.gameObject, "EquipButton", "EquipItem");
+			row.m_equipButton = Button("EquipButton", row.gameObject, null, "EquipItem").AddComponent<UIButton>();
 			store.m_ListItemPrefab = row.gameObject;
 
 			go.SetActive(true);
 			Assert.True(FrameLoop.RunUntil(() => store.m_itemTable.transform.childCount > 0, 5));
 			FrameLoop.Step();
 			return store;
-		}
-
-		private static UIButton AddButton(GameObject row, string name, string function)
-		{
-			UIButton button = Add<UIButton>(row, name);
-			button.gameObject.AddComponent<BoxCollider>();
-			button.gameObject.AddComponent<UIButtonMessage>().functionName = function;
-			return button;
 		}
 
 		private static StoreListItem Row(GeneralStore store, int index)
@@ -131,13 +104,13 @@ namespace Game.Tests
 		private static bool Equip(GeneralStore store, int index)
 		{
 			StoreListItem row = Row(store, index);
-			row.SendMessage("OnClick");
+			Click(row.gameObject);
 			FrameLoop.Step();
 			if (!row.m_equipButton.gameObject.activeSelf)
 			{
 				return false;
 			}
-			row.m_equipButton.SendMessage("OnClick");
+			Click(row.m_equipButton.gameObject);
 			FrameLoop.Step();
 			return true;
 		}

@@ -1,11 +1,40 @@
 using System;
-using System.Collections;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
+	/// What both runs (GameplayWorld here, RunWorld in RunnerTests.cs) build the same way: the
+	/// Gameplay scene's root, asleep until the run wakes it, with the GameplayAnchor, the Treadmill
+	/// that carries the level past it, SessionData and PowerUpManager (each run gives them its own
+	/// inspector data and adds the rest of its scene), and the variants of an object's art.
+	public abstract class GameplaySceneWorld : World
+	{
+		protected GameObject m_Root;
+		protected GameObject m_Anchor;
+		protected Transform m_Treadmill;
+		protected SessionData m_Session;
+		protected PowerUpManager m_PowerUps;
+
+		protected void BuildGameplayRoot()
+		{
+			m_Root = new GameObject("Root_Gameplay");
+			m_Root.SetActive(false);
+			m_Anchor = Child("GameplayAnchor", m_Root);
+			Treadmill treadmill = Child("Treadmill", m_Root).AddComponent<Treadmill>();
+			treadmill.m_GameplayAnchor = m_Anchor;
+			m_Treadmill = treadmill.transform;
+			m_Session = Child("SessionData", m_Root).AddComponent<SessionData>();
+			m_PowerUps = Child("PowerUpManager", m_Root).AddComponent<PowerUpManager>();
+		}
+
+		/// The variants an object's art offers, as the inspector makes them, with no parts to switch.
+		protected static Variant[] Variants(params string[] names)
+		{
+			return Array.ConvertAll(names, name => new Variant { m_Variant = name, m_PartsToDisable = new UnityEngine.Object[0], m_PartsToEnable = new UnityEngine.Object[0] });
+		}
+	}
+
 	/// A run in the Gameplay scene, built as the scene file would have it, with only the objects the
 	/// enemies and the pool work with: SessionData, the Treadmill, the Recycler with its pool of
 	/// prefabs, the VFXManager, the PowerUpManager, and LeVamp under the GameplayAnchor; and the
@@ -14,101 +43,28 @@ namespace Game.Tests
 	/// (the ITouchable calls TouchRaycast makes), the physics' part (OnTriggerEnter/Exit sent to an
 	/// active trigger object), and SpawnManager's timer, which waits here for the level's chunks that
 	/// EnvironmentManager loads from Resources, where there are none: they call SpawnBucket.vSpawn.
-	public abstract class GameplayWorld : World
+	public abstract class GameplayWorld : GameplaySceneWorld
 	{
 		/// Off the right edge of the screen when the run starts: a pig there waits, idle.
 		protected const float Ahead = 10f;
 
-		protected GameObject m_Root;
-		protected GameObject m_Anchor;
-		protected Transform m_Treadmill;
 		protected Recycler m_Recycler;
 		protected Transform m_Limbo;
 		protected Collider m_LeVampCollider;
 		private GameObject m_Prefabs;
-
-		protected GameplayWorld()
-		{
-			vResetStatics();
-		}
-
-		public override void Dispose()
-		{
-			SessionData.vSetGameReady(false);
-			base.Dispose();
-			vResetStatics();
-		}
-
-		/// The pool, the models and the pigs keep their state in statics, and the lookups of stats,
-		/// missions, challenges, achievements and upgrades are cached in statics from the managers
-		/// of the first test that made them: a new process clears them.
-		private static void vResetStatics()
-		{
-			foreach (Type type in new[] { typeof(Recycler), typeof(Recycled), typeof(Model), typeof(Pig), typeof(TreeBridge), typeof(PastryPile), typeof(CliffBoulder), typeof(BatsRecycleNewObjects) })
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					if (field.IsLiteral || field.IsInitOnly)
-					{
-						continue;
-					}
-					object value = field.GetValue(null);
-					if (value is IDictionary)
-					{
-						((IDictionary)value).Clear();
-					}
-					else if (value is IList)
-					{
-						((IList)value).Clear();
-					}
-					else
-					{
-						field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-					}
-				}
-			}
-			Type[] caches = { typeof(Stat), typeof(Mission), typeof(Challenge), typeof(AchievementDefinition), typeof(Upgrade) };
-			foreach (Type type in new[] { typeof(SessionData), typeof(Treadmill), typeof(LeVamp), typeof(LeVampHealth), typeof(PowerUpManager) })
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					if (Array.IndexOf(caches, field.FieldType) >= 0)
-					{
-						field.SetValue(null, null);
-					}
-				}
-			}
-		}
-
-		protected static GameObject Child(string name, GameObject parent)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go;
-		}
 
 		/// A placeholder for an object's art: an Animation holding the named clips, which are empty.
 		protected static GameObject Art(string name, params string[] clips)
 		{
 			GameObject art = new GameObject(name);
 			art.SetActive(false);
-			Animation animation = art.AddComponent<Animation>();
-			foreach (string clip in clips)
-			{
-				animation.AddClip(new AnimationClip { name = clip }, clip);
-			}
+			AddClips(art, 0f, clips);
 			return art;
 		}
 
 		protected static AnimationClip Clip(GameObject art, string name)
 		{
 			return art.GetComponent<Animation>().GetClip(name);
-		}
-
-		/// The variants an object's art offers, as the inspector makes them, with no parts to switch.
-		protected static Variant[] Variants(params string[] names)
-		{
-			return Array.ConvertAll(names, name => new Variant { m_Variant = name, m_PartsToDisable = new UnityEngine.Object[0], m_PartsToEnable = new UnityEngine.Object[0] });
 		}
 
 		/// The first scene, then the Gameplay scene, asleep until WakeRun. Every stat is in
@@ -119,8 +75,6 @@ namespace Game.Tests
 			StatManager.poGetInstance().m_Stats = Array.ConvertAll(
 				Array.FindAll((EStat[])Enum.GetValues(typeof(EStat)), e => e < EStat.Count && e != EStat.None),
 				e => new Stat { m_Stat = e });
-			// The main camera plays its animations (a hit's "DamagePulse"), which are art.
-			Camera.main.gameObject.AddComponent<Animation>();
 			// The player has switched the tutorials off: every tutorial counts as complete.
 			TutorialManager.vSetActiveState(false);
 			GameObject models = new GameObject("Root_Models");
@@ -129,14 +83,8 @@ namespace Game.Tests
 			m_Prefabs = new GameObject("Prefabs");
 			m_Prefabs.SetActive(false);
 
-			m_Root = new GameObject("Root_Gameplay");
-			m_Root.SetActive(false);
-			m_Anchor = Child("GameplayAnchor", m_Root);
-			Treadmill treadmill = Child("Treadmill", m_Root).AddComponent<Treadmill>();
-			treadmill.m_GameplayAnchor = m_Anchor;
-			m_Treadmill = treadmill.transform;
-			Child("SessionData", m_Root).AddComponent<SessionData>();
-			Child("PowerUpManager", m_Root).AddComponent<PowerUpManager>().m_PowerUpData = new PowerUpManager.PowerUpData[0];
+			BuildGameplayRoot();
+			m_PowerUps.m_PowerUpData = new PowerUpManager.PowerUpData[0];
 			m_Recycler = Child("Recycler", m_Root).AddComponent<Recycler>();
 			m_Recycler.m_SpawnList = new Recycler.SpawnData[0];
 			Child("VFXManager", m_Root).AddComponent<VFXManager>().m_ParentToObject = m_Treadmill.gameObject;

@@ -13,35 +13,6 @@ namespace Game.Tests
 		private const string AliceID = "1001";
 		private const string BobID = "1002";
 
-		private readonly PushServer m_Server = new PushServer();
-		private readonly string m_szConnectionTestHost = FacebookManager.m_szConnectionTestHost;
-
-		public FacebookLoginTests()
-		{
-			// Online: the connection test looks up this machine.
-			m_Server.Start();
-			FacebookManager.m_szConnectionTestHost = "localhost";
-		}
-
-		public override void Dispose()
-		{
-			m_Server.Stop();
-			FacebookManager.m_szConnectionTestHost = m_szConnectionTestHost;
-			base.Dispose();
-		}
-
-		private static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go;
-		}
-
-		private static T Add<T>(GameObject parent, string name) where T : Component
-		{
-			return Child(parent, name).AddComponent<T>();
-		}
-
 		/// A component on an object that stays asleep, as the lists MainMenuScreen closes in Awake.
 		private static T Asleep<T>(GameObject parent, string name) where T : Component
 		{
@@ -61,52 +32,48 @@ namespace Game.Tests
 			GameObject go = new GameObject("MainMenuScreen");
 			go.SetActive(false);
 			MainMenuScreen menu = go.AddComponent<MainMenuScreen>();
-			GameObject uiCamera = Child(go, "UICamera");
+			GameObject uiCamera = Child("UICamera", go);
 			uiCamera.AddComponent<Camera>();
 			menu.m_UiCamera = uiCamera.AddComponent<UICamera>();
-			menu.m_subMenusListContainer = Child(go, "SubMenusListContainer").transform;
-			GameObject showSubMenus = Child(go, "ShowSubMenusButton");
+			menu.m_subMenusListContainer = Child("SubMenusListContainer", go).transform;
+			GameObject showSubMenus = Child("ShowSubMenusButton", go);
 			showSubMenus.AddComponent<BoxCollider>();
 			showSubMenus.AddComponent<TweenPosition>();
 			menu.m_showSubMenusButton = showSubMenus.transform;
 			menu.m_missionList = Asleep<MissionMenuManager>(go, "MissionList");
 			menu.m_creditsScreen = Asleep<CreditsScreen>(go, "CreditsScreen");
-			menu.m_NewLabel = Add<UILabel>(go, "NewLabel");
-			menu.m_MusicCheckbox = Add<UICheckbox>(go, "MusicCheckbox");
-			menu.m_SoundCheckbox = Add<UICheckbox>(go, "SoundCheckbox");
-			menu.m_missionsButton = Child(go, "MissionsButton");
-			menu.m_challengesNotifier = Child(go, "ChallengesNotifier");
-			menu.m_giftingNotifier = Child(go, "GiftingNotifier");
-			menu.m_loadingOverlay = Child(go, "LoadingOverlay");
+			menu.m_NewLabel = Add<UILabel>("NewLabel", go);
+			menu.m_MusicCheckbox = Add<UICheckbox>("MusicCheckbox", go);
+			menu.m_SoundCheckbox = Add<UICheckbox>("SoundCheckbox", go);
+			menu.m_missionsButton = Child("MissionsButton", go);
+			menu.m_challengesNotifier = Child("ChallengesNotifier", go);
+			menu.m_giftingNotifier = Child("GiftingNotifier", go);
+			menu.m_loadingOverlay = Child("LoadingOverlay", go);
 			menu.m_loadingOverlay.SetActive(false);
 
-			ChallengeMenuManager list = Add<ChallengeMenuManager>(go, "ChallengeList");
+			ChallengeMenuManager list = Add<ChallengeMenuManager>("ChallengeList", go);
 			list.m_mainmenu = menu;
-			Animation animation = list.gameObject.AddComponent<Animation>();
-			foreach (string clip in new[] { "ChallengeInProgressShow", "ChallengeInProgressHide", "ChallengeNewShow", "ChallengeNewHide" })
-			{
-				animation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
-			}
-			menu.m_inProgressChallengePanel = Child(list.gameObject, "InProgress").transform;
-			menu.m_newChallengePanel = Child(list.gameObject, "New").transform;
+			AddClips(list.gameObject, 0.5f, "ChallengeInProgressShow", "ChallengeInProgressHide", "ChallengeNewShow", "ChallengeNewHide");
+			menu.m_inProgressChallengePanel = Child("InProgress", list.gameObject).transform;
+			menu.m_newChallengePanel = Child("New", list.gameObject).transform;
 			list.m_inProgressChallenges = new ChallengeListItem[2];
 			for (int i = 0; i < list.m_inProgressChallenges.Length; ++i)
 			{
-				ChallengeListItem row = Add<ChallengeListItem>(menu.m_inProgressChallengePanel.gameObject, "Slot" + i);
-				row.m_Text = Add<UILabel>(row.gameObject, "Text");
-				row.m_TimeRemainingText = Add<UILabel>(row.gameObject, "TimeRemaining");
+				ChallengeListItem row = Add<ChallengeListItem>("Slot" + i, menu.m_inProgressChallengePanel.gameObject);
+				row.m_Text = Add<UILabel>("Text", row.gameObject);
+				row.m_TimeRemainingText = Add<UILabel>("TimeRemaining", row.gameObject);
 				row.m_challengeMenuManager = list;
 				list.m_inProgressChallenges[i] = row;
 			}
-			list.m_table = Add<UITable>(menu.m_newChallengePanel.gameObject, "Table");
-			NewChallengeItem item = Add<NewChallengeItem>(menu.m_newChallengePanel.gameObject, "NewChallengeItem");
-			item.m_icon = Add<UISprite>(item.gameObject, "Icon");
-			item.m_descriptionLabel = Add<UILabel>(item.gameObject, "Description");
-			item.m_senderNameLabel = Add<UILabel>(item.gameObject, "SenderName");
+			list.m_table = Add<UITable>("Table", menu.m_newChallengePanel.gameObject);
+			NewChallengeItem item = Add<NewChallengeItem>("NewChallengeItem", menu.m_newChallengePanel.gameObject);
+			item.m_icon = Add<UISprite>("Icon", item.gameObject);
+			item.m_descriptionLabel = Add<UILabel>("Description", item.gameObject);
+			item.m_senderNameLabel = Add<UILabel>("SenderName", item.gameObject);
 			item.m_challengeMenuManager = list;
 			list.m_itemPrefab = item.gameObject;
-			list.m_logInButton = Child(list.gameObject, "LogInButton");
-			list.m_newChallengesNotifier = Child(list.gameObject, "NewChallengesNotifier");
+			list.m_logInButton = Child("LogInButton", list.gameObject);
+			list.m_newChallengesNotifier = Child("NewChallengesNotifier", list.gameObject);
 			menu.m_challengeList = list;
 
 			go.SetActive(true);
@@ -118,7 +85,7 @@ namespace Game.Tests
 		public void LoginFetchesFriendsRequestsAndUserThenRegistersForPushAndShowsTheNotifiers()
 		{
 			// Alice starts the game logged out; meanwhile Bob sends her a gift and a challenge.
-			apoStartGame(m_Server);
+			apoStartGame();
 			MainMenuScreen menu = OpenMainMenu();
 			FB.vTestLogIn(BobID, "Bob");
 			FB.vTestAddFriend(AliceID, "Alice");
@@ -151,15 +118,15 @@ namespace Game.Tests
 			Assert.True(FrameLoop.RunUntil(() =>
 			{
 				Thread.Sleep(5);
-				return m_Server.PostedForms.Any(f => f.path == PushServer.c_strRegisterPath && f.fields["facebookID"] == AliceID);
+				return m_PushServer.PostedForms.Any(f => f.path == PushServer.c_strRegisterPath && f.fields["facebookID"] == AliceID);
 			}, 1000));
-			Assert.Equal("Alice", m_Server.PostedForms.Last(f => f.fields["facebookID"] == AliceID).fields["username"]);
+			Assert.Equal("Alice", m_PushServer.PostedForms.Last(f => f.fields["facebookID"] == AliceID).fields["username"]);
 		}
 
 		[Fact]
 		public void LoginWithoutAFacebookAccountDropsTheOverlayAndFetchesNothing()
 		{
-			apoStartGame(m_Server);
+			apoStartGame();
 			MainMenuScreen menu = OpenMainMenu();
 
 			FacebookManager.CallFBLogin();

@@ -18,19 +18,11 @@ namespace Game.Tests
 			}
 		}
 
-		/// The fade's object as its scene holds it: FullscreenFade brings the UISprite and
-		/// TweenColor it requires, and takes them on Start.
-		private static UISprite CreateFade()
-		{
-			UISprite sprite = new GameObject("FullscreenFade").AddComponent<FullscreenFade>().GetComponent<UISprite>();
-			FrameLoop.Step();
-			return sprite;
-		}
-
 		[Fact]
 		public void FadeToBlackReachesBlackThenCallsItsReceiverBack()
 		{
-			UISprite sprite = CreateFade();
+			apoStartGame();
+			UISprite sprite = FullscreenFade.poGetInstance().GetComponent<UISprite>();
 			FadeReceiver receiver = new GameObject("PauseMenu").AddComponent<FadeReceiver>();
 
 			float start = Time.realtimeSinceStartup;
@@ -54,7 +46,8 @@ namespace Game.Tests
 		[Fact]
 		public void FadeToBlackWithoutReceiverFadesBackIn()
 		{
-			UISprite sprite = CreateFade();
+			apoStartGame();
+			UISprite sprite = FullscreenFade.poGetInstance().GetComponent<UISprite>();
 
 			FullscreenFade.FadeToBlack();
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -18,99 +17,39 @@ namespace Game.Tests
 		private const string ReachDistance = "MissionReachNDistance";
 		private const string CollectFrancs = "MissionCollectNFrancs";
 
-		private readonly PushServer m_Server = new PushServer();
-		private readonly string m_szConnectionTestHost = FacebookManager.m_szConnectionTestHost;
-
-		public FriendChallengeTests()
+		/// The Startup scene's missions and challenges in the inspector: mission 1 and challenge 1
+		/// are CollectFrancs, and two challenges can run at once.
+		private static void FillMissionsAndChallenges(Transform persistent)
 		{
-			// Online, with the push server's stand-in.
-			m_Server.Start();
-			FacebookManager.m_szConnectionTestHost = "localhost";
-			ClearMissionArrays();
-		}
-
-		/// PersistentData keeps the mission and challenge arrays in statics, and the managers size
-		/// them only when they are missing: each test sizes them for its own lists.
-		private static void ClearMissionArrays()
-		{
-			PersistentData.m_MissionActive = null;
-			PersistentData.m_MissionAvailable = null;
-			PersistentData.m_MissionProgress = null;
-			PersistentData.m_ChallengeActive = null;
-			PersistentData.m_ChallengeProgress = null;
-		}
-
-		public override void Dispose()
-		{
-			m_Server.Stop();
-			FacebookManager.m_szConnectionTestHost = m_szConnectionTestHost;
-			// Leaving ChallengeDetails asks the next main menu to open its challenge list.
-			typeof(MainMenuScreen).GetField("m_autoOpenChallengeList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			base.Dispose();
-			ClearMissionArrays();
-		}
-
-		private static T Add<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
-		}
-
-		private static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go;
-		}
-
-		/// The first scene as the start builds it, with the Startup scene's missions and challenges
-		/// in the inspector: mission 1 and challenge 1 are CollectFrancs, and two challenges can run
-		/// at once.
-		private void StartGame()
-		{
-			GameObject[] roots = Program.apoBuildStartup(m_Server.RegisterURL, m_Server.SendURL);
-			Transform persistent = roots[1].transform;
-			MissionManager missions = persistent.Find("MissionManager").GetComponent<MissionManager>();
-			UISprite distanceIcon = Add<UISprite>(missions.gameObject, "IconDistance");
+			MissionManager missions = Manager<MissionManager>(persistent);
+			UISprite distanceIcon = Add<UISprite>("IconDistance", missions.gameObject);
 			distanceIcon.spriteName = "IconDistance";
-			UISprite francsIcon = Add<UISprite>(missions.gameObject, "IconFrancs");
+			UISprite francsIcon = Add<UISprite>("IconFrancs", missions.gameObject);
 			francsIcon.spriteName = "IconFrancs";
 			missions.m_Missions = new Mission[]
 			{
 				new Mission { m_Lookup = ReachDistance, m_Goal = 500f, m_Icon = distanceIcon },
 				new Mission { m_Lookup = CollectFrancs, m_Goal = 10f, m_Icon = francsIcon },
 			};
-			ChallengeManager challenges = persistent.Find("ChallengeManager").GetComponent<ChallengeManager>();
+			ChallengeManager challenges = Manager<ChallengeManager>(persistent);
 			challenges.m_MaxActiveChallenges = 2;
 			challenges.m_Challenges = new Challenge[]
 			{
 				new Challenge { m_Lookup = ReachDistance, m_Goal = 500f, m_Reward = 100, m_Icon = distanceIcon },
 				new Challenge { m_Lookup = CollectFrancs, m_Goal = 10f, m_Reward = 250, m_Icon = francsIcon },
 			};
-			Program.vWake(new[] { roots[0], roots[1] });
-			Assert.True(FrameLoop.RunUntil(() => PersistentData.isLoaded, 60));
-		}
-
-		/// A scene as its load brings it: an asleep root that registers it, woken once filled in.
-		private static GameObject SceneRoot(string scene)
-		{
-			GameObject root = new GameObject("Root_" + scene);
-			root.SetActive(false);
-			root.AddComponent<RootManager>();
-			return root;
 		}
 
 		/// The ChallengeIssue scene: a row per challenge, made from the template row.
 		private static ChallengeIssue OpenChallengeIssue()
 		{
 			GameObject root = SceneRoot("ChallengeIssue");
-			ChallengeIssue issue = Add<ChallengeIssue>(root, "ChallengeIssue");
-			issue.m_table = Add<UITable>(issue.gameObject, "Table");
-			issue.m_issueButton = Child(issue.gameObject, "IssueButton");
-			ChallengeIssueItem row = Add<ChallengeIssueItem>(issue.gameObject, "ChallengeIssueItem");
-			row.m_icon = Add<UISprite>(row.gameObject, "Icon");
-			row.m_description = Add<UILabel>(row.gameObject, "Description");
+			ChallengeIssue issue = Add<ChallengeIssue>("ChallengeIssue", root);
+			issue.m_table = Add<UITable>("Table", issue.gameObject);
+			issue.m_issueButton = Child("IssueButton", issue.gameObject);
+			ChallengeIssueItem row = Add<ChallengeIssueItem>("ChallengeIssueItem", issue.gameObject);
+			row.m_icon = Add<UISprite>("Icon", row.gameObject);
+			row.m_description = Add<UILabel>("Description", row.gameObject);
 			row.m_challengeIssue = issue;
 			issue.m_itemPrefab = row.gameObject;
 			root.SetActive(true);
@@ -122,17 +61,17 @@ namespace Game.Tests
 		private static ChallengeFriendsList OpenChallengeFriendsList()
 		{
 			GameObject root = SceneRoot("ChallengeFriendsList");
-			ChallengeFriendsList list = Add<ChallengeFriendsList>(root, "ChallengeFriendsList");
-			list.m_table = Add<UITable>(list.gameObject, "Table");
-			list.m_sendButton = Child(list.gameObject, "SendButton");
-			list.m_messageLabel = Add<UILabel>(list.gameObject, "Message");
+			ChallengeFriendsList list = Add<ChallengeFriendsList>("ChallengeFriendsList", root);
+			list.m_table = Add<UITable>("Table", list.gameObject);
+			list.m_sendButton = Child("SendButton", list.gameObject);
+			list.m_messageLabel = Add<UILabel>("Message", list.gameObject);
 			list.m_messageLabel.gameObject.AddComponent<UILocalize>();
-			list.m_issueAChallengeLabel = Add<UILabel>(list.gameObject, "IssueAChallengeLabel");
+			list.m_issueAChallengeLabel = Add<UILabel>("IssueAChallengeLabel", list.gameObject);
 			list.m_issueAChallengeLabel.text = "I challenge you!";
-			list.m_loadingOverlay = Child(list.gameObject, "LoadingOverlay");
+			list.m_loadingOverlay = Child("LoadingOverlay", list.gameObject);
 			list.m_loadingOverlay.SetActive(false);
-			ChallengeFriendsListItem row = Add<ChallengeFriendsListItem>(list.gameObject, "ChallengeFriendsListItem");
-			row.m_nameLabel = Add<UILabel>(row.gameObject, "Name");
+			ChallengeFriendsListItem row = Add<ChallengeFriendsListItem>("ChallengeFriendsListItem", list.gameObject);
+			row.m_nameLabel = Add<UILabel>("Name", row.gameObject);
 			row.m_challengeFriendsList = list;
 			list.m_itemPrefab = row.gameObject;
 			root.SetActive(true);
@@ -144,11 +83,11 @@ namespace Game.Tests
 		private static ChallengeDetails OpenChallengeDetails()
 		{
 			GameObject root = SceneRoot("ChallengeDetails");
-			ChallengeDetails details = Add<ChallengeDetails>(root, "ChallengeDetails");
-			details.m_icon = Add<UISprite>(details.gameObject, "Icon");
-			details.m_descriptionLabel = Add<UILabel>(details.gameObject, "Description");
-			details.m_senderNameLabel = Add<UILabel>(details.gameObject, "SenderName");
-			details.m_loadingOverlay = Child(details.gameObject, "LoadingOverlay");
+			ChallengeDetails details = Add<ChallengeDetails>("ChallengeDetails", root);
+			details.m_icon = Add<UISprite>("Icon", details.gameObject);
+			details.m_descriptionLabel = Add<UILabel>("Description", details.gameObject);
+			details.m_senderNameLabel = Add<UILabel>("SenderName", details.gameObject);
+			details.m_loadingOverlay = Child("LoadingOverlay", details.gameObject);
 			details.m_loadingOverlay.SetActive(false);
 			root.SetActive(true);
 			FrameLoop.Step();
@@ -160,21 +99,17 @@ namespace Game.Tests
 		private static ChallengeComplete OpenChallengeComplete()
 		{
 			GameObject root = SceneRoot("ChallengeComplete");
-			GameObject go = Child(root, "ChallengeComplete");
+			GameObject go = Child("ChallengeComplete", root);
 			go.SetActive(false);
 			ChallengeComplete screen = go.AddComponent<ChallengeComplete>();
-			screen.m_panelParent = Child(go, "Panels");
-			ChallengeCompletePanel panel = Add<ChallengeCompletePanel>(go, "ChallengeCompletePanel");
-			panel.m_icon = Add<UISprite>(panel.gameObject, "Icon");
-			panel.m_descriptionLabel = Add<UILabel>(panel.gameObject, "Description");
-			panel.m_challengerNameLabel = Add<UILabel>(panel.gameObject, "ChallengerName");
-			panel.m_rewardAmountLabel = Add<UILabel>(panel.gameObject, "RewardAmount");
+			screen.m_panelParent = Child("Panels", go);
+			ChallengeCompletePanel panel = Add<ChallengeCompletePanel>("ChallengeCompletePanel", go);
+			panel.m_icon = Add<UISprite>("Icon", panel.gameObject);
+			panel.m_descriptionLabel = Add<UILabel>("Description", panel.gameObject);
+			panel.m_challengerNameLabel = Add<UILabel>("ChallengerName", panel.gameObject);
+			panel.m_rewardAmountLabel = Add<UILabel>("RewardAmount", panel.gameObject);
 			panel.m_challengeComplete = screen;
-			Animation animation = panel.gameObject.AddComponent<Animation>();
-			foreach (string clip in new[] { "ChallengeCompletePanelShow", "ChallengeCompletePanelHide" })
-			{
-				animation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
-			}
+			AddClips(panel.gameObject, 0.5f, "ChallengeCompletePanelShow", "ChallengeCompletePanelHide");
 			screen.m_panelPrefab = panel.gameObject;
 			go.SetActive(true);
 			root.SetActive(true);
@@ -211,7 +146,7 @@ namespace Game.Tests
 			// Alice is logged in when the game starts, and FacebookManager fetches her friends.
 			FB.vTestLogIn(AliceID, "Alice");
 			FB.vTestAddFriend(BobID, "Bob");
-			StartGame();
+			apoStartGame(FillMissionsAndChallenges);
 			MainMenuScreen menu = FacebookLoginTests.OpenMainMenu();
 			Assert.True(FrameLoop.RunUntil(() => FacebookManager.GetUserID() == AliceID, 20));
 
@@ -235,9 +170,9 @@ namespace Game.Tests
 			Assert.True(FrameLoop.RunUntil(() =>
 			{
 				Thread.Sleep(5);
-				return m_Server.PostedForms.Any(f => f.path == PushServer.c_strSendPath);
+				return m_PushServer.PostedForms.Any(f => f.path == PushServer.c_strSendPath);
 			}, 1000));
-			PushServer.PostedForm push = m_Server.PostedForms.Single(f => f.path == PushServer.c_strSendPath);
+			PushServer.PostedForm push = m_PushServer.PostedForms.Single(f => f.path == PushServer.c_strSendPath);
 			Assert.Equal(BobID, push.fields["facebookID"]);
 			Assert.Equal("Alice", push.fields["senderName"]);
 
@@ -270,7 +205,7 @@ namespace Game.Tests
 			// Bob's session is remembered when the game starts; three friends, on their own
 			// devices, all challenge him to collect francs.
 			FB.vTestLogIn(BobID, "Bob");
-			StartGame();
+			apoStartGame(FillMissionsAndChallenges);
 			foreach (string friend in new[] { "Alice", "Carol", "Dave" })
 			{
 				FB.vTestLogIn("id-" + friend, friend);
@@ -303,7 +238,7 @@ namespace Game.Tests
 		public void ChallengeSlotIsFreedOnceItsDayIsOver()
 		{
 			FB.vTestLogIn(BobID, "Bob");
-			StartGame();
+			apoStartGame(FillMissionsAndChallenges);
 
 			// Two challenges were accepted: slot 0's day is over, slot 1 has five hours left.
 			Assert.Equal(0, ChallengeManager.nActivateChallenge(ReachDistance));
@@ -329,7 +264,7 @@ namespace Game.Tests
 		public void CompletedChallengePaysItsRewardOnceAndFreesItsSlot()
 		{
 			FB.vTestLogIn(BobID, "Bob");
-			StartGame();
+			apoStartGame(FillMissionsAndChallenges);
 
 			// Bob's first challenge is over and its slot is free; the second, Alice's, is
 			// completed in a run.

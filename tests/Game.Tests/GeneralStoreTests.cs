@@ -15,52 +15,11 @@ namespace Game.Tests
 		private const string HatPack = "com.welnono.levamp.iap10";
 		private const string SamplerPack = "com.welnono.levamp.iap15";
 
-		public GeneralStoreTests()
+		/// The next start loads the save.
+		private void Restart()
 		{
-			ResetProcessStatics();
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			ResetProcessStatics();
-		}
-
-		/// Statics of the store's path that a new process starts with and World doesn't reset:
-		/// the unlocks and upgrade levels (a load that finds no file leaves them as they were, and
-		/// the upgrade levels are made only when missing) and the crypt's hand-over to the store.
-		private static void ResetProcessStatics()
-		{
-			PersistentData.m_HatsUnlocked = new bool[(int)EHatType._Size];
-			PersistentData.m_ClothesUnlocked = new bool[(int)EClothesColor._Size];
-			PersistentData.m_SkinsUnlocked = new bool[(int)ESkinColor._Size];
-			PersistentData.m_UpgradeLevelsAcquired = null;
-			LeCryptMenuScreen.selectedStore = GeneralStore.eStoreType.None;
-			LeCryptMenuScreen.m_PreviousPurchaseFailed = false;
-			LeCryptMenuScreen.openStoreWithFade = false;
-		}
-
-		/// A new process: every object goes, and the next start loads the save.
-		private static void Restart()
-		{
-			FrameLoop.Reset();
-			ResetProcessStatics();
+			vRestart();
 			apoStartGame();
-		}
-
-		private static T Add<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
-		}
-
-		private static UIButton AddButton(StoreListItem row, string name, string functionName)
-		{
-			UIButton button = Add<UIButton>(row.gameObject, name);
-			button.gameObject.AddComponent<BoxCollider>();
-			button.gameObject.AddComponent<UIButtonMessage>().functionName = functionName;
-			return button;
 		}
 
 		/// The store's scene as its load brings it: the store, its table and the row template, whose
@@ -68,27 +27,25 @@ namespace Game.Tests
 		/// to the store. The icons are art: the lists hold none.
 		private static GeneralStore LoadStoreScene(string sceneName = "GeneralStore")
 		{
-			GameObject root = new GameObject("Root_" + sceneName);
-			root.SetActive(false);
-			root.AddComponent<RootManager>();
-			GeneralStore store = Add<GeneralStore>(root, "GeneralStore");
-			store.m_itemTable = Add<UITable>(store.gameObject, "Table");
+			GameObject root = SceneRoot(sceneName);
+			GeneralStore store = Add<GeneralStore>("GeneralStore", root);
+			store.m_itemTable = Add<UITable>("Table", store.gameObject);
 			store.m_HatIcons = new UISprite[(int)EHatType._Size];
 			store.m_ClothesColorIcons = new UISprite[(int)EClothesColor._Size];
 			store.m_SkinColorIcons = new UISprite[(int)ESkinColor._Size];
 			store.m_CharmCurseIcons = new UISprite[(int)ECharmCurse.Count];
 
-			StoreListItem row = Add<StoreListItem>(store.m_itemTable.gameObject, "ListItem");
+			StoreListItem row = Add<StoreListItem>("ListItem", store.m_itemTable.gameObject);
 			row.gameObject.AddComponent<UICheckbox>().startsChecked = false;
-			row.m_price = Add<UILabel>(row.gameObject, "Price");
-			row.m_description = Add<UILabel>(row.gameObject, "Description");
-			row.m_charmLabel = Add<UILabel>(row.gameObject, "Have");
-			row.m_warningLabel = Add<UILabel>(row.gameObject, "Warning");
-			row.m_buyButton = AddButton(row, "BuyButton", "PurchaseItem");
-			row.m_buyLabel = Add<UILabel>(row.m_buyButton.gameObject, "Label");
+			row.m_price = Add<UILabel>("Price", row.gameObject);
+			row.m_description = Add<UILabel>("Description", row.gameObject);
+			row.m_charmLabel = Add<UILabel>("Have", row.gameObject);
+			row.m_warningLabel = Add<UILabel>("Warning", row.gameObject);
+			row.m_buyButton = Button("BuyButton", row.gameObject, null, "PurchaseItem").AddComponent<UIButton>();
+			row.m_buyLabel = Add<UILabel>("Label", row.m_buyButton.gameObject);
 			row.m_buyLabel.gameObject.AddComponent<UILocalize>();
-			row.m_buyCoinIcon = Add<UISprite>(row.m_buyButton.gameObject, "CoinIcon");
-			row.m_equipButton = AddButton(row, "EquipButton", "EquipItem");
+			row.m_buyCoinIcon = Add<UISprite>("CoinIcon", row.m_buyButton.gameObject);
+			row.m_equipButton = Button("EquipButton", row.gameObject, null, "EquipItem").AddComponent<UIButton>();
 			store.m_ListItemPrefab = row.gameObject;
 
 			root.SetActive(true);
@@ -99,33 +56,22 @@ namespace Game.Tests
 		/// The crypt's scene as its load brings it: the screen with its "new" labels.
 		private static LeCryptMenuScreen LoadCryptScene()
 		{
-			GameObject root = new GameObject("Root_LeCryptMenuScreen");
-			root.SetActive(false);
-			root.AddComponent<RootManager>();
-			LeCryptMenuScreen crypt = Add<LeCryptMenuScreen>(root, "LeCryptMenuScreen");
-			crypt.m_NewClothesLabel = Add<UILabel>(crypt.gameObject, "NewClothesLabel");
-			crypt.m_NewCharmsLabel = Add<UILabel>(crypt.gameObject, "NewCharmsLabel");
+			GameObject root = SceneRoot("LeCryptMenuScreen");
+			LeCryptMenuScreen crypt = Add<LeCryptMenuScreen>("LeCryptMenuScreen", root);
+			crypt.m_NewClothesLabel = Add<UILabel>("NewClothesLabel", crypt.gameObject);
+			crypt.m_NewCharmsLabel = Add<UILabel>("NewCharmsLabel", crypt.gameObject);
 			root.SetActive(true);
 			FrameLoop.Step();
 			return crypt;
 		}
 
-		/// The first scene with the upgrades its UpgradeManager holds in the inspector. World's start
-		/// makes that manager with an empty list: this one wakes first and is the singleton, and the
-		/// empty one removes itself as any second UpgradeManager does.
-		private static void StartGameWithUpgrades(params Upgrade[] upgrades)
+		/// The first scene with the upgrades its UpgradeManager holds in the inspector.
+		private void StartGameWithUpgrades(params Upgrade[] upgrades)
 		{
-			GameObject go = new GameObject("UpgradeManager");
-			go.SetActive(false);
-			go.AddComponent<UpgradeManager>().m_Upgrades = upgrades;
-			go.SetActive(true);
-			apoStartGame();
-		}
-
-		/// The full-screen fade the store goes through to the bank (World's start doesn't make it).
-		private static void CreateFade()
-		{
-			new GameObject("FullscreenFade").AddComponent<FullscreenFade>();
+			apoStartGame(delegate(Transform persistent)
+			{
+				Manager<UpgradeManager>(persistent).m_Upgrades = upgrades;
+			});
 		}
 
 		/// The store listener of World's start has listed the products.
@@ -153,7 +99,7 @@ namespace Game.Tests
 		/// The player taps the row: its checkbox selects it, and the buy button shows on it.
 		private static void Select(StoreListItem row)
 		{
-			row.SendMessage("OnClick");
+			Click(row.gameObject);
 			FrameLoop.Step();
 			Assert.True(row.m_buyButton.gameObject.activeSelf);
 		}
@@ -161,7 +107,7 @@ namespace Game.Tests
 		private static void Buy(StoreListItem row)
 		{
 			Select(row);
-			row.m_buyButton.SendMessage("OnClick");
+			Click(row.m_buyButton.gameObject);
 		}
 
 		[Fact]
@@ -200,7 +146,7 @@ namespace Game.Tests
 			go.SetActive(false);
 			LeCryptCounter counter = go.AddComponent<LeCryptCounter>();
 			counter.m_mode = LeCryptCounter.eLeCryptCounterMode.CharmCurse;
-			counter.m_label = Add<UILabel>(go, "Label");
+			counter.m_label = Add<UILabel>("Label", go);
 			go.SetActive(true);
 
 			// 800 coins buy any of the four items at 725, but Truffle is at its most.
@@ -240,7 +186,6 @@ namespace Game.Tests
 		public void RowTooDearSaysGetAndSendsThePlayerToTheBank()
 		{
 			apoStartGame();
-			CreateFade();
 			PersistentData.vAdjustCoins(1000);
 			LeCryptMenuScreen.selectedStore = GeneralStore.eStoreType.Clothes;
 			GeneralStore store = LoadStoreScene();
@@ -248,7 +193,7 @@ namespace Game.Tests
 			Select(beret);
 			Assert.Equal("StoreGet", beret.m_buyLabel.text);
 
-			beret.m_buyButton.SendMessage("OnClick");
+			Click(beret.m_buyButton.gameObject);
 
 			Assert.Equal(1000, PersistentData.nCoins);
 			Assert.False(ClothingManager.fIsUnlocked(EHatType.Beret));
@@ -350,7 +295,6 @@ namespace Game.Tests
 		public void UnpaidPurchaseReloadsTheBankSayingPurchasesAreNotAvailable()
 		{
 			apoStartGame();
-			CreateFade();
 			WaitForProducts();
 			LeCryptMenuScreen.selectedStore = GeneralStore.eStoreType.Bank;
 			GeneralStore bank = LoadStoreScene();

@@ -10,48 +10,23 @@ namespace Game.Tests
 		private const string AliceID = "1001";
 		private const string BobID = "1002";
 
-		private readonly PushServer m_Server = new PushServer();
-		private readonly string m_szConnectionTestHost = FacebookManager.m_szConnectionTestHost;
-
-		public GiftingTests()
-		{
-			// Online: FacebookManager and PushNotificationManager test the connection, and the push
-			// manager posts to the push server's stand-in.
-			m_Server.Start();
-			FacebookManager.m_szConnectionTestHost = "localhost";
-		}
-
-		public override void Dispose()
-		{
-			m_Server.Stop();
-			FacebookManager.m_szConnectionTestHost = m_szConnectionTestHost;
-			base.Dispose();
-		}
-
-		private static T Add<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
-		}
-
 		/// The GiftingFriendsList scene: a row per friend, made from the template row.
 		private static GiftingFriendsList OpenFriendsList()
 		{
 			GameObject go = new GameObject("GiftingFriendsList");
 			go.SetActive(false);
 			GiftingFriendsList list = go.AddComponent<GiftingFriendsList>();
-			list.m_itemTable = Add<UITable>(go, "Table");
+			list.m_itemTable = Add<UITable>("Table", go);
 			list.m_sendButton = new GameObject("SendButton");
 			list.m_sendButton.transform.parent = go.transform;
-			list.m_messageLabel = Add<UILabel>(go, "Message");
-			list.m_sendGiftLabel = Add<UILabel>(go, "SendGiftLabel");
+			list.m_messageLabel = Add<UILabel>("Message", go);
+			list.m_sendGiftLabel = Add<UILabel>("SendGiftLabel", go);
 			list.m_sendGiftLabel.text = "A gift for you";
 			list.m_loadingOverlay = new GameObject("LoadingOverlay");
 			list.m_loadingOverlay.transform.parent = go.transform;
 			list.m_loadingOverlay.SetActive(false);
-			FriendsListItem row = Add<FriendsListItem>(go, "FriendsListItem");
-			row.m_nameLabel = Add<UILabel>(row.gameObject, "Name");
+			FriendsListItem row = Add<FriendsListItem>("FriendsListItem", go);
+			row.m_nameLabel = Add<UILabel>("Name", row.gameObject);
 			row.m_giftingFriendsList = list;
 			list.m_ListItemPrefab = row.gameObject;
 			go.SetActive(true);
@@ -65,16 +40,16 @@ namespace Game.Tests
 			GameObject go = new GameObject("GiftingInbox");
 			go.SetActive(false);
 			GiftingInbox inbox = go.AddComponent<GiftingInbox>();
-			inbox.m_table = Add<UITable>(go, "Table");
-			inbox.m_emptyLabel = Add<UILabel>(go, "EmptyLabel");
+			inbox.m_table = Add<UITable>("Table", go);
+			inbox.m_emptyLabel = Add<UILabel>("EmptyLabel", go);
 			inbox.m_loadingOverlay = new GameObject("LoadingOverlay");
 			inbox.m_loadingOverlay.transform.parent = go.transform;
 			inbox.m_loadingOverlay.SetActive(false);
-			InboxItem row = Add<InboxItem>(go, "InboxItem");
-			row.m_icon = Add<UISprite>(row.gameObject, "Icon");
-			row.m_newLabel = Add<UILabel>(row.gameObject, "New");
-			row.m_messageLabel = Add<UILabel>(row.gameObject, "Message");
-			row.m_senderLabel = Add<UILabel>(row.gameObject, "Sender");
+			InboxItem row = Add<InboxItem>("InboxItem", go);
+			row.m_icon = Add<UISprite>("Icon", row.gameObject);
+			row.m_newLabel = Add<UILabel>("New", row.gameObject);
+			row.m_messageLabel = Add<UILabel>("Message", row.gameObject);
+			row.m_senderLabel = Add<UILabel>("Sender", row.gameObject);
 			row.m_giftingInbox = inbox;
 			inbox.m_itemPrefab = row.gameObject;
 			go.SetActive(true);
@@ -88,7 +63,7 @@ namespace Game.Tests
 			// Alice is logged in when the game starts, and FacebookManager fetches her friends.
 			FB.vTestLogIn(AliceID, "Alice");
 			FB.vTestAddFriend(BobID, "Bob");
-			apoStartGame(m_Server);
+			apoStartGame();
 			Assert.True(FrameLoop.RunUntil(() => FacebookManager.GetUserID() == AliceID, 20));
 			Assert.Equal(new[] { BobID }, FacebookManager.GetFriendIDList());
 

@@ -12,46 +12,32 @@ namespace Game.Tests
 		/// loading overlay. It wakes as a scene load wakes it.
 		private static RejuvDialog poLoadRejuvDialogScene()
 		{
-			GameObject poRoot = new GameObject("Root_RejuvDialog");
-			poRoot.SetActive(false);
-			poRoot.AddComponent<RootManager>();
-			GameObject poObject = poNew("RejuvDialog", poRoot.transform);
+			GameObject poRoot = SceneRoot("RejuvDialog");
+			GameObject poObject = Child("RejuvDialog", poRoot);
 			RejuvDialog poDialog = poObject.AddComponent<RejuvDialog>();
-			poDialog.loadingOverlay = poNew("LoadingOverlay", poObject.transform);
+			poDialog.loadingOverlay = Child("LoadingOverlay", poObject);
 			poDialog.loadingOverlay.SetActive(false);
-			poDialog.ConfirmButton = poButton("Confirm", poObject.transform);
-			poDialog.CancelButton = poButton("Cancel", poObject.transform);
-			poDialog.ConfirmButtonCoinSprite = poNew("Coin", poDialog.ConfirmButton.transform).AddComponent<UISprite>();
-			poDialog.ConfirmLabel = poLabel("ConfirmLabel", poDialog.ConfirmButton.transform);
-			poDialog.ConfirmLabel.font = poNew("Font", poObject.transform).AddComponent<UIFont>();
-			poDialog.PromptLabel = poLabel("Prompt", poObject.transform);
-			poDialog.PotionCountLabel = poLabel("PotionCount", poObject.transform);
-			poDialog.PotionNeedLabel = poLabel("PotionNeed", poObject.transform);
-			poDialog.CoinCountLabel = poLabel("CoinCount", poObject.transform);
-			poDialog.TimerSlider = poNew("Timer", poObject.transform).AddComponent<UISlider>();
+			poDialog.ConfirmButton = Button("Confirm", poObject, null, null).GetComponent<UIButtonMessage>();
+			poDialog.CancelButton = Button("Cancel", poObject, null, null).GetComponent<UIButtonMessage>();
+			poDialog.ConfirmButtonCoinSprite = Child("Coin", poDialog.ConfirmButton.gameObject).AddComponent<UISprite>();
+			poDialog.ConfirmLabel = Add<UILabel>("ConfirmLabel", poDialog.ConfirmButton.gameObject);
+			poDialog.ConfirmLabel.font = Child("Font", poObject).AddComponent<UIFont>();
+			poDialog.PromptLabel = Add<UILabel>("Prompt", poObject);
+			poDialog.PotionCountLabel = Add<UILabel>("PotionCount", poObject);
+			poDialog.PotionNeedLabel = Add<UILabel>("PotionNeed", poObject);
+			poDialog.CoinCountLabel = Add<UILabel>("CoinCount", poObject);
+			poDialog.TimerSlider = Child("Timer", poObject).AddComponent<UISlider>();
 			poDialog.TimerAudio = poDialog.TimerSlider.gameObject.AddComponent<AudioSource>();
 			string[] aszTweens = { "Ghost", "Window", "Background" };
 			for (int i = 0; i < aszTweens.Length; ++i)
 			{
-				GameObject poTweened = poNew(aszTweens[i], poObject.transform);
+				GameObject poTweened = Child(aszTweens[i], poObject);
 				poTweened.AddComponent<UISprite>();
 				poDialog.MainTweeners[i] = poTweened.AddComponent<TweenAlpha>();
 				poDialog.MainTweeners[i].enabled = false;
 			}
 			poRoot.SetActive(true);
 			return poDialog;
-		}
-
-		private static UIButtonMessage poButton(string szName, Transform poParent)
-		{
-			GameObject poButton = poNew(szName, poParent);
-			poButton.AddComponent<BoxCollider>();
-			return poButton.AddComponent<UIButtonMessage>();
-		}
-
-		private static UILabel poLabel(string szName, Transform poParent)
-		{
-			return poNew(szName, poParent).AddComponent<UILabel>();
 		}
 
 		/// The runner falls into a stream with its last hearts: the game freezes and asks for the
@@ -71,11 +57,6 @@ namespace Game.Tests
 		{
 			Stat poStat = null;
 			return StatManager.fGetStatTotal(ref poStat, eStat);
-		}
-
-		private static void vPress(UIButtonMessage poButton)
-		{
-			poButton.SendMessage("OnClick");
 		}
 
 		[Fact]
@@ -128,7 +109,7 @@ namespace Game.Tests
 			Assert.Equal("1", poDialog.PotionNeedLabel.text);
 			Assert.Equal("vConfirmUse", poDialog.ConfirmButton.functionName);
 
-			vPress(poDialog.ConfirmButton);
+			Click(poDialog.ConfirmButton.gameObject);
 
 			Assert.Equal(0, CharmCurseManager.nGetCount(ECharmCurse.Rejuvenation));
 			Assert.Equal(MaxHealth, m_Health.fGetHealth());
@@ -161,7 +142,7 @@ namespace Game.Tests
 			RejuvDialog poDialog = poDieAndOpenDialog();
 			Assert.Equal("vConfirmBuy", poDialog.ConfirmButton.functionName);
 			Assert.Equal("RejuvMenuBuy 725", poDialog.ConfirmLabel.text);
-			vPress(poDialog.ConfirmButton);
+			Click(poDialog.ConfirmButton.gameObject);
 			Assert.Equal(2200 - 725, PersistentData.nCoins);
 			Assert.Equal(MaxHealth, m_Health.fGetHealth());
 
@@ -169,7 +150,7 @@ namespace Game.Tests
 			poDialog = poDieAndOpenDialog();
 			Assert.Equal("2", poDialog.PotionNeedLabel.text);
 			Assert.Equal("RejuvMenuBuy 1450", poDialog.ConfirmLabel.text);
-			vPress(poDialog.ConfirmButton);
+			Click(poDialog.ConfirmButton.gameObject);
 			Assert.Equal(2200 - 725 - 1450, PersistentData.nCoins);
 			Assert.Equal(MaxHealth, m_Health.fGetHealth());
 		}
@@ -180,7 +161,7 @@ namespace Game.Tests
 			vStartRun();
 			RejuvDialog poDialog = poDieAndOpenDialog();
 
-			vPress(poDialog.ConfirmButton);
+			Click(poDialog.ConfirmButton.gameObject);
 			Assert.True(poDialog.loadingOverlay.activeSelf);
 			Assert.True(FrameLoop.RunUntil(() => eState() == EStateMachineState.Dead, 10));
 			Assert.Equal(0, PersistentData.nCoins);
@@ -194,7 +175,7 @@ namespace Game.Tests
 			RejuvDialog poDialog = poDieAndOpenDialog();
 			GoogleIAB.vTestMakeNextPurchaseSucceed();
 
-			vPress(poDialog.ConfirmButton);
+			Click(poDialog.ConfirmButton.gameObject);
 			Assert.True(FrameLoop.RunUntil(() => poDialog.ConfirmButton.functionName == "vConfirmBuy", 10));
 			Assert.Equal(5000, PersistentData.nCoins);
 			Assert.Equal("5000", poDialog.CoinCountLabel.text);

@@ -11,10 +11,10 @@ namespace Game.Tests
 	public class IntroTests : MenuAndRunWorld
 	{
 		/// The first scene with BatsInit awake, as the start has it.
-		private static void StartGameWithBatsInit()
+		private void StartGameWithBatsInit()
 		{
 			GameObject[] roots = apoStartGame();
-			CompleteStartup(roots);
+			AddMainCameraClips();
 			roots[2].SetActive(true);
 			FrameLoop.Step();
 		}
@@ -58,7 +58,7 @@ namespace Game.Tests
 			Assert.False(BatsInit.m_bInitialVideoStarted);
 
 			// The next start reads that the intro was seen, and BatsInit goes to the front end.
-			FrameLoop.Reset();
+			vRestart();
 			StartGameWithBatsInit();
 			Assert.True(PersistentData.bHasSeenIntroCinema);
 			Assert.False(SceneManager.isSceneLoading("IntroCinema"));

@@ -43,7 +43,7 @@ namespace Game.Tests
 			Assert.Single(EtceteraAndroid.scheduledNotifications);
 
 			// The next start cancels it.
-			FrameLoop.Reset();
+			vRestart();
 			apoStartGame();
 			Assert.Empty(EtceteraAndroid.scheduledNotifications);
 		}

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,41 +11,6 @@ namespace Game.Tests
 	/// and their inspector settings are added, and it wakes as a scene load wakes it.
 	public abstract class MenuAndRunWorld : World
 	{
-		private readonly string m_szConnectionTestHost = FacebookManager.m_szConnectionTestHost;
-
-		protected MenuAndRunWorld()
-		{
-			ResetStatics();
-			// As the start has it: the connection test looks this machine up.
-			FacebookManager.m_szConnectionTestHost = "localhost";
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			ResetStatics();
-			FacebookManager.m_szConnectionTestHost = m_szConnectionTestHost;
-		}
-
-		/// The game keeps these in statics; a new process starts with them so.
-		private static void ResetStatics()
-		{
-			foreach (string autoOpen in new[] { "m_autoOpenLeCryptMenu", "m_autoOpenGiftingScreen", "m_autoOpenChallengeList" })
-			{
-				typeof(MainMenuScreen).GetField(autoOpen, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			}
-			SessionData.vSetGameReady(false);
-			MainMenuScreen.SetStartButtonEnabledFlag(true);
-			PersistentData.nGamesPlayed = 0;
-			PersistentData.bRateMePromptEnabled = true;
-			PersistentData.bHasRemovedAds = true;
-			PersistentData.bTutorialsAreEnabled = true;
-			AudioListener.pause = false;
-			AudioListener.volume = 1f;
-			BatsInit.m_bInitialVideoStarted = false;
-			BatsInit.m_bIntroCinemaDone = true;
-		}
-
 		protected string SaveFile { get { return Path.Combine(m_DataPath, "levamp.pd2"); } }
 
 		/// No save file: whatever is on disk afterwards was saved by the code under test.
@@ -56,69 +20,17 @@ namespace Game.Tests
 			File.Delete(Path.Combine(m_DataPath, "levamp.ppd2"));
 		}
 
-		protected static GameObject Child(string name, GameObject parent)
+		/// The first scene, with the main camera's clips.
+		protected void StartGame()
 		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go;
+			apoStartGame();
+			AddMainCameraClips();
 		}
 
-		protected static T Add<T>(string name, GameObject parent) where T : Component
+		/// The main camera's clips (art: the start has none) that the menu's camera moves play.
+		protected static void AddMainCameraClips()
 		{
-			return Child(name, parent).AddComponent<T>();
-		}
-
-		/// A scene's root, inactive until the scene wakes.
-		protected static GameObject SceneRoot(string sceneName)
-		{
-			GameObject root = new GameObject("Root_" + sceneName);
-			root.SetActive(false);
-			root.AddComponent<RootManager>();
-			return root;
-		}
-
-		/// A button whose click sends a message to the target, as its UIButtonMessage is set in the
-		/// scene.
-		protected static GameObject Button(string name, GameObject parent, GameObject target, string functionName)
-		{
-			GameObject button = Child(name, parent);
-			button.AddComponent<BoxCollider>();
-			UIButtonMessage message = button.AddComponent<UIButtonMessage>();
-			message.target = target;
-			message.functionName = functionName;
-			return button;
-		}
-
-		/// NGUI's click, as the UI camera sends it when the player taps the object.
-		protected static void Click(GameObject go)
-		{
-			go.SendMessage("OnClick");
-		}
-
-		protected static Animation AddAnimation(GameObject go, params string[] clips)
-		{
-			Animation animation = go.AddComponent<Animation>();
-			foreach (string clip in clips)
-			{
-				animation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
-			}
-			return animation;
-		}
-
-		/// The first scene, with what the Startup scene holds beside the managers.
-		protected static void StartGame()
-		{
-			CompleteStartup(apoStartGame());
-		}
-
-		/// What the Startup scene holds beside the managers the start builds: the full-screen fade,
-		/// and the main camera's animation with its event handler.
-		protected static void CompleteStartup(GameObject[] roots)
-		{
-			Child("FullscreenFade", roots[1]).AddComponent<FullscreenFade>();
-			GameObject mainCamera = Camera.main.gameObject;
-			AddAnimation(mainCamera, "IdleUICamera", "StartGameMainCameraTarget");
-			mainCamera.AddComponent<MainCameraAnimationEvents>();
+			AddClips(Camera.main.gameObject, 0.5f, "IdleUICamera", "StartGameMainCameraTarget");
 			FrameLoop.Step();
 		}
 
@@ -292,7 +204,7 @@ namespace Game.Tests
 				dialog.m_buttons[i] = Button("Button" + i, go, go, "Close");
 				Add<UILabel>("Label", dialog.m_buttons[i]).gameObject.AddComponent<UILocalize>();
 			}
-			dialog.m_confirmationAnim = AddAnimation(Child("Confirmation", go), "MainOutro");
+			dialog.m_confirmationAnim = AddClips(Child("Confirmation", go), 0.5f, "MainOutro");
 			root.SetActive(true);
 			FrameLoop.Step();
 			return dialog;
@@ -404,7 +316,7 @@ namespace Game.Tests
 		{
 			StartGame();
 			MainMenuScreen menu = LoadFrontendScene();
-			Animation missionList = AddAnimation(menu.m_missionList.gameObject, "MissionListShow", "MissionListHide");
+			Animation missionList = AddClips(menu.m_missionList.gameObject, 0.5f, "MissionListShow", "MissionListHide");
 			FrameLoop.Step();
 
 			Click(menu.m_showSubMenusButton.gameObject);
@@ -465,8 +377,7 @@ namespace Game.Tests
 				Assert.False(PersistentData.bRateMePromptEnabled);
 				Assert.True(File.Exists(SaveFile));
 			}
-			FrameLoop.Reset();
-			PersistentData.bRateMePromptEnabled = true;
+			vRestart();
 			StartGame();
 			Assert.False(PersistentData.bRateMePromptEnabled);
 		}

@@ -1,75 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	/// The Startup scene with the inspector data of its persistent managers (missions, ranks,
-	/// achievements, stats, upgrades), shared by the tests of missions, achievements, stats,
-	/// upgrades and clothing.
-	internal static class ProgressStartup
-	{
-		/// As World.apoStartGame, but fill gives the managers under PersistentObjects their
-		/// inspector data before the scene wakes.
-		public static GameObject[] StartGame(Action<Transform> fill)
-		{
-			GameObject[] roots = Program.apoBuildStartup("http://127.0.0.1:9/register", "http://127.0.0.1:9/send");
-			fill(roots[1].transform);
-			Program.vWake(new[] { roots[0], roots[1] });
-			Assert.True(FrameLoop.RunUntil(() => PersistentData.isLoaded, 60));
-			return roots;
-		}
-
-		/// The manager of this type under PersistentObjects (each sits on an object of its name).
-		public static T Manager<T>(Transform persistent) where T : Component
-		{
-			return persistent.Find(typeof(T).Name).GetComponent<T>();
-		}
-
-		/// Statics that only a new process clears: PersistentData's arrays sized from the
-		/// inspector data (allocated only when missing) and its clothing unlocks, the missions,
-		/// stats, upgrades and achievements that callers look up once by name and keep,
-		/// SocialManager's sign-in state, and BatsInit's intro flag (set until a BatsInit wakes).
-		public static void NewProcess()
-		{
-			PersistentData.m_AchievementProgress = null;
-			PersistentData.m_MissionActive = null;
-			PersistentData.m_MissionAvailable = null;
-			PersistentData.m_MissionProgress = null;
-			PersistentData.m_ChallengeActive = null;
-			PersistentData.m_ChallengeProgress = null;
-			PersistentData.m_RankManagerRankValueIndex = null;
-			PersistentData.m_UpgradeLevelsAcquired = null;
-			PersistentData.m_HatsUnlocked = new bool[10];
-			PersistentData.m_ClothesUnlocked = new bool[20];
-			PersistentData.m_SkinsUnlocked = new bool[20];
-
-			Type[] cached = { typeof(Mission), typeof(Challenge), typeof(Stat), typeof(Upgrade), typeof(AchievementDefinition) };
-			foreach (Type type in typeof(MissionManager).Assembly.GetTypes())
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (!field.IsInitOnly && !field.IsLiteral && Array.IndexOf(cached, field.FieldType) >= 0)
-					{
-						field.SetValue(null, null);
-					}
-				}
-			}
-
-			BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic;
-			foreach (string name in new[] { "m_bAchievementsLoaded", "m_ReportAchievements", "m_ScoresLoaded", "m_FriendsLoaded", "m_Authenticated" })
-			{
-				typeof(SocialManager).GetField(name, flags).SetValue(null, false);
-			}
-			typeof(SocialManager).GetField("m_ExternalAchievements", flags).SetValue(null, null);
-			SocialManager.m_LoadedScores = new Dictionary<string, ScoreInfo>();
-			BatsInit.m_bIntroCinemaDone = true;
-		}
-	}
-
 	/// Missions (MissionManager, Mission) dealt by rank (RankManager), completed by gameplay's
 	/// keys and announced by MissionCompletePopup, then the MissionCompleteScreen ceremony that
 	/// turns them into rank points and deals new ones.
@@ -82,38 +18,24 @@ namespace Game.Tests
 
 		public MissionTests()
 		{
-			ProgressStartup.NewProcess();
 			// Missions are dealt at random: the same deal on every run.
 			UnityEngine.Random.InitState(17);
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			ProgressStartup.NewProcess();
-		}
-
-		private static T Add<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
 		}
 
 		/// A mission row: its checkbox (the mission done), icon, text and three point icons.
 		private static MissionListItem AddListItem(GameObject parent, string name)
 		{
-			MissionListItem item = Add<MissionListItem>(parent, name);
-			item.GetComponent<UICheckbox>().checkSprite = Add<UISprite>(item.gameObject, "Check");
-			item.m_Icon = Add<UISprite>(item.gameObject, "Icon");
-			item.m_Text = Add<UILabel>(item.gameObject, "Text");
-			item.m_PointIcons = new[] { Add<UISprite>(item.gameObject, "Point1"), Add<UISprite>(item.gameObject, "Point2"), Add<UISprite>(item.gameObject, "Point3") };
+			MissionListItem item = Add<MissionListItem>(name, parent);
+			item.GetComponent<UICheckbox>().checkSprite = Add<UISprite>("Check", item.gameObject);
+			item.m_Icon = Add<UISprite>("Icon", item.gameObject);
+			item.m_Text = Add<UILabel>("Text", item.gameObject);
+			item.m_PointIcons = new[] { Add<UISprite>("Point1", item.gameObject), Add<UISprite>("Point2", item.gameObject), Add<UISprite>("Point3", item.gameObject) };
 			return item;
 		}
 
 		private static Mission NewMission(GameObject icons, string lookup, float goal, int reward, bool persistent = false)
 		{
-			UISprite icon = Add<UISprite>(icons, lookup + "Icon");
+			UISprite icon = Add<UISprite>(lookup + "Icon", icons);
 			icon.spriteName = lookup + "Icon";
 			return new Mission { m_Lookup = lookup, m_Goal = goal, m_Reward = reward, m_Persistent = persistent, m_Icon = icon };
 		}
@@ -121,11 +43,11 @@ namespace Game.Tests
 		/// The Startup scene with two mission slots, two missions worth a point and two worth
 		/// two, and two ranks: the first deals two one-point missions and needs 2 points, the
 		/// second deals three two-point missions. The popup's mission row slides in with its tween.
-		private static void StartGame()
+		private void StartGame()
 		{
-			ProgressStartup.StartGame(delegate(Transform persistent)
+			apoStartGame(delegate(Transform persistent)
 			{
-				MissionManager missions = ProgressStartup.Manager<MissionManager>(persistent);
+				MissionManager missions = Manager<MissionManager>(persistent);
 				missions.m_MaxActiveMissions = 2;
 				missions.m_Missions = new Mission[]
 				{
@@ -134,12 +56,12 @@ namespace Game.Tests
 					NewMission(missions.gameObject, DrainWursts, 3, 2),
 					NewMission(missions.gameObject, TapPastries, 5, 2),
 				};
-				ProgressStartup.Manager<RankManager>(persistent).m_Ranks = new RankManager.Rank[]
+				Manager<RankManager>(persistent).m_Ranks = new RankManager.Rank[]
 				{
 					new RankManager.Rank { m_Lookup = "RankFledgling", m_MissionValues = new[] { 1, 1 }, m_Reward = 300 },
 					new RankManager.Rank { m_Lookup = "RankCount", m_MissionValues = new[] { 2, 2, 2 }, m_Reward = 600 },
 				};
-				MissionCompletePopup popup = ProgressStartup.Manager<MissionCompletePopup>(persistent);
+				MissionCompletePopup popup = Manager<MissionCompletePopup>(persistent);
 				popup.m_missionDetails = AddListItem(popup.gameObject, "MissionDetails");
 				popup.m_missionTweenPos = popup.m_missionDetails.gameObject.AddComponent<TweenPosition>();
 				popup.m_missionTweenPos.duration = 0.25f;
@@ -277,7 +199,7 @@ namespace Game.Tests
 			Adjust(ReachDistance, 120);
 			PersistentData.vSave();
 
-			FrameLoop.Reset();
+			vRestart();
 			StartGame();
 
 			// The same missions are active (bound to the slots in the inspector's order), nothing
@@ -353,53 +275,41 @@ namespace Game.Tests
 			ceremony.m_AAR = AddWaitingScene("AAR");
 			AddWaitingScene("ChallengeComplete");
 
-			GameObject root = new GameObject("Root_MissionCompleteScreen");
-			root.SetActive(false);
-			root.AddComponent<RootManager>();
-			Add<UICamera>(root, "UI Camera");
-			MissionCompleteScreen screen = Add<MissionCompleteScreen>(root, "MissionCompleteScreen");
+			GameObject root = SceneRoot("MissionCompleteScreen");
+			Add<UICamera>("UI Camera", root);
+			MissionCompleteScreen screen = Add<MissionCompleteScreen>("MissionCompleteScreen", root);
 			GameObject go = screen.gameObject;
-			Animation animation = go.AddComponent<Animation>();
-			foreach (string clip in ClipEvents.Keys)
-			{
-				animation.AddClip(new AnimationClip { name = clip, length = 1f }, clip);
-			}
+			Animation animation = AddClips(go, 1f, ClipEvents.Keys.ToArray());
 			animation.clip = animation.GetClip("CeremonyIntro");
 
 			screen.m_currentMissionListItem = AddListItem(go, "CurrentMission");
 			screen.m_nextMissionListItem = AddListItem(go, "NextMission");
-			GameObject rank = new GameObject("Rank");
-			rank.transform.parent = go.transform;
-			screen.m_currentRankIndicatorPlaceholder = new GameObject("RankIndicator");
-			screen.m_currentRankIndicatorPlaceholder.transform.parent = rank.transform;
+			GameObject rank = Child("Rank", go);
+			screen.m_currentRankIndicatorPlaceholder = Child("RankIndicator", rank);
 			GameObject prefabs = new GameObject("Prefabs");
 			prefabs.SetActive(false);
 			screen.m_rankIndicatorPrefabs = new RankIndicator[2];
 			for (int i = 0; i < 2; ++i)
 			{
-				RankIndicator badge = Add<RankIndicator>(prefabs, "Rank" + i);
+				RankIndicator badge = Add<RankIndicator>("Rank" + i, prefabs);
 				badge.m_rankValue = i;
-				badge.m_rankName = Add<UILabel>(badge.gameObject, "Name");
-				badge.m_pointMarkers = new[] { Add<UISprite>(badge.gameObject, "Point1"), Add<UISprite>(badge.gameObject, "Point2"), Add<UISprite>(badge.gameObject, "Point3") };
+				badge.m_rankName = Add<UILabel>("Name", badge.gameObject);
+				badge.m_pointMarkers = new[] { Add<UISprite>("Point1", badge.gameObject), Add<UISprite>("Point2", badge.gameObject), Add<UISprite>("Point3", badge.gameObject) };
 				screen.m_rankIndicatorPrefabs[i] = badge;
 			}
-			screen.m_splashVFXContainers = new[] { Add<UISprite>(go, "Splash1").transform, Add<UISprite>(go, "Splash2").transform };
-			GameObject reward = new GameObject("RewardCounter");
-			reward.transform.parent = go.transform;
-			screen.m_missionRewardCounter = Add<Coins>(reward, "Coins");
+			screen.m_splashVFXContainers = new[] { Add<UISprite>("Splash1", go).transform, Add<UISprite>("Splash2", go).transform };
+			GameObject reward = Child("RewardCounter", go);
+			screen.m_missionRewardCounter = Add<Coins>("Coins", reward);
 			screen.m_missionRewardCounter.m_usageMode = Coins.eCoinsUseMode.MissionCompleteBonusCoins;
 			screen.m_SoundCounterLoop = go.AddComponent<AudioSource>();
-			ceremony.m_Trail = Add<TweenAlpha>(go, "Trail");
+			ceremony.m_Trail = Add<TweenAlpha>("Trail", go);
 			ceremony.m_Trail.gameObject.AddComponent<UISprite>();
 			ceremony.m_Trail.enabled = false;
 
-			screen.m_continueButton = Add<UIButton>(go, "ContinueButton");
-			UIButtonMessage message = screen.m_continueButton.gameObject.AddComponent<UIButtonMessage>();
-			message.target = go;
-			message.functionName = "Continue";
+			screen.m_continueButton = Button("ContinueButton", go, go, "Continue").AddComponent<UIButton>();
 			ceremony.m_Continue = screen.m_continueButton.gameObject;
 
-			ceremony.m_ActiveMissionList = Add<MissionMenuManager>(go, "ActiveMissions");
+			ceremony.m_ActiveMissionList = Add<MissionMenuManager>("ActiveMissions", go);
 			ceremony.m_ActiveMissionList.m_activeMissions = new[] { AddListItem(ceremony.m_ActiveMissionList.gameObject, "Mission1"), AddListItem(ceremony.m_ActiveMissionList.gameObject, "Mission2") };
 			screen.m_activeMissionList = ceremony.m_ActiveMissionList;
 
@@ -429,7 +339,7 @@ namespace Game.Tests
 		private static void PressContinue(Ceremony ceremony)
 		{
 			Assert.True(ceremony.m_Continue.activeSelf);
-			ceremony.m_Continue.SendMessage("OnClick");
+			Click(ceremony.m_Continue);
 		}
 
 		[Fact]

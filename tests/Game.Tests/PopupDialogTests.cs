@@ -40,23 +40,11 @@ namespace Game.Tests
 			return args;
 		}
 
-		private static UILabel AddLabel(string name, Transform parent)
+		private static UILabel AddLocalizedLabel(string name, GameObject parent)
 		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent;
-			UILabel label = go.AddComponent<UILabel>();
-			go.AddComponent<UILocalize>();
+			UILabel label = Add<UILabel>(name, parent);
+			label.gameObject.AddComponent<UILocalize>();
 			return label;
-		}
-
-		private static Animation AddAnimation(string name, Transform parent, string intro, string outro)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent;
-			Animation anim = go.AddComponent<Animation>();
-			anim.AddClip(new AnimationClip { name = intro, length = 0.5f }, intro);
-			anim.AddClip(new AnimationClip { name = outro, length = 0.5f }, outro);
-			return anim;
 		}
 
 		/// The PopupDialog scene, as the load that Open asks for would bring it: its root, and the
@@ -65,27 +53,20 @@ namespace Game.Tests
 		/// its background. It wakes as a scene load wakes it.
 		private static PopupDialog LoadPopupDialogScene()
 		{
-			GameObject root = new GameObject("Root_PopupDialog");
-			root.SetActive(false);
-			root.AddComponent<RootManager>();
-			GameObject dialogObject = new GameObject("PopupDialog");
-			dialogObject.transform.parent = root.transform;
+			GameObject root = SceneRoot("PopupDialog");
+			GameObject dialogObject = Child("PopupDialog", root);
 			PopupDialog dialog = dialogObject.AddComponent<PopupDialog>();
 
-			dialog.m_message = AddLabel("Message", dialogObject.transform).GetComponent<UILocalize>();
+			dialog.m_message = AddLocalizedLabel("Message", dialogObject).GetComponent<UILocalize>();
 			for (int i = 0; i < dialog.m_buttons.Length; ++i)
 			{
-				GameObject button = new GameObject("Button" + i);
-				button.transform.parent = dialogObject.transform;
-				UIButtonMessage message = button.AddComponent<UIButtonMessage>();
-				message.target = dialogObject;
-				message.functionName = "Close";
-				AddLabel("Label", button.transform);
+				GameObject button = Button("Button" + i, dialogObject, dialogObject, "Close");
+				AddLocalizedLabel("Label", button);
 				dialog.m_buttons[i] = button;
 			}
 
-			dialog.m_ghostAnim = AddAnimation("Ghost", dialogObject.transform, "GhostIntro", "GhostOutro");
-			dialog.m_confirmationAnim = AddAnimation("Confirmation", dialogObject.transform, "MainIntro", "MainOutro");
+			dialog.m_ghostAnim = AddClips(Child("Ghost", dialogObject), 0.5f, "GhostIntro", "GhostOutro");
+			dialog.m_confirmationAnim = AddClips(Child("Confirmation", dialogObject), 0.5f, "MainIntro", "MainOutro");
 			dialog.m_ghostTween = dialog.m_ghostAnim.gameObject.AddComponent<TweenPosition>();
 			dialog.m_confirmationTween = dialog.m_confirmationAnim.gameObject.AddComponent<TweenPosition>();
 			foreach (TweenPosition tween in new[] { dialog.m_ghostTween, dialog.m_confirmationTween })
@@ -94,8 +75,7 @@ namespace Game.Tests
 				tween.enabled = false;
 			}
 
-			GameObject background = new GameObject("Background");
-			background.transform.parent = dialogObject.transform;
+			GameObject background = Child("Background", dialogObject);
 			background.AddComponent<UISprite>();
 			dialog.m_backgroundAlphaTween = background.AddComponent<TweenAlpha>();
 			dialog.m_backgroundAlphaTween.enabled = false;
@@ -107,12 +87,6 @@ namespace Game.Tests
 		private static string ButtonText(PopupDialog dialog, int index)
 		{
 			return dialog.m_buttons[index].GetComponentInChildren<UILabel>().text;
-		}
-
-		/// Presses a button as NGUI does: OnClick on the button's object.
-		private static void Press(PopupDialog dialog, int index)
-		{
-			dialog.m_buttons[index].SendMessage("OnClick");
 		}
 
 		[Fact]
@@ -131,7 +105,7 @@ namespace Game.Tests
 			Assert.True(dialog.m_buttons[1].activeSelf);
 			Assert.False(dialog.m_buttons[2].activeSelf);
 
-			Press(dialog, 1);
+			Click(dialog.m_buttons[1]);
 			Assert.Equal("Yes", prompter.m_Answer);
 			Assert.Same(dialog.gameObject, prompter.m_Dialog);
 
@@ -151,7 +125,7 @@ namespace Game.Tests
 			PopupDialog dialog = LoadPopupDialogScene();
 			FrameLoop.Step();
 
-			Press(dialog, 0);
+			Click(dialog.m_buttons[0]);
 			Assert.Equal("No", prompter.m_Answer);
 
 			// The animations don't run while paused: the tweens play out in real time instead.

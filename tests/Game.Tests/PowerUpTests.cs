@@ -16,7 +16,7 @@ namespace Game.Tests
 			poObject.transform.parent = Treadmill.poGetTransform();
 			Model poModel = poObject.AddComponent<Model>();
 			poModel.m_Instantiate = false;
-			poModel.m_Model = poNew("Model", poObject.transform);
+			poModel.m_Model = Child("Model", poObject);
 			poModel.m_Model.AddComponent<Animation>();
 			PowerUp poPowerUp = poObject.AddComponent<PowerUp>();
 			poPowerUp.m_Type = eType;
@@ -45,7 +45,7 @@ namespace Game.Tests
 			Assert.Equal("CoinMultiplier", poSlot(0).GetComponent<UIImageButton>().target.spriteName);
 			Assert.False(PowerUpManager.bPowerUpActive(EPowerUp.CoinMultiplier));
 
-			poSlot(0).SendMessage("OnClick");
+			Click(poSlot(0).gameObject);
 			Assert.True(PowerUpManager.bPowerUpActive(EPowerUp.CoinMultiplier));
 			// Five seconds, and two more from the upgrade.
 			Assert.Equal(7f, PowerUpManager.fGetPowerUpTimeRemaining(EPowerUp.CoinMultiplier));
@@ -74,14 +74,14 @@ namespace Game.Tests
 			FrameLoop.Step();
 			UIButton poPickup = System.Array.Find(m_HUD.m_jitterbeanButtons, b => b.gameObject.activeSelf);
 
-			poPickup.SendMessage("OnClick");
+			Click(poPickup.gameObject);
 			// A second tap on the same pickup takes nothing more.
-			poPickup.SendMessage("OnClick");
+			Click(poPickup.gameObject);
 			Assert.Equal(EPowerUp.Jitterbean, PowerUpManager.eGetPowerUpInSlot(0));
 			Assert.Equal(EPowerUp.None, PowerUpManager.eGetPowerUpInSlot(1));
 
 			FrameLoop.Step();
-			poSlot(0).SendMessage("OnClick");
+			Click(poSlot(0).gameObject);
 			FrameLoop.Step();
 			Assert.Equal(m_PowerUps.m_JitterbeanTimeScale, Time.timeScale, 2);
 			// Halfway through its four seconds: 0.5 + (1/2)^2.
@@ -103,8 +103,8 @@ namespace Game.Tests
 			Assert.False(PowerUpManager.bHasPowerUp(EPowerUp.Bat));
 			FrameLoop.Step();
 
-			poSlot(0).SendMessage("OnClick");
-			poSlot(1).SendMessage("OnClick");
+			Click(poSlot(0).gameObject);
+			Click(poSlot(1).gameObject);
 			Assert.Equal(5f, PowerUpManager.fGetPowerUpTimeRemaining(0));
 			Assert.Equal(0f, PowerUpManager.fGetPowerUpTimeRemaining(1));
 			SDamageInfo poSunbeam = new SDamageInfo { m_eType = EDamage.Burn, m_fDamage = 1f };
@@ -118,7 +118,7 @@ namespace Game.Tests
 
 			// The one that waited can now be used.
 			FrameLoop.Step();
-			poSlot(1).SendMessage("OnClick");
+			Click(poSlot(1).gameObject);
 			Assert.Equal(5f, PowerUpManager.fGetPowerUpTimeRemaining(1));
 			Assert.True(PowerUpManager.bPowerUpActive(EPowerUp.Sunblock));
 		}

@@ -9,7 +9,7 @@ namespace Game.Tests
 	/// toggle does (nothing waits on a tutorial), and the objects of the Models and Gameplay scenes
 	/// that a run goes through, built as the scene files would hold them. There is no ground here
 	/// (physics hits nothing), so once the runner starts it leaves the ground and glides.
-	public abstract class RunWorld : World
+	public abstract class RunWorld : GameplaySceneWorld
 	{
 		protected const float WalkSpeedEasy = 4f;
 		protected const float WalkSpeedHard = 8f;
@@ -20,8 +20,6 @@ namespace Game.Tests
 
 		protected LeVamp m_Vamp;
 		protected LeVampHealth m_Health;
-		protected SessionData m_Session;
-		protected PowerUpManager m_PowerUps;
 		protected HUD m_HUD;
 		protected PowerUpsHUDManager m_PowerUpsHUD;
 		protected HealthBar m_HealthBar;
@@ -38,7 +36,6 @@ namespace Game.Tests
 
 		protected RunWorld()
 		{
-			vForgetLookups();
 			apoStartGame();
 			PersistentData.bTutorialsAreEnabled = false;
 			TutorialManager.vSetActiveState(false);
@@ -47,50 +44,7 @@ namespace Game.Tests
 			StatManager.poGetInstance().m_Stats = Array.ConvertAll(
 				Array.FindAll((EStat[])Enum.GetValues(typeof(EStat)), e => (int)e < PersistentData.m_StatsBest.Length),
 				e => new Stat { m_Stat = e });
-			Animation poCameraAnimation = Camera.main.gameObject.AddComponent<Animation>();
-			foreach (string szClip in new[] { "DamagePulse", "GameOverZoom", "ResetCamera", "JitterbeanOn" })
-			{
-				poCameraAnimation.AddClip(new AnimationClip { name = szClip, length = 1f }, szClip);
-			}
-		}
-
-		/// Puts back the statics the run changed as a new process has them, for the next test.
-		public override void Dispose()
-		{
-			base.Dispose();
-			vForgetLookups();
-			PersistentData.bTutorialsAreEnabled = true;
-		}
-
-		/// The game keeps its lookups into the managers (stats, missions, challenges, upgrades,
-		/// achievements) and its run flags in statics, which a new process starts without; every
-		/// test has managers of its own.
-		private static void vForgetLookups()
-		{
-			Type[] aLookups = { typeof(Stat), typeof(Mission), typeof(Challenge), typeof(Upgrade), typeof(AchievementDefinition) };
-			foreach (Type type in typeof(LeVamp).Assembly.GetTypes())
-			{
-				if (type.ContainsGenericParameters)
-				{
-					continue;
-				}
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (!field.IsLiteral && !field.IsInitOnly && Array.IndexOf(aLookups, field.FieldType) >= 0)
-					{
-						field.SetValue(null, null);
-					}
-				}
-			}
-			typeof(SessionData).GetField("m_UpgradeBonus", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
-			SessionData.vSetGameReady(false);
-		}
-
-		protected static GameObject poNew(string szName, Transform poParent)
-		{
-			GameObject poObject = new GameObject(szName);
-			poObject.transform.parent = poParent;
-			return poObject;
+			AddClips(Camera.main.gameObject, 1f, "DamagePulse", "GameOverZoom", "ResetCamera", "JitterbeanOn");
 		}
 
 		/// An upgrade of UpgradeManager's list, bought up to nLevels of the levels given.
@@ -111,15 +65,8 @@ namespace Game.Tests
 		protected static GameObject poBuildModels()
 		{
 			GameObject poRoot = new GameObject("Root_Models");
-			GameObject poModel = poNew("LeVampModel", poNew("LeVamp", poRoot.transform).transform);
-			Animation poAnimation = poModel.AddComponent<Animation>();
-			foreach (FieldInfo field in typeof(LeVamp).GetFields())
-			{
-				if (field.FieldType == typeof(AnimationClip))
-				{
-					poAnimation.AddClip(new AnimationClip { name = field.Name, length = 0.5f }, field.Name);
-				}
-			}
+			GameObject poModel = Child("LeVampModel", Child("LeVamp", poRoot));
+			AddClips(poModel, 0.5f, Array.ConvertAll(Array.FindAll(typeof(LeVamp).GetFields(), field => field.FieldType == typeof(AnimationClip)), field => field.Name));
 			return poRoot;
 		}
 
@@ -128,18 +75,11 @@ namespace Game.Tests
 		/// gameplay anchor, and the HUD.
 		protected GameObject poBuildGameplay()
 		{
-			GameObject poRoot = new GameObject("Root_Gameplay");
-			poRoot.SetActive(false);
-			GameObject poAnchor = poNew("GameplayAnchor", poRoot.transform);
+			BuildGameplayRoot();
 
-			Treadmill poTreadmill = poNew("Treadmill", poRoot.transform).AddComponent<Treadmill>();
-			poTreadmill.m_GameplayAnchor = poAnchor;
-
-			m_Session = poNew("SessionData", poRoot.transform).AddComponent<SessionData>();
 			m_Session.m_PointsPerMeter = PointsPerMeter;
 			m_Session.m_MoveTreadmill = true;
 
-			m_PowerUps = poNew("PowerUpManager", poRoot.transform).AddComponent<PowerUpManager>();
 			m_PowerUps.m_PowerUpData = new[]
 			{
 				new PowerUpManager.PowerUpData { m_Type = EPowerUp.Bat, m_Time = 5f },
@@ -152,20 +92,20 @@ namespace Game.Tests
 			m_PowerUps.m_JitterbeanTimeScale = 0.5f;
 			m_PowerUps.m_WaitTimeBeforeTutorial = 100f;
 
-			poNew("VFXManager", poRoot.transform).AddComponent<VFXManager>();
-			EnvironmentManager poEnvironment = poNew("EnvironmentManager", poRoot.transform).AddComponent<EnvironmentManager>();
+			Child("VFXManager", m_Root).AddComponent<VFXManager>();
+			EnvironmentManager poEnvironment = Child("EnvironmentManager", m_Root).AddComponent<EnvironmentManager>();
 			poEnvironment.m_StartupScenes = new string[0];
 			poEnvironment.m_Scenes = new string[0];
 			poEnvironment.m_DesiredWidth = 0f;
 
 			// The runner faces along the track (+x).
-			GameObject poVamp = poNew("LeVamp", poAnchor.transform);
+			GameObject poVamp = Child("LeVamp", m_Anchor);
 			poVamp.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
 			m_Vamp = poVamp.AddComponent<LeVamp>();
 			poVamp.AddComponent<AnimationEventList>();
 			poVamp.AddComponent<Model>().m_ModelInHierarchy = "/Root_Models/LeVamp";
 			VariantList poVariants = poVamp.AddComponent<VariantList>();
-			poVariants.m_Variants = new[] { poVariant("Normal"), poVariant("Bat") };
+			poVariants.m_Variants = Variants("Normal", "Bat");
 			ColorVariantList poColors = poVamp.AddComponent<ColorVariantList>();
 			poColors.m_SkinVariants = new[] { new ColorVariant { m_Variant = "Normal" } };
 			poColors.m_ClothesVariants = new[] { new ColorVariant { m_Variant = "Normal" } };
@@ -185,17 +125,17 @@ namespace Game.Tests
 			m_Vamp.m_TinyBladderOffsetX = 2f;
 			m_Vamp.m_TinyBladderTime = 3f;
 			m_Vamp.m_CliffJumperSpeedY = 6f;
-			m_Vamp.m_TreadmillObject = poTreadmill.gameObject;
+			m_Vamp.m_TreadmillObject = m_Treadmill.gameObject;
 			m_Vamp.m_SessionData = m_Session;
-			m_Vamp.m_GameplayAnchor = poAnchor;
-			m_Vamp.m_SoundDIA.m_AudioSource = poNew("DIA", poVamp.transform).AddComponent<AudioSource>();
-			m_Vamp.m_SoundSFX.m_AudioSource = poNew("SFX", poVamp.transform).AddComponent<AudioSource>();
+			m_Vamp.m_GameplayAnchor = m_Anchor;
+			m_Vamp.m_SoundDIA.m_AudioSource = Child("DIA", poVamp).AddComponent<AudioSource>();
+			m_Vamp.m_SoundSFX.m_AudioSource = Child("SFX", poVamp).AddComponent<AudioSource>();
 			m_Health = poVamp.GetComponent<LeVampHealth>();
 			m_Health.m_HealthMaxInitial = MaxHealth;
 			m_Health.m_HealthInitial = MaxHealth;
 
-			vBuildHUD(poRoot.transform);
-			return poRoot;
+			vBuildHUD(m_Root.transform);
+			return m_Root;
 		}
 
 		/// The run's HUD: the pause button and the (hidden) pause menu, the Jitterbean pickups, the
@@ -203,50 +143,42 @@ namespace Game.Tests
 		/// charms, the Livre Free flash, and the score, coins and multiplier.
 		private void vBuildHUD(Transform poParent)
 		{
-			GameObject poHUD = poNew("HUD", poParent);
+			GameObject poHUD = Child("HUD", poParent.gameObject);
 			poHUD.AddComponent<AudioSource>();
 			m_HUD = poHUD.AddComponent<HUD>();
-			m_HUD.m_pauseButton = poNew("PauseButton", poHUD.transform);
-			GameObject poPauseMenu = poNew("PauseMenu", poHUD.transform);
+			m_HUD.m_pauseButton = Child("PauseButton", poHUD);
+			GameObject poPauseMenu = Child("PauseMenu", poHUD);
 			poPauseMenu.SetActive(false);
 			m_HUD.m_pauseMenu = poPauseMenu.AddComponent<PauseMenu>();
 			m_HUD.m_pauseMenu.m_HUD = m_HUD;
 			m_HUD.m_jitterbeanButtons = new UIButton[3];
 			for (int i = 0; i < m_HUD.m_jitterbeanButtons.Length; ++i)
 			{
-				GameObject poButton = poNew("JitterbeanButton" + i, poHUD.transform);
-				poButton.AddComponent<BoxCollider>();
-				UIButtonMessage poMessage = poButton.AddComponent<UIButtonMessage>();
-				poMessage.target = poHUD;
-				poMessage.functionName = "JitterbeanButtonClicked";
+				GameObject poButton = Button("JitterbeanButton" + i, poHUD, poHUD, "JitterbeanButtonClicked");
 				m_HUD.m_jitterbeanButtons[i] = poButton.AddComponent<UIButton>();
 			}
-			m_HUD.TimerAudio = poNew("CharmTimer", poHUD.transform).AddComponent<AudioSource>();
-			GameObject poFlash = poNew("LivreFreeFlash", poHUD.transform);
+			m_HUD.TimerAudio = Child("CharmTimer", poHUD).AddComponent<AudioSource>();
+			GameObject poFlash = Child("LivreFreeFlash", poHUD);
 			poFlash.AddComponent<UISprite>();
 			m_HUD.LivreFreeFlash = poFlash.AddComponent<TweenAlpha>();
 			m_HUD.LivreFreeFlash.enabled = false;
 
-			GameObject poPicker = poNew("CharmCurseMenu", poHUD.transform);
+			GameObject poPicker = Child("CharmCurseMenu", poHUD);
 			poPicker.AddComponent<UISprite>();
 			m_HUD.CharmCurseTween = poPicker.AddComponent<TweenAlpha>();
-			m_HUD.CharmCurseGrid = poNew("Grid", poPicker.transform).AddComponent<UIGrid>();
-			m_HUD.ActiveCharmsGrid = poNew("ActiveCharms", poHUD.transform).AddComponent<UIGrid>();
+			m_HUD.CharmCurseGrid = Child("Grid", poPicker).AddComponent<UIGrid>();
+			m_HUD.ActiveCharmsGrid = Child("ActiveCharms", poHUD).AddComponent<UIGrid>();
 			for (int i = 0; i < PickerItems.Length; ++i)
 			{
-				GameObject poItem = poNew(PickerItems[i].ToString(), m_HUD.CharmCurseGrid.transform);
-				poItem.AddComponent<BoxCollider>();
-				UIButtonMessage poButton = poItem.AddComponent<UIButtonMessage>();
-				poButton.target = poHUD;
-				poButton.functionName = "ActivateCharmCurse";
+				GameObject poItem = Button(PickerItems[i].ToString(), m_HUD.CharmCurseGrid.gameObject, poHUD, "ActivateCharmCurse");
 				CharmCurseItem poCharm = poItem.AddComponent<CharmCurseItem>();
 				poCharm.CharmCurseType = PickerItems[i];
-				poCharm.Icon = poNew("Icon", poItem.transform).AddComponent<UISprite>();
+				poCharm.Icon = Child("Icon", poItem).AddComponent<UISprite>();
 				poCharm.IconTween = poCharm.Icon.gameObject.AddComponent<TweenScale>();
-				poCharm.VFX = poNew("VFX", poItem.transform).AddComponent<UISprite>();
+				poCharm.VFX = Child("VFX", poItem).AddComponent<UISprite>();
 				m_HUD.CharmCurseItems[i] = poCharm;
 
-				GameObject poActive = poNew(PickerItems[i].ToString(), m_HUD.ActiveCharmsGrid.transform);
+				GameObject poActive = Child(PickerItems[i].ToString(), m_HUD.ActiveCharmsGrid.gameObject);
 				poActive.SetActive(false);
 				m_HUD.ActiveCharms[i] = poActive.AddComponent<TweenScale>();
 			}
@@ -254,25 +186,25 @@ namespace Game.Tests
 			// The slot prefab is older than PowerUpSlot's RequireComponent: its timer slider is a
 			// child, which GetComponentInChildren finds, so the slider that AddComponent brings
 			// along is not part of it.
-			GameObject poPowerUps = poNew("PowerUps", poHUD.transform);
+			GameObject poPowerUps = Child("PowerUps", poHUD);
 			m_PowerUpsHUD = poPowerUps.AddComponent<PowerUpsHUDManager>();
-			m_PowerUpsHUD.m_backingSprite = poNew("Backing", poPowerUps.transform).AddComponent<UISprite>();
+			m_PowerUpsHUD.m_backingSprite = Child("Backing", poPowerUps).AddComponent<UISprite>();
 			m_PowerUpsHUD.m_powerUpSprites = new UISprite[(int)EPowerUp.Count];
 			for (int i = 0; i < m_PowerUpsHUD.m_powerUpSprites.Length; ++i)
 			{
-				m_PowerUpsHUD.m_powerUpSprites[i] = poNew(((EPowerUp)i).ToString(), poPowerUps.transform).AddComponent<UISprite>();
+				m_PowerUpsHUD.m_powerUpSprites[i] = Child(((EPowerUp)i).ToString(), poPowerUps).AddComponent<UISprite>();
 				m_PowerUpsHUD.m_powerUpSprites[i].spriteName = ((EPowerUp)i).ToString();
 			}
 			m_PowerUpsHUD.m_powerUpSlots = new PowerUpSlot[PowerUpManager.nGetPowerUpSlots()];
 			for (int i = 0; i < m_PowerUpsHUD.m_powerUpSlots.Length; ++i)
 			{
-				GameObject poSlot = poNew("PowerUpSlot" + i, poPowerUps.transform);
-				poNew("Icon", poSlot.transform).AddComponent<UISprite>();
+				GameObject poSlot = Child("PowerUpSlot" + i, poPowerUps);
+				Child("Icon", poSlot).AddComponent<UISprite>();
 				poSlot.AddComponent<Animation>();
 				m_PowerUpsHUD.m_powerUpSlots[i] = poSlot.AddComponent<PowerUpSlot>();
 				UnityEngine.Object.DestroyImmediate(poSlot.GetComponent<UISlider>());
-				UISlider poTimer = poNew("Timer", poSlot.transform).AddComponent<UISlider>();
-				poTimer.foreground = poNew("Foreground", poTimer.transform).transform;
+				UISlider poTimer = Child("Timer", poSlot).AddComponent<UISlider>();
+				poTimer.foreground = Child("Foreground", poTimer.gameObject).transform;
 				poTimer.foreground.gameObject.AddComponent<UIFilledSprite>();
 				TweenColor poSlotFlash = poTimer.foreground.gameObject.AddComponent<TweenColor>();
 				poSlotFlash.style = UITweener.Style.PingPong;
@@ -281,10 +213,10 @@ namespace Game.Tests
 
 			m_HealthBar = poBuildHealthBar(poHUD.transform);
 
-			GameObject poScore = poNew("Score", poHUD.transform);
+			GameObject poScore = Child("Score", poHUD);
 			poScore.AddComponent<Score>().m_usageMode = Score.eScoreUseMode.HUD;
 			m_ScoreLabel = poScore.GetComponent<UILabel>();
-			GameObject poCoins = poNew("Coins", poHUD.transform);
+			GameObject poCoins = Child("Coins", poHUD);
 			poCoins.AddComponent<Coins>().m_usageMode = Coins.eCoinsUseMode.HUD;
 			m_CoinsLabel = poCoins.GetComponent<UILabel>();
 			vBuildMultiplier(poHUD.transform);
@@ -293,17 +225,17 @@ namespace Game.Tests
 		/// The multiplier's label, with its slider of combo pips and the rank-up effect.
 		private void vBuildMultiplier(Transform poParent)
 		{
-			GameObject poObject = poNew("Multiplier", poParent);
+			GameObject poObject = Child("Multiplier", poParent.gameObject);
 			poObject.AddComponent<TweenAlpha>().enabled = false;
 			ComboMultiplierNotification poMultiplier = poObject.AddComponent<ComboMultiplierNotification>();
 			poMultiplier.m_bonusColors = new[] { Color.white, Color.green, Color.blue, Color.red };
 			poMultiplier.m_comboBackgroundColors = new[] { Color.black, Color.white, Color.green, Color.blue, Color.red };
-			poMultiplier.m_ComboPointGraphic = poNew("Pips", poObject.transform).AddComponent<UISlider>();
-			poMultiplier.m_SliderBackground = poNew("Background", poObject.transform).transform;
+			poMultiplier.m_ComboPointGraphic = Child("Pips", poObject).AddComponent<UISlider>();
+			poMultiplier.m_SliderBackground = Child("Background", poObject).transform;
 			poMultiplier.m_SliderBackground.gameObject.AddComponent<UISprite>();
-			poMultiplier.m_SliderForeground = poNew("Foreground", poObject.transform).transform;
+			poMultiplier.m_SliderForeground = Child("Foreground", poObject).transform;
 			poMultiplier.m_SliderForeground.gameObject.AddComponent<UIFilledSprite>();
-			poMultiplier.m_rankUpVFX = poNew("RankUp", poObject.transform).AddComponent<UISprite>();
+			poMultiplier.m_rankUpVFX = Child("RankUp", poObject).AddComponent<UISprite>();
 			m_MultiplierLabel = poObject.GetComponent<UILabel>();
 		}
 
@@ -311,19 +243,19 @@ namespace Game.Tests
 		/// an armour sprite, and five hash marks.
 		private static HealthBar poBuildHealthBar(Transform poParent)
 		{
-			GameObject poBar = poNew("HealthBar", poParent);
+			GameObject poBar = Child("HealthBar", poParent.gameObject);
 			HealthBar poHealthBar = poBar.AddComponent<HealthBar>();
 			poHealthBar.m_healthSlider = poSlider("Health", poBar.transform);
 			poHealthBar.m_healthSlider.foreground.gameObject.AddComponent<TweenColor>().enabled = false;
-			poHealthBar.m_healthSlider.thumb = poNew("Thumb", poHealthBar.m_healthSlider.transform).transform;
+			poHealthBar.m_healthSlider.thumb = Child("Thumb", poHealthBar.m_healthSlider.gameObject).transform;
 			poHealthBar.m_healthSlider.thumb.gameObject.AddComponent<UISprite>();
 			poHealthBar.m_armorSlider = poSlider("Armor", poBar.transform);
-			poHealthBar.m_heartSprite = poNew("Heart", poBar.transform).AddComponent<UISprite>();
-			poHealthBar.m_armorSprite = poNew("ArmorHeart", poBar.transform).AddComponent<UISprite>();
+			poHealthBar.m_heartSprite = Child("Heart", poBar).AddComponent<UISprite>();
+			poHealthBar.m_armorSprite = Child("ArmorHeart", poBar).AddComponent<UISprite>();
 			poHealthBar.m_healthHashMarks = new UISprite[5];
 			for (int i = 0; i < poHealthBar.m_healthHashMarks.Length; ++i)
 			{
-				poHealthBar.m_healthHashMarks[i] = poNew("HashMark" + i, poBar.transform).AddComponent<UISprite>();
+				poHealthBar.m_healthHashMarks[i] = Child("HashMark" + i, poBar).AddComponent<UISprite>();
 			}
 			poHealthBar.m_totalHeartAnimationTime = 0.5f;
 			return poHealthBar;
@@ -331,16 +263,11 @@ namespace Game.Tests
 
 		private static UISlider poSlider(string szName, Transform poParent)
 		{
-			UISlider poSlider = poNew(szName, poParent).AddComponent<UISlider>();
-			poSlider.foreground = poNew("Fill", poSlider.transform).transform;
+			UISlider poSlider = Child(szName, poParent.gameObject).AddComponent<UISlider>();
+			poSlider.foreground = Child("Fill", poSlider.gameObject).transform;
 			poSlider.foreground.gameObject.AddComponent<UISprite>();
 			poSlider.fullSize = new Vector2(100f, 10f);
 			return poSlider;
-		}
-
-		private static Variant poVariant(string szName)
-		{
-			return new Variant { m_Variant = szName, m_PartsToDisable = new UnityEngine.Object[0], m_PartsToEnable = new UnityEngine.Object[0] };
 		}
 
 		/// The scenes of a run loaded and woken, and the run started as the main menu's start
@@ -382,7 +309,7 @@ namespace Game.Tests
 			poObject.AddComponent(typeof(Coin).Assembly.GetType("CoinStateMachine"));
 			poObject.AddComponent<SphereCollider>();
 			poObject.AddComponent<SnapToGround>();
-			GameObject poModel = poNew("CoinModel", poObject.transform);
+			GameObject poModel = Child("CoinModel", poObject);
 			Animation poAnimation = poModel.AddComponent<Animation>();
 			Model poModelHolder = poObject.AddComponent<Model>();
 			poModelHolder.m_Instantiate = false;

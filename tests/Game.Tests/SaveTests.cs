@@ -11,10 +11,10 @@ namespace Game.Tests
 		private string MainFile { get { return Path.Combine(m_DataPath, "levamp.pd2"); } }
 		private string BackupFile { get { return Path.Combine(m_DataPath, "levamp.ppd2"); } }
 
-		/// A new process: every object goes, and the next start loads the file.
-		private static void Restart()
+		/// The next start loads the file.
+		private void Restart()
 		{
-			FrameLoop.Reset();
+			vRestart();
 			apoStartGame();
 		}
 

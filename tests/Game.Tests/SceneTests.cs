@@ -8,12 +8,10 @@ namespace Game.Tests
 	public class SceneTests : World
 	{
 		/// A scene's objects as its scene file holds them, woken together as a scene load does.
-		private static GameObject LoadSceneObjects(string rootName)
+		private static GameObject LoadSceneObjects(string sceneName)
 		{
-			GameObject root = new GameObject(rootName);
-			root.SetActive(false);
-			root.AddComponent<RootManager>();
-			new GameObject("Screen").transform.parent = root.transform;
+			GameObject root = SceneRoot(sceneName);
+			Child("Screen", root);
 			root.SetActive(true);
 			return root;
 		}
@@ -26,7 +24,7 @@ namespace Game.Tests
 			Assert.True(SceneManager.isSceneLoading("Frontend"));
 			Assert.False(SceneManager.isSceneLoaded("Frontend"));
 
-			LoadSceneObjects("Root_Frontend");
+			LoadSceneObjects("Frontend");
 
 			Assert.True(SceneManager.isSceneLoaded("Frontend"));
 			Assert.False(SceneManager.isSceneLoading("Frontend"));
@@ -37,7 +35,7 @@ namespace Game.Tests
 		public void LoadSceneOfARegisteredSceneEnablesItAgain()
 		{
 			apoStartGame();
-			GameObject root = LoadSceneObjects("Root_Frontend");
+			GameObject root = LoadSceneObjects("Frontend");
 			SceneManager.DisableScene("Frontend");
 			Assert.False(root.activeSelf);
 
@@ -52,7 +50,7 @@ namespace Game.Tests
 		public void UnloadSceneDestroysItAtTheEndOfTheFrame()
 		{
 			apoStartGame();
-			GameObject root = LoadSceneObjects("Root_Frontend");
+			GameObject root = LoadSceneObjects("Frontend");
 			GameObject screen = root.transform.Find("Screen").gameObject;
 
 			SceneManager.UnloadScene("Frontend");
@@ -72,7 +70,7 @@ namespace Game.Tests
 		public void FailedGenuineCheckStopsLoadScene()
 		{
 			apoStartGame();
-			GameObject root = LoadSceneObjects("Root_Frontend");
+			GameObject root = LoadSceneObjects("Frontend");
 			SceneManager.DisableScene("Frontend");
 
 			// The Startup scene's DeviceManager runs the check on Awake; the stand-in is not genuine.

@@ -8,25 +8,14 @@ namespace Game.Tests
 	/// (ProfileScreen, StatisticSet, StatisticRow), and its profile delete.
 	public class StatTests : World
 	{
-		public StatTests()
-		{
-			ProgressStartup.NewProcess();
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			ProgressStartup.NewProcess();
-		}
-
 		/// The Startup scene with the stats as the inspector lists them: two personal bests and
 		/// two totals shown on the profile, one stat it doesn't show, and what the delete resets
 		/// besides (a mission, two ranks, an upgrade, an achievement).
-		private static void StartGame()
+		private void StartGame()
 		{
-			ProgressStartup.StartGame(delegate(Transform persistent)
+			apoStartGame(delegate(Transform persistent)
 			{
-				ProgressStartup.Manager<StatManager>(persistent).m_Stats = new Stat[]
+				Manager<StatManager>(persistent).m_Stats = new Stat[]
 				{
 					new Stat { m_Stat = EStat.Score, m_Category = EStatCategory.PersonalBests, m_Profile = true, m_ProfileFormat = EProfileFormat.Int },
 					new Stat { m_Stat = EStat.DistanceTravelled, m_Category = EStatCategory.PersonalBests, m_Profile = true, m_ProfileFormat = EProfileFormat.Int, m_ProfileUnitsLookup = "UnitsMeters" },
@@ -34,19 +23,19 @@ namespace Game.Tests
 					new Stat { m_Stat = EStat.TimeSpentInGame, m_Category = EStatCategory.Totals, m_Profile = true, m_ProfileFormat = EProfileFormat.Time },
 					new Stat { m_Stat = EStat.BloodPigCaught, m_Category = EStatCategory.PowerupUse, m_FlurryEachWithParameter = true, m_FlurryParameterEvent = "PigCaught", m_FlurryParameterCategory = "Kind", m_FlurrySession = true },
 				};
-				MissionManager missions = ProgressStartup.Manager<MissionManager>(persistent);
+				MissionManager missions = Manager<MissionManager>(persistent);
 				missions.m_MaxActiveMissions = 1;
 				missions.m_Missions = new Mission[] { new Mission { m_Lookup = "MissionCollectNFrancs", m_Goal = 10, m_Reward = 1 } };
-				ProgressStartup.Manager<RankManager>(persistent).m_Ranks = new RankManager.Rank[]
+				Manager<RankManager>(persistent).m_Ranks = new RankManager.Rank[]
 				{
 					new RankManager.Rank { m_Lookup = "Rank0", m_MissionValues = new[] { 1, 1 }, m_Reward = 100 },
 					new RankManager.Rank { m_Lookup = "Rank1", m_MissionValues = new[] { 1, 1, 1 }, m_Reward = 200 },
 				};
-				ProgressStartup.Manager<UpgradeManager>(persistent).m_Upgrades = new Upgrade[]
+				Manager<UpgradeManager>(persistent).m_Upgrades = new Upgrade[]
 				{
 					new Upgrade { m_Lookup = "UpgradeMaxHealth", m_Levels = new[] { new UpgradeLevel { m_Cost = 100, m_Value = 3 } } },
 				};
-				ProgressStartup.Manager<SocialManager>(persistent).m_AchievementDefinitions = new AchievementDefinition[]
+				Manager<SocialManager>(persistent).m_AchievementDefinitions = new AchievementDefinition[]
 				{
 					new AchievementDefinition { m_AchievementEnum = EAchievement.SidePork, m_Goal = 1 },
 				};
@@ -106,13 +95,6 @@ namespace Game.Tests
 			Assert.Equal(3, Events("BloodPigCaught"));
 		}
 
-		private static T Add<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
-		}
-
 		/// The ProfileScreenWithClipping scene: the main table holding the placeholder of the rank
 		/// badge, the template of a category (its label, table and template row) and the delete
 		/// button, and the rank badge prefabs, one per rank.
@@ -121,30 +103,29 @@ namespace Game.Tests
 			GameObject go = new GameObject("ProfileScreen");
 			go.SetActive(false);
 			ProfileScreen screen = go.AddComponent<ProfileScreen>();
-			screen.m_mainTable = Add<UITable>(go, "MainTable");
+			screen.m_mainTable = Add<UITable>("MainTable", go);
 			GameObject table = screen.m_mainTable.gameObject;
-			screen.m_rankIndicatorPlaceholder = new GameObject("RankPlaceholder");
-			screen.m_rankIndicatorPlaceholder.transform.parent = table.transform;
+			screen.m_rankIndicatorPlaceholder = Child("RankPlaceholder", table);
 
-			StatisticSet set = Add<StatisticSet>(table, "StatisticSet");
-			set.m_categoryLabel = Add<UILabel>(set.gameObject, "Category");
-			set.m_statTable = Add<UITable>(set.gameObject, "Table");
-			set.m_statRowTemplate = Add<StatisticRow>(set.m_statTable.gameObject, "Row");
-			set.m_statRowTemplate.m_nameLabel = Add<UILabel>(set.m_statRowTemplate.gameObject, "Name");
-			set.m_statRowTemplate.m_valueLabel = Add<UILabel>(set.m_statRowTemplate.gameObject, "Value");
+			StatisticSet set = Add<StatisticSet>("StatisticSet", table);
+			set.m_categoryLabel = Add<UILabel>("Category", set.gameObject);
+			set.m_statTable = Add<UITable>("Table", set.gameObject);
+			set.m_statRowTemplate = Add<StatisticRow>("Row", set.m_statTable.gameObject);
+			set.m_statRowTemplate.m_nameLabel = Add<UILabel>("Name", set.m_statRowTemplate.gameObject);
+			set.m_statRowTemplate.m_valueLabel = Add<UILabel>("Value", set.m_statRowTemplate.gameObject);
 			screen.m_statSetTemplate = set;
 
-			screen.m_deleteProfileButton = Add<BoxCollider>(table, "DeleteButton").gameObject;
+			screen.m_deleteProfileButton = Add<BoxCollider>("DeleteButton", table).gameObject;
 			// The prefabs are assets, kept here under an object that never wakes.
 			GameObject prefabs = new GameObject("Prefabs");
 			prefabs.SetActive(false);
 			screen.m_rankIndicatorPrefabs = new RankIndicator[2];
 			for (int i = 0; i < screen.m_rankIndicatorPrefabs.Length; ++i)
 			{
-				RankIndicator badge = Add<RankIndicator>(prefabs, "Rank" + i + "Badge");
+				RankIndicator badge = Add<RankIndicator>("Rank" + i + "Badge", prefabs);
 				badge.m_rankValue = i;
-				badge.m_rankName = Add<UILabel>(badge.gameObject, "Name");
-				badge.m_pointMarkers = new[] { Add<UISprite>(badge.gameObject, "Point1"), Add<UISprite>(badge.gameObject, "Point2"), Add<UISprite>(badge.gameObject, "Point3") };
+				badge.m_rankName = Add<UILabel>("Name", badge.gameObject);
+				badge.m_pointMarkers = new[] { Add<UISprite>("Point1", badge.gameObject), Add<UISprite>("Point2", badge.gameObject), Add<UISprite>("Point3", badge.gameObject) };
 				screen.m_rankIndicatorPrefabs[i] = badge;
 			}
 			go.SetActive(true);
@@ -228,7 +209,7 @@ namespace Game.Tests
 			Assert.Equal("Beret", PlayerPrefs.GetString("m_HatVariant"));
 
 			// What was saved is what the next start loads.
-			FrameLoop.Reset();
+			vRestart();
 			StartGame();
 			Assert.Equal(0, PersistentData.nCoins);
 			Assert.Equal(0f, PersistentData.m_MissionProgress[0]);

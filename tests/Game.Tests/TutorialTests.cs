@@ -24,7 +24,7 @@ namespace Game.Tests
 		{
 			GameObject root = SceneRoot("TutorialInGame");
 			TutorialScreenInGame screen = Add<TutorialScreenInGame>("TutorialScreenInGame", root);
-			screen.m_ghostAnimation = AddAnimation(Child("Ghost", screen.gameObject), "GhostIntro", "GhostOutro");
+			screen.m_ghostAnimation = AddClips(Child("Ghost", screen.gameObject), 0.5f, "GhostIntro", "GhostOutro");
 			root.SetActive(true);
 		}
 
@@ -129,7 +129,7 @@ namespace Game.Tests
 			Assert.True(TutorialManager.bTutorialComplete(ETutorialObject.BloodPig));
 
 			// The next start reads it back, and leaves the tutorials off.
-			FrameLoop.Reset();
+			vRestart();
 			StartGame();
 			Assert.False(PersistentData.bTutorialsAreEnabled);
 			Assert.True(FrameLoop.RunUntil(() => GameObject.Find("TutorialManager") == null, 5));

@@ -11,17 +11,6 @@ namespace Game.Tests
 		private const string MaxHealth = "UpgradeMaxHealth";
 		private const string BatForm = "UpgradeBatForm";
 
-		public UpgradeTests()
-		{
-			ProgressStartup.NewProcess();
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			ProgressStartup.NewProcess();
-		}
-
 		private static UpgradeLevel Level(int cost, float value)
 		{
 			return new UpgradeLevel { m_Lookup = "UpgradeLevel", m_Cost = cost, m_Value = value };
@@ -29,17 +18,17 @@ namespace Game.Tests
 
 		/// The Startup scene's UpgradeManager with three upgrades as the inspector holds them, and
 		/// the achievements that buying earns. FranclyMyDear's goal is a level's cost.
-		private static void StartGame()
+		private void StartGame()
 		{
-			ProgressStartup.StartGame(delegate(Transform persistent)
+			apoStartGame(delegate(Transform persistent)
 			{
-				ProgressStartup.Manager<UpgradeManager>(persistent).m_Upgrades = new Upgrade[]
+				Manager<UpgradeManager>(persistent).m_Upgrades = new Upgrade[]
 				{
 					new Upgrade { m_Lookup = StartingHealth, m_Levels = new[] { Level(100, 2f), Level(200, 3f), Level(400, 4f) } },
 					new Upgrade { m_Lookup = MaxHealth, m_Levels = new[] { Level(100, 3f), Level(200, 4f), Level(400, 5f), Level(800, 6f) } },
 					new Upgrade { m_Lookup = BatForm, m_Levels = new[] { Level(5000, 2f) }, m_IsPowerup = true },
 				};
-				ProgressStartup.Manager<SocialManager>(persistent).m_AchievementDefinitions = new AchievementDefinition[]
+				Manager<SocialManager>(persistent).m_AchievementDefinitions = new AchievementDefinition[]
 				{
 					new AchievementDefinition { m_AchievementEnum = EAchievement.TreatYoSelf, m_Goal = 1 },
 					new AchievementDefinition { m_AchievementEnum = EAchievement.Vamp4Life, m_Goal = 1 },
