@@ -558,6 +558,7 @@ public class BatsStoreKitEventListener : CBaseComponent
       else if (m_IAPPacks.ContainsKey(p_Purchase.productId))
       {
          m_IAPPacks[p_Purchase.productId].vUse();
+         PersistentData.vSave();
          
          FlurryAgent.Instance.logEvent("PurchasedItemPack" + m_IAPPacks[p_Purchase.productId]);
       }

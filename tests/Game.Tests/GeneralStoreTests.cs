@@ -311,7 +311,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PaidContentPackUnlocksItsClothesAndIsReportedToFlurry()
+		public void PaidContentPackUnlocksItsClothesIsSavedAndIsReportedToFlurry()
 		{
 			apoStartGame();
 			WaitForProducts();
@@ -329,6 +329,10 @@ namespace Game.Tests
 			Assert.True(ClothingManager.fIsUnlocked(ESkinColor.LightBlue));
 			Assert.False(ClothingManager.fIsUnlocked(EHatType.Beret));
 			Assert.Contains(FlurryAgent.Instance.loggedEvents, e => e.name == "PurchasedItemPackLe Bleu Pack");
+
+			// Saved with the grant, as the coin packs are: still owned at the next start.
+			Restart();
+			Assert.True(ClothingManager.fIsUnlocked(EHatType.WitchHat));
 		}
 
 		[Fact]
