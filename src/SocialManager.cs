@@ -89,7 +89,6 @@ public class SocialManager : CBaseComponent
 			m_AchievementDefinitions[i].vSetPersistentIndex( i );
 		}
 		
-		OnEnable();
 		PlayGameServices.init("REDACTED/REDACTED.apps.googleusercontent.com",false,true,true);
 		StartCoroutine( vLoadThread() );
 	}

@@ -96,10 +96,12 @@ namespace Game.Tests
 		{
 			StartGame();
 
-			// Nobody is signed in: asking for the achievements screen tries to sign in, and fails.
+			// Nobody is signed in: asking for the achievements screen tries to sign in, and fails,
+			// which is reported once.
 			SocialManager.ShowAchievements();
 			FrameLoop.Run(2);
 			Assert.False(SocialManager.authenticationComplete);
+			Assert.Single(FlurryAgent.Instance.loggedErrors, e => e.message.StartsWith("Could Not Initialize Google Play"));
 
 			PlayGameServices.vTestSignIn(PlayerID, "Jacques");
 			SocialManager.ShowAchievements();
