@@ -2,6 +2,7 @@
 // under a parent, with the parent's layer and a reset local transform; SetActive, Destroy and
 // DestroyImmediate go to Unity; FindInParents looks up the hierarchy; RandomRange includes both
 // ends; PlaySound has no sound to play, but hands the clip to an AudioSource and returns it.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class NGUITools
@@ -112,5 +113,21 @@ public static class NGUITools
 				return comp;
 		}
 		return null;
+	}
+
+	/// The children a grid or table lays out: the active ones only when hideInactive, sorted by
+	/// name when sorted.
+	internal static List<Transform> lstLaidOutChildren(Transform t, bool hideInactive, bool sorted)
+	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < t.childCount; ++i)
+		{
+			Transform child = t.GetChild(i);
+			if (child != null && (!hideInactive || child.gameObject.activeSelf))
+				list.Add(child);
+		}
+		if (sorted)
+			list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		return list;
 	}
 }

@@ -37,18 +37,7 @@ public class UITable : MonoBehaviour
 
 	private void vGatherChildren()
 	{
-		if (mChildren == null)
-			mChildren = new List<Transform>();
-		mChildren.Clear();
-		Transform t = transform;
-		for (int i = 0; i < t.childCount; ++i)
-		{
-			Transform child = t.GetChild(i);
-			if (child != null && (!hideInactive || child.gameObject.activeSelf))
-				mChildren.Add(child);
-		}
-		if (sorted)
-			mChildren.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		mChildren = NGUITools.lstLaidOutChildren(transform, hideInactive, sorted);
 	}
 
 	private void Start()
