@@ -155,6 +155,8 @@ public class SceneManager : CBaseComponent
 
     public static void EnableScene(string sceneName)
     {
+        // The scene enabled last is the current one; a name that is not an EScene reads as Nil.
+        CurrentScene = System.Enum.IsDefined(typeof(EScene), sceneName) ? (EScene)System.Enum.Parse(typeof(EScene), sceneName) : EScene.Nil;
         GameObject scene = GetSceneObject(sceneName);
         if (scene != null)
         {

@@ -131,6 +131,20 @@ namespace Game.Tests
 			Assert.Equal(1, PersistentData.nGamesPlayed);
 		}
 
+		[Fact]
+		public void BackOnTheMenuFromTheAARTheBackKeyAsksToQuit()
+		{
+			StartGame();
+			AARScreen aar = RunUntilDeath(true);
+			EndOfDeath();
+
+			// The menu button's fade to black calls the AAR back by this name.
+			aar.SendMessage("ReturnToMainMenu");
+			Assert.True(SceneOn("Frontend"));
+			GameObject.Find("MainMenuScreen").SendMessage("vShowExitConfirmation");
+			Assert.True(SceneManager.isSceneLoading("PopupDialog"));
+		}
+
 		/// What the runner does with ScreenClose's report (LeVamp.vScreenClosed, whose flag only the
 		/// death coroutine reads, and that coroutine needs the runner's art to start).
 		private class ScreenClosedReceiver : MonoBehaviour
