@@ -611,7 +611,7 @@ public class SocialManager : CBaseComponent
 	{
 		m_ScoresLoaded = false;
 		m_LoadedScores.Clear();
-		Social.LoadScores( "Leaderboard01", GameCenterHandleScoreLoaded );
+		Social.LoadScores( oLeaderboard.id, GameCenterHandleScoreLoaded );
 	}
 
 	static public bool LeaderboardLoaded()
@@ -693,7 +693,9 @@ static private void vGooglePlayInitializeSuccess( string p_str )
 
 	Debug.Log("--- Google Play --- Successfully Initialized Google Play: " + p_str);
 
-	m_Authenticated = true;
+	// The same follow-up as a Game Center sign-in: the friends, then the achievements to report.
+	GameCenterHandleAuthenticated( true );
+	Social.LoadAchievementDescriptions( GameCenterHandleAchievementDescriptionsLoaded );
 	vSyncAchievements();
 	
 }

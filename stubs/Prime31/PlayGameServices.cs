@@ -49,7 +49,21 @@ public static class PlayGameServices
 		LocalPlatform.vSignIn(playerID, playerName);
 	}
 
-	/// For tests only: nobody signed in, and every kept score and achievement forgotten.
+	/// For tests only: a friend of the player, as Social.localUser's friends list them.
+	public static void vTestAddFriend(string friendID, string friendName)
+	{
+		LocalPlatform.vAddFriend(friendID, friendName);
+	}
+
+	/// For tests only: an achievement set up for the game on Play Games, which
+	/// Social.LoadAchievementDescriptions then describes to the signed-in player.
+	public static void vTestAddAchievement(string achievementID)
+	{
+		LocalPlatform.vAddAchievement(achievementID);
+	}
+
+	/// For tests only: nobody signed in, and every kept score and achievement, friend and
+	/// achievement set up forgotten.
 	public static void vTestReset()
 	{
 		LocalPlatform.vReset();

@@ -49,6 +49,15 @@ namespace UnityEngine
 			}
 		}
 
+		public static void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback)
+		{
+			IAchievementDescription[] descriptions = LocalPlatform.aLoadAchievementDescriptions();
+			if (callback != null)
+			{
+				callback(descriptions);
+			}
+		}
+
 		public static void LoadScores(string leaderboardID, Action<IScore[]> callback)
 		{
 			IScore[] scores = LocalPlatform.aLoadScores(leaderboardID);

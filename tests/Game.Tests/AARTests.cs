@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -143,6 +144,51 @@ namespace Game.Tests
 			Assert.True(SceneOn("Frontend"));
 			GameObject.Find("MainMenuScreen").SendMessage("vShowExitConfirmation");
 			Assert.True(SceneManager.isSceneLoading("PopupDialog"));
+		}
+
+		/// The AAR's friends leaderboard: its add-friends button, its table, and the row it copies
+		/// for each cell; the AAR screen's label under the score, which it rewrites.
+		private static AARLeaderboard OpenAARLeaderboard()
+		{
+			GameObject go = new GameObject("Leaderboard");
+			go.SetActive(false);
+			AARLeaderboard leaderboard = go.AddComponent<AARLeaderboard>();
+			leaderboard.m_AddFriendsButton = Child("AddFriendsButton", go);
+			leaderboard.m_FriendsList = Add<UITable>("FriendsList", go).gameObject;
+			leaderboard.m_EntryPrefab = new GameObject("Entry");
+			Add<UILabel>("Label", leaderboard.m_EntryPrefab).font = leaderboard.m_EntryPrefab.AddComponent<UIFont>();
+			GameObject aar = Child("AARScreen", go);
+			aar.SetActive(false);
+			leaderboard.m_AARScreen = aar.AddComponent<AARScreen>();
+			leaderboard.m_AARScreen.m_underScoreLabel = Add<UILabel>("UnderScore", aar).gameObject.AddComponent<UILocalize>();
+			leaderboard.m_AARScreen.m_newHighScoreText = "AAR_HighScore";
+			leaderboard.m_AARScreen.m_groundedText = "AAR_Grounded";
+			go.SetActive(true);
+			return leaderboard;
+		}
+
+		[Fact]
+		public void SignedInWithAFriendTheAARShowsTheFriendsBoardAndANewHighScore()
+		{
+			PlayGameServices.vTestSignIn("g-1001", "Jacques");
+			PlayGameServices.vTestAddFriend("g-1002", "Marie");
+			StartGame();
+			StatManager.poGetInstance().m_Stats = new[] { new Stat { m_Stat = EStat.Score, m_LeaderboardBest = "ELREBEX_LeVamp_1" } };
+			LoadFrontendScene();
+			Assert.True(FrameLoop.RunUntil(() => SocialManager.authenticationComplete, 5));
+			// An earlier run's best is on the board; this run beats it.
+			Stat score = null;
+			StatManager.vSetStat(ref score, EStat.Score, 880);
+			StatManager.vReportToLeaderboards();
+			StatManager.vResetLevel();
+			StatManager.vSetStat(ref score, EStat.Score, SessionScore);
+
+			AARLeaderboard leaderboard = OpenAARLeaderboard();
+			Assert.True(FrameLoop.RunUntil(() => leaderboard.m_FriendsList.GetComponentsInChildren<UILabel>().Length == 3, 60));
+			Assert.False(leaderboard.m_AddFriendsButton.activeSelf);
+			UILabel[] cells = leaderboard.m_FriendsList.GetComponentsInChildren<UILabel>();
+			Assert.Equal(new[] { "1", "AAR_Leaderboard_LocalPlayer", SessionScore.ToString() }, cells.Select(cell => cell.text));
+			Assert.Equal("AAR_HighScore", leaderboard.m_AARScreen.m_underScoreLabel.key);
 		}
 
 		/// What the runner does with ScreenClose's report (LeVamp.vScreenClosed, whose flag only the

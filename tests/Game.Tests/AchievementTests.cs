@@ -92,7 +92,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AchievementsStayOnTheDeviceAndShowingThemFirstSignsIn()
+		public void AchievementsStayOnTheDeviceUntilShowingThemSignsIn()
 		{
 			StartGame();
 
@@ -103,16 +103,18 @@ namespace Game.Tests
 			Assert.False(SocialManager.authenticationComplete);
 			Assert.Single(FlurryAgent.Instance.loggedErrors, e => e.message.StartsWith("Could Not Initialize Google Play"));
 
+			PlayGameServices.vTestAddAchievement("CgkI_side_pork");
 			PlayGameServices.vTestSignIn(PlayerID, "Jacques");
 			SocialManager.ShowAchievements();
 			Assert.True(FrameLoop.RunUntil(() => SocialManager.authenticationComplete, 5));
 
-			// Signed in, progress is still kept only here: nothing is reported to the platform.
+			// Signed in, progress earned from then on is reported to the platform too.
 			SocialManager.vEarnAchievement(SocialManager.poGetAchievementDefinition(EAchievement.SidePork));
 			Assert.Equal(100, PersistentData.m_AchievementProgress[0]);
 			IAchievement[] reported = null;
 			Social.LoadAchievements(delegate(IAchievement[] loaded) { reported = loaded; });
-			Assert.Empty(reported);
+			Assert.Equal("CgkI_side_pork", Assert.Single(reported).id);
+			Assert.True(reported[0].completed);
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the social platform behind UnityEngine.Social on this device: it keeps, in memory,
-// the scores and achievement progress that the signed-in player reports, and reads them back.
+// the scores and achievement progress that the signed-in player reports, and reads them back, and
+// the game's achievements and the player's friends as a test sets them up (PlayGameServices).
 // Nobody is signed in until a test's own call (PlayGameServices.vTestSignIn, which signs in the
 // device's one player for Play Games and Social alike); before that, reports fail and loads find
 // nothing. A leaderboard keeps each player's best score.
@@ -21,6 +22,7 @@ namespace UnityEngine.SocialPlatforms
 		private static LocalUser s_LocalUser = new LocalUser();
 		private static readonly Dictionary<string, List<KeptScore>> s_dictScores = new Dictionary<string, List<KeptScore>>();
 		private static readonly Dictionary<string, double> s_dictAchievements = new Dictionary<string, double>();
+		private static readonly List<string> s_lstAchievementIDs = new List<string>();
 
 		internal static ILocalUser localUser { get { return s_LocalUser; } }
 		internal static bool bSignedIn { get { return s_LocalUser.authenticated; } }
@@ -33,12 +35,41 @@ namespace UnityEngine.SocialPlatforms
 			Debug.Log("Social (stand-in): player " + s_LocalUser + " is signed in on this device.");
 		}
 
-		/// Signs the player out and forgets every kept score and achievement.
+		/// Signs the player out and forgets every kept score and achievement, and the friends and
+		/// the game's achievements set up.
 		internal static void vReset()
 		{
 			s_LocalUser = new LocalUser();
 			s_dictScores.Clear();
 			s_dictAchievements.Clear();
+			s_lstAchievementIDs.Clear();
+		}
+
+		internal static void vAddFriend(string strID, string strUserName)
+		{
+			List<IUserProfile> lstFriends = new List<IUserProfile>(s_LocalUser.friends);
+			lstFriends.Add(new UserProfile(strID, strUserName));
+			s_LocalUser.friends = lstFriends.ToArray();
+		}
+
+		/// An achievement set up for the game on the platform.
+		internal static void vAddAchievement(string strAchievementID)
+		{
+			s_lstAchievementIDs.Add(strAchievementID);
+		}
+
+		/// The game's achievements set up on the platform; none before sign-in.
+		internal static IAchievementDescription[] aLoadAchievementDescriptions()
+		{
+			List<IAchievementDescription> lstResult = new List<IAchievementDescription>();
+			if (bSignedIn)
+			{
+				foreach (string strID in s_lstAchievementIDs)
+				{
+					lstResult.Add(new AchievementDescription(strID));
+				}
+			}
+			return lstResult.ToArray();
 		}
 
 		internal static bool bReportScore(long nScore, string strBoard)

@@ -1,5 +1,6 @@
-// Stand-in for Unity's UnityEngine.SocialPlatforms.Impl.Score and Achievement: a score and an
-// achievement's progress as the local platform keeps them (see LocalPlatform).
+// Stand-in for Unity's UnityEngine.SocialPlatforms.Impl.Score, Achievement and
+// AchievementDescription: a score, an achievement's progress and an achievement set up for the
+// game, as the local platform keeps them (see LocalPlatform).
 using System;
 
 namespace UnityEngine.SocialPlatforms.Impl
@@ -43,6 +44,21 @@ namespace UnityEngine.SocialPlatforms.Impl
 		public override string ToString()
 		{
 			return id + " - " + percentCompleted + " - " + completed;
+		}
+	}
+
+	internal sealed class AchievementDescription : IAchievementDescription
+	{
+		public string id { get; private set; }
+
+		internal AchievementDescription(string id)
+		{
+			this.id = id;
+		}
+
+		public override string ToString()
+		{
+			return id;
 		}
 	}
 }

@@ -43,7 +43,8 @@ namespace UnityEngine.SocialPlatforms.Impl
 			}
 		}
 
-		/// The stand-in keeps no friends: this succeeds, with none, for a signed-in player.
+		/// The friends a test gave the player (none unless asked): this succeeds for a signed-in
+		/// player.
 		public void LoadFriends(Action<bool> callback)
 		{
 			if (callback != null)
