@@ -159,6 +159,7 @@ public class LeVampHealth : Health
 		switch (oDamageInfo.m_eType)
 		{
 		case EDamage.Default:
+		case EDamage.GarlicPig:
 			if (m_Invincible || !base.bGetHurt(oDamageInfo))
 				return false;
 
@@ -302,6 +303,9 @@ public class LeVampHealth : Health
 		{
 			// Replenish Livre Free  
 			CharmCurseManager.poGetInstance().bActivateItem(ECharmCurse.LivreFree);
+
+			if (oDamageInfo.m_fDamage > 0)
+				StartCoroutine("vInvincible");
 		}
 		else if (alivePre)
 		{
@@ -499,8 +503,6 @@ public class LeVampHealth : Health
 			tastyCallbackDeath();
 			return true;
 		}
-		else if (bAlive() && oDamageInfo.m_fDamage > 0)
-			StartCoroutine("vInvincible");
 
 		return true;
 	}

@@ -279,6 +279,7 @@ namespace Game.Tests
 			FrameLoop.Step();
 
 			Assert.Equal(1f, LeVamp.poGetHealth().fGetHealth());
+			Assert.Equal(1f, Session(EStat.InjuredByGarlicPig));
 			AssertPooled(pig);
 		}
 

@@ -69,6 +69,11 @@ namespace Game.Tests
 			FrameLoop.Step();
 			Assert.Equal(m_Health.fGetHealthPercent(), m_HealthBar.m_healthSlider.sliderValue, 3);
 
+			// The hit leaves him invincible for two seconds.
+			Assert.False(m_Health.bGetHurt(poPumpkinHit(1f)));
+			Assert.Equal(MaxHealth - 1f, m_Health.fGetHealth());
+			FrameLoop.Run(125);
+
 			RejuvDialog poDialog = poDieAndOpenDialog();
 			Assert.Equal("vConfirmIAP", poDialog.ConfirmButton.functionName);
 
