@@ -584,7 +584,7 @@ public class PowerUpManager : CBaseComponent
 		case EPowerUp.Bat:				oSoundPowerUp = s_poSingleton.m_SoundBatPickup;				break;
 		case EPowerUp.Sunblock:			oSoundPowerUp = s_poSingleton.m_SoundSunblockPickup;		break;
 		case EPowerUp.Hypnosis:			oSoundPowerUp = s_poSingleton.m_SoundHypnosisPickup;		break;
-		case EPowerUp.Jitterbean:		oSoundPowerUp = s_poSingleton.m_SoundSunblockUse;			break;
+		case EPowerUp.Jitterbean:		oSoundPowerUp = s_poSingleton.m_SoundJitterbeanPickup;		break;
 		case EPowerUp.CoinMultiplier:	oSoundPowerUp = s_poSingleton.m_SoundCoinDoublerPickup;		break;
 		}
 		if ( oSoundPowerUp != null )
@@ -609,7 +609,7 @@ public class PowerUpManager : CBaseComponent
         case EPowerUp.Bat:              oSoundPowerUp = s_poSingleton.m_SoundBatUse;               break;
         case EPowerUp.Sunblock:         oSoundPowerUp = s_poSingleton.m_SoundSunblockUse;          break;
         case EPowerUp.Hypnosis:         oSoundPowerUp = s_poSingleton.m_SoundHypnosisUse;          break;
-        case EPowerUp.Jitterbean:       oSoundPowerUp = s_poSingleton.m_SoundSunblockUse;          break;
+        case EPowerUp.Jitterbean:       oSoundPowerUp = s_poSingleton.m_SoundJitterbeanUse;       break;
         case EPowerUp.CoinMultiplier:   oSoundPowerUp = s_poSingleton.m_SoundCoinDoublerUse;       break;
 		}
 		if ( oSoundPowerUp != null )
