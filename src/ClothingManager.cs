@@ -193,7 +193,8 @@ public class ClothingManager : CBaseComponent {
 		
 		for (int i = 0; i < GeneralStore.m_SkinColorPrices.Length; ++i)
 		{
-			if (fIsUnlocked((ESkinColor)i) == false &&
+			// Black is left out, as the store does not list it.
+			if ((ESkinColor)i != ESkinColor.Black && fIsUnlocked((ESkinColor)i) == false &&
 				PersistentData.nCoins >= GeneralStore.m_SkinColorPrices[i])
 			{
 				++count;

@@ -59,8 +59,7 @@ public class GeneralStore : CBaseComponent
 		//temp so not clickable before loading done
 		if ( m_CoinsButton )
 		{
-			// The coins button stays unclickable until loading is done; nothing in this class
-			// re-enables it.
+			// The coins button stays unclickable until vInitialize has built the list.
 			m_CoinsButton.collider.enabled = false;
 		}
 		
@@ -123,6 +122,9 @@ public class GeneralStore : CBaseComponent
 		
 		//initialize the list items
 		InitializeListItems();
+		
+		if ( m_CoinsButton )
+			m_CoinsButton.collider.enabled = true;
 		
 		// The fade-in is consumed here so that a later opening without a fade does not repeat it.
 		if ( LeCryptMenuScreen.openStoreWithFade == true )

@@ -47,6 +47,7 @@ namespace Game.Tests
 			row.m_buyCoinIcon = Add<UISprite>("CoinIcon", row.m_buyButton.gameObject);
 			row.m_equipButton = Button("EquipButton", row.gameObject, null, "EquipItem").AddComponent<UIButton>();
 			store.m_ListItemPrefab = row.gameObject;
+			store.m_CoinsButton = Add<BoxCollider>("CoinsButton", store.gameObject).gameObject;
 
 			root.SetActive(true);
 			FrameLoop.Step();
@@ -126,6 +127,7 @@ namespace Game.Tests
 			// The store opens on the clothes: the hats, the clothes colours, the skins but Black.
 			GeneralStore store = LoadStoreScene();
 			Assert.Equal(10 + 20 + 19, Rows(store).Length);
+			Assert.True(store.m_CoinsButton.GetComponent<Collider>().enabled);
 
 			// Back in the crypt (the main menu loads it again), the clothes are no longer new.
 			SceneManager.LoadScene("LeCryptMenuScreen");
@@ -157,6 +159,13 @@ namespace Game.Tests
 			PersistentData.vAdjustCoins(-800);
 			counter.UpdateCounter();
 			Assert.False(go.activeSelf);
+
+			// For the clothes, 400 coins buy a clothes colour and four skins; the Black skin, which
+			// the store does not list, is not counted.
+			PersistentData.vAdjustCoins(400);
+			counter.m_mode = LeCryptCounter.eLeCryptCounterMode.Clothing;
+			counter.UpdateCounter();
+			Assert.Equal("5", counter.m_label.text);
 		}
 
 		[Fact]
