@@ -22,7 +22,8 @@ public class ChallengeCompletePanel : MonoBehaviour
 	{
 		// Resets the accept guard so a reused panel can pay out again.
 		m_bHasAcceptedReward = false;
-		m_icon = p_challenge.m_Icon;
+		if (p_challenge.m_Icon)
+			m_icon.spriteName = p_challenge.m_Icon.spriteName;
 		m_descriptionLabel.text = p_challenge.szGetText();
 		m_challengerNameLabel.text = p_challenge.szGetChallengerName();
 		m_rewardAmountLabel.text = p_challenge.m_Reward.ToString();

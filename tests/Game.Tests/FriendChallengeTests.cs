@@ -280,6 +280,7 @@ namespace Game.Tests
 			ChallengeCompletePanel panel = Assert.Single(screen.m_panelParent.GetComponentsInChildren<ChallengeCompletePanel>());
 			Assert.Equal("Alice", panel.m_challengerNameLabel.text);
 			Assert.Equal("250", panel.m_rewardAmountLabel.text);
+			Assert.Equal("IconFrancs", panel.transform.Find("Icon").GetComponent<UISprite>().spriteName);
 
 			// Taking the reward twice pays it once and frees the challenge's slot.
 			panel.SendMessage("OnAcceptButton");
