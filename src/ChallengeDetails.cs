@@ -55,6 +55,7 @@ public class ChallengeDetails : CBaseComponent
 
 		// The slot ends one day from now, the same day a friend stays blocked after being challenged.
 		PlayerPrefs.SetString("challengeSlot" + nSlot + "_TimeRemaining", System.DateTime.Now.AddDays(1.0f).ToString());
+		PlayerPrefs.SetString("challengeSlot" + nSlot + "_Challenge", poMission.m_Lookup);
 
 		ShowLoadingOverlay(true);
 		FacebookManager.CoroutineCheckConnectionWhileFetching(m_loadingOverlay);

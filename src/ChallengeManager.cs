@@ -86,7 +86,7 @@ public class ChallengeManager : CBaseComponent
 		int nSlot = 0;
 		foreach (Challenge poChallenge in m_Challenges)
 		{
-			// Active challenges are bound to slots in m_Challenges order. Any beyond
+			// Active challenges are bound to slots in m_Challenges order first. Any beyond
 			// m_MaxActiveChallenges are reset instead of bound.
 			if (poChallenge.bActive()) {
 				if (nSlot < m_MaxActiveChallenges) {
@@ -96,6 +96,15 @@ public class ChallengeManager : CBaseComponent
 					ELREBEXDebug.vLogError("ChallengeManager::vLoad: m_MaxActiveChallenges exceeded");
 					poChallenge.vReset();
 				}
+			}
+		}
+		// Each goes back to the slot it was accepted into, since the end times are kept per slot.
+		for (int i = 0; i < m_MaxActiveChallenges; ++i) {
+			Challenge poSaved = poGetChallenge(m_Challenges, PlayerPrefs.GetString("challengeSlot" + i + "_Challenge"));
+			int j = System.Array.IndexOf(m_ActiveChallenges, poSaved);
+			if (poSaved != null && j >= 0) {
+				m_ActiveChallenges[j] = m_ActiveChallenges[i];
+				m_ActiveChallenges[i] = poSaved;
 			}
 		}
 		// Unlike missions, empty slots stay empty: only a friend's challenge, once accepted, fills one.

@@ -235,6 +235,46 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AcceptedChallengesKeepTheirSlotsAndEndTimesAfterARelaunch()
+		{
+			// Alice challenges Bob to collect francs, then Carol to run a distance, on their own
+			// devices; he accepts both, in that order.
+			FB.vTestLogIn(BobID, "Bob");
+			apoStartGame(FillMissionsAndChallenges);
+			foreach (string[] request in new[] { new[] { "Alice", "challenge_1" }, new[] { "Carol", "challenge_0" } })
+			{
+				FB.vTestLogIn("id-" + request[0], request[0]);
+				FB.vTestAddFriend(BobID, "Bob");
+				FB.AppRequest("I challenge you!", OGActionType.Send, "APP", new[] { BobID }, request[1]);
+			}
+			FB.vTestLogIn(BobID, "Bob");
+			MainMenuScreen menu = FacebookLoginTests.OpenMainMenu();
+			menu.SendMessage("EnableSubMenu");
+			Assert.True(FrameLoop.RunUntil(() => FacebookManager.GetChallengeIDList().Length == 2, 20));
+			AnswerChallenge(ShowNewChallenges(menu)[0], "OnAcceptButton");
+			AnswerChallenge(ShowNewChallenges(menu)[0], "OnAcceptButton");
+			Assert.Equal(CollectFrancs, ChallengeManager.poGetActiveChallenges(0).m_Lookup);
+			Assert.Equal(ReachDistance, ChallengeManager.poGetActiveChallenges(1).m_Lookup);
+
+			// Slot 0 ends in 20 hours, slot 1 in 2; the game quits and starts again.
+			PlayerPrefs.SetString("challengeSlot0_TimeRemaining", DateTime.Now.AddHours(20).ToString());
+			PlayerPrefs.SetString("challengeSlot1_TimeRemaining", DateTime.Now.AddHours(2).ToString());
+			PersistentData.vSave();
+			PlayerPrefs.Save();
+			vRestart();
+			apoStartGame(FillMissionsAndChallenges);
+			menu = FacebookLoginTests.OpenMainMenu();
+			menu.SendMessage("EnableSubMenu");
+			FrameLoop.Run(2);
+
+			ChallengeListItem[] slots = menu.m_challengeList.m_inProgressChallenges;
+			Assert.Equal(CollectFrancs, ChallengeManager.poGetActiveChallenges(0).m_Lookup);
+			Assert.StartsWith("[ends in 0d:19h:59m:", slots[0].m_TimeRemainingText.text);
+			Assert.Equal(ReachDistance, ChallengeManager.poGetActiveChallenges(1).m_Lookup);
+			Assert.StartsWith("[ends in 0d:01h:59m:", slots[1].m_TimeRemainingText.text);
+		}
+
+		[Fact]
 		public void ChallengeSlotIsFreedOnceItsDayIsOver()
 		{
 			FB.vTestLogIn(BobID, "Bob");
