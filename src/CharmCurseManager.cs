@@ -218,8 +218,8 @@ public class CharmCurseManager : CBaseComponent
 	}
 
 	/// <summary>
-	/// Each curse that is on adds 1 to the multiplier's start and cap. With none the bonus is 0,
-	/// which SessionData reads as a start of 1.
+	/// Each curse that is on adds 1 to the bonus. SessionData adds the bonus to the multiplier's
+	/// cap, and starts the multiplier at the bonus but at least at 1, so no curse or one start at 1.
 	/// </summary>
 	public static float rGetScoreBonus()
 	{
