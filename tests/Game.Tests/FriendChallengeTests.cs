@@ -140,6 +140,14 @@ namespace Game.Tests
 			Assert.True(FrameLoop.RunUntil(() => details == null, 20));
 		}
 
+		/// A friend of Bob's, on their own device, sends him a challenge.
+		private static void ChallengeBobFrom(string friend, string challengeID)
+		{
+			FB.vTestLogIn("id-" + friend, friend);
+			FB.vTestAddFriend(BobID, "Bob");
+			FB.AppRequest("I challenge you!", OGActionType.Send, "APP", new[] { BobID }, challengeID);
+		}
+
 		[Fact]
 		public void ChallengeSentToAFriendReachesThemAndAcceptingItStartsIt()
 		{
@@ -208,9 +216,7 @@ namespace Game.Tests
 			apoStartGame(FillMissionsAndChallenges);
 			foreach (string friend in new[] { "Alice", "Carol", "Dave" })
 			{
-				FB.vTestLogIn("id-" + friend, friend);
-				FB.vTestAddFriend(BobID, "Bob");
-				FB.AppRequest("I challenge you!", OGActionType.Send, "APP", new[] { BobID }, "challenge_1");
+				ChallengeBobFrom(friend, "challenge_1");
 			}
 			FB.vTestLogIn(BobID, "Bob");
 			MainMenuScreen menu = FacebookLoginTests.OpenMainMenu();
@@ -241,12 +247,8 @@ namespace Game.Tests
 			// devices; he accepts both, in that order.
 			FB.vTestLogIn(BobID, "Bob");
 			apoStartGame(FillMissionsAndChallenges);
-			foreach (string[] request in new[] { new[] { "Alice", "challenge_1" }, new[] { "Carol", "challenge_0" } })
-			{
-				FB.vTestLogIn("id-" + request[0], request[0]);
-				FB.vTestAddFriend(BobID, "Bob");
-				FB.AppRequest("I challenge you!", OGActionType.Send, "APP", new[] { BobID }, request[1]);
-			}
+			ChallengeBobFrom("Alice", "challenge_1");
+			ChallengeBobFrom("Carol", "challenge_0");
 			FB.vTestLogIn(BobID, "Bob");
 			MainMenuScreen menu = FacebookLoginTests.OpenMainMenu();
 			menu.SendMessage("EnableSubMenu");
