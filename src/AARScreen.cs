@@ -217,9 +217,8 @@ public class AARScreen : CBaseComponent
 		{
 			for(int i=0; i<m_colliders.Length; i++)
 			{
-				// The loop stops at the first collider already in the requested state, treating
-				// the rest as matching too; the flag is only updated when the loop does not stop
-				// early.
+				// Colliders already in the requested state are skipped; the flag is updated once
+				// every collider has been checked.
 				if(m_colliders[i].enabled != enable)
 				{
 					m_colliders[i].enabled = enable;
@@ -228,8 +227,6 @@ public class AARScreen : CBaseComponent
 					if(m_colliders[i].GetComponent<UIButton>())
 						m_colliders[i].GetComponent<UIButton>().UpdateColor(enable, true);
 				}
-				else
-					return;
 			}
 		}
 			
