@@ -39,14 +39,14 @@ public class Attach : CBaseComponent
 	
 	private IEnumerator vInstantiate()
 	{
-		// Polls every frame until the named child appears under this object's own transform, then
+		// Polls every frame until the named object appears in the scene hierarchy, then
 		// parents to it.
 		while ( true )
 		{
-			Transform		poAttachToTransform = m_Transform.FindChild( m_AttachToHierarchy );
-			if ( poAttachToTransform )
+			GameObject		poAttachToObject = GameObject.Find( m_AttachToHierarchy );
+			if ( poAttachToObject )
 			{
-				m_Transform.parent = poAttachToTransform;
+				m_Transform.parent = poAttachToObject.transform;
 				Object.Destroy( this );
 				break;
 			}
