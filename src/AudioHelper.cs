@@ -32,6 +32,18 @@ public class AudioHelper : CBaseComponent
             lastPlayedClip = playedClip;
         }
 
+        bool hasClipOtherThanLast()
+        {
+            for (int i = 0; i < m_audioClips.Length; i++)
+            {
+                if (m_audioClips[i] != lastPlayedClip)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public AudioClip getAudioClip()
         {
             AudioClip clipToPlay = null;
@@ -45,9 +57,9 @@ public class AudioHelper : CBaseComponent
                 {
                     clipToPlay = m_audioClips[Random.Range(0, audioClipCount)];
 
-                    // With every entry being the same clip as the last one played, this loop never
-                    // ends.
-                    if (doNotRepeatLastClip == true)//ensure we aren't playing the same clip twice in a row
+                    // With every entry being the same clip as the last one played, the repeat is
+                    // allowed.
+                    if (doNotRepeatLastClip == true && hasClipOtherThanLast())//ensure we aren't playing the same clip twice in a row
                     {
                         while (clipToPlay == getLastPlayedClip())
                         {
