@@ -341,8 +341,7 @@ public class BatsCharacterMotor : CBaseComponent
             {
                 m_mMovementResult = 2;
                 RaycastHit oRaycastHit;
-                bGetGroundInfo(vecOrigPos, out oRaycastHit);
-                vecPos = oRaycastHit.point;
+                vecPos = bGetGroundInfo(vecOrigPos, out oRaycastHit) ? oRaycastHit.point : vecOrigPos;
             }
         }
 
