@@ -50,14 +50,13 @@ public class BatsGameplayCamera : CBaseComponent
 
     void OnEnable()
     {
+        bInitialized = true;
         if(target != null)
         {
             SetFollowTarget(target);
         }
         // Throws if no Animation exists under this object.
         m_Animation.Play("ResetCamera");
-
-        bInitialized = true;
     }
 
     void OnDisable()
