@@ -18,6 +18,7 @@ public class Bucket : CBaseComponent
    private float m_ValueBeforeDump = 0.0f;
    public bool m_UseTotalGameWorldTime = true;
    private float m_LastGameWorldTime = 0.0f;
+   private bool m_HasLastGameWorldTime = false;
    public bool m_ResetOnEnable = true;
    private bool m_Initialized = false;
    
@@ -58,6 +59,7 @@ public class Bucket : CBaseComponent
       m_Value = m_StartValue;
       m_ValueBeforeDump = m_StartValue;
       m_LastGameWorldTime = 0.0f;
+      m_HasLastGameWorldTime = false;
    }
 
    // UNITY
@@ -79,6 +81,11 @@ public class Bucket : CBaseComponent
       if(m_UseTotalGameWorldTime)
       {
          float worldTime = SessionData.fGetTotalGameWorldTime();
+         if(!m_HasLastGameWorldTime)
+         {
+            m_LastGameWorldTime = worldTime;
+            m_HasLastGameWorldTime = true;
+         }
          interval = worldTime - m_LastGameWorldTime;
          m_LastGameWorldTime = worldTime;
       }
