@@ -248,6 +248,7 @@ public class Clovis : CBaseComponent, IStateMachineOwner, ITouchable, ITriggerLi
 		m_BatsCharacterMotor.vReset();
 		
 		// VFX
+		Recycler.vRecycle(m_VFXInstanceHypnosis);
 		m_VFXInstanceHypnosis = null;
 
 		m_HasRun = false;
