@@ -42,6 +42,7 @@ public class DestroyOnSD : CBaseComponent
 						if (!oComponent) { break; }
 					
 						DestroyImmediate(oComponent);
+						if (oComponent) { break; }
 					}
 				}
 			}
