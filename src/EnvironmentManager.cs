@@ -60,11 +60,9 @@ public class EnvironmentManager : CBaseComponent
 		if (s_poSingleton == null || poEnvironment == null)
 			return;
 
-        // Width is taken off here and again inside vDestroyEnvironment, so each unregister lowers
-        // m_TotalWidth twice.
+        // Width is taken off inside vDestroyEnvironment.
         if (m_EnvironmentOrder.Contains(poEnvironment))
         {
-            m_TotalWidth -= poEnvironment.m_Width;
             s_poSingleton.vDestroyEnvironment(poEnvironment);
         }
     }
@@ -222,11 +220,14 @@ public class EnvironmentManager : CBaseComponent
 		do 
 		{ 
 			nIterate ++;
-			// The index is capped at the last entry of m_Scenes. It tries up to 10 times to find a
+			// The index is picked from m_Scenes. It tries up to 10 times to find a
 			// scene with a pooled copy, then uses the last pick anyway.
-			nScene   = Mathf.Min(Random.Range(0, m_dictStoredSegments.Count), (m_Scenes.Length - 1));
-			hasScenes = m_dictStoredSegments[m_Scenes[nScene]].Count != 0;
+			nScene   = Random.Range(0, m_Scenes.Length);
+			hasScenes = m_dictStoredSegments.ContainsKey(m_Scenes[nScene]) && m_dictStoredSegments[m_Scenes[nScene]].Count != 0;
 		} while(!hasScenes && nIterate < 10);
+
+		if (!m_dictStoredSegments.ContainsKey(m_Scenes[nScene]))
+			return null;
 
 		return poAppendEnvironment(m_Scenes[nScene]);
 	}
