@@ -108,7 +108,7 @@ public class FacebookManager : CBaseComponent
 	
 	static void LoginCallback(FBResult result)
 	{
-		if (result.Error != null)
+		if (result.Error != null || !FB.IsLoggedIn)
 		{
 			if (s_poSingleton.m_mainMenuScreen)
 				s_poSingleton.m_mainMenuScreen.ShowLoadingOverlay(false);
@@ -378,13 +378,13 @@ public class FacebookManager : CBaseComponent
 				
 				Dictionary<string, object>  senderUserInfo = senderUserData as Dictionary<string, object>;
 				object senderID;
-				if (senderUserInfo.TryGetValue("id", out senderID))
+				if (senderUserInfo != null && senderUserInfo.TryGetValue("id", out senderID))
 				{
 					m_senderIDList.Add(senderID.ToString());
 				}
 				
 				object senderName;
-				if (senderUserInfo.TryGetValue("name", out senderName))
+				if (senderUserInfo != null && senderUserInfo.TryGetValue("name", out senderName))
 				{
 					m_senderNameList.Add(senderName.ToString());
 				}
@@ -447,13 +447,13 @@ public class FacebookManager : CBaseComponent
 				
 				Dictionary<string, object>  senderUserInfo = senderUserData as Dictionary<string, object>;
 				object senderID;
-				if (senderUserInfo.TryGetValue("id", out senderID))
+				if (senderUserInfo != null && senderUserInfo.TryGetValue("id", out senderID))
 				{
 					m_challengeSenderIDList.Add(senderID.ToString());
 				}
 				
 				object senderName;
-				if (senderUserInfo.TryGetValue("name", out senderName))
+				if (senderUserInfo != null && senderUserInfo.TryGetValue("name", out senderName))
 				{
 					m_challengeSenderNameList.Add(senderName.ToString());
 				}
@@ -864,25 +864,21 @@ public class FacebookManager : CBaseComponent
 		if (!HasInternet() || !m_bIsFetchingComplete)
 		{
 			m_internetCheckCount ++;
-			StartCoroutine(CheckConnectionWhileFetching(p_overlay));
+			if (m_internetCheckCount < 4)
+				StartCoroutine(CheckConnectionWhileFetching(p_overlay));
 		}
 		else // else no loop continues
 		{
 			m_internetCheckCount = 0;
 		}
 			
-		// Checked after the next check is already scheduled, so reaching 4 hides the overlay and
-		// resets the count but does not end the chain. The chain only ends on a check that finds
-		// both a connection and a finished fetch.
+		// Reaching 4 hides the overlay and resets the count, and no further check is scheduled,
+		// so the chain ends there.
 		if (m_internetCheckCount >= 4)
 		{
 			m_internetCheckCount = 0;
 			p_overlay.SetActive(false);
 			SetCheckConnectionStatus(false);
-			
-			// StopCoroutine by name only affects coroutines started by that name string, and these
-			// are started from an IEnumerator.
-			StopCoroutine("CheckConnectionWhileFetching");
 		}
 	}
 	/** END OF CHECK CONNECTION **/
