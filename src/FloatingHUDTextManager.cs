@@ -30,7 +30,7 @@ public class FloatingHUDTextManager : CBaseComponent
 	{
 		for (int i = 0; i < this.m_MaxHUDText; ++i)
 		{
-			if (!FloatingHUDTextManager.m_HUDText.ContainsKey (i))
+			if (!FloatingHUDTextManager.m_HUDText.ContainsKey (i) || FloatingHUDTextManager.m_HUDText [i] == null)
 			{
 				m_HUDText [i] = NGUITools.AddChild (gameObject, prefab);
 			}
