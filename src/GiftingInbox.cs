@@ -29,7 +29,15 @@ public class GiftingInbox : CBaseComponent
 
     private void Init()
     {
-        // Rebuilt on each enable; the table's existing item objects are not cleared here.
+        // Rebuilt on each enable; the table's existing item objects are cleared first.
+        foreach (InboxItem oldItem in m_itemList)
+        {
+            if (oldItem != null)
+            {
+                oldItem.gameObject.transform.parent = null;
+                Destroy(oldItem.gameObject);
+            }
+        }
         m_itemList = new List<InboxItem>();
 
         // Rows
