@@ -280,6 +280,10 @@ public class HUD : CBaseComponent
         // With no buttons nothing is queued. Otherwise a random index in [0, count) is picked.
         if (m_numJitterbeanButtons > 0)
         {
+            if (m_currentJitterbeanIndex > -1 && HUD.s_poSingleton)
+            {
+                HUD.s_poSingleton.PlayJitterbeanButtonAnimation(m_currentJitterbeanIndex, false);
+            }
             m_currentJitterbeanIndex = UnityEngine.Random.Range(0, m_numJitterbeanButtons);
             m_jitterbeanHasBeenSpawned = true;
         }
@@ -340,7 +344,7 @@ public class HUD : CBaseComponent
     private void PlayJitterbeanButtonAnimation(int nIndex, bool bShow)
     {
         // Out-of-range indices, including -1, are ignored.
-        if (m_numJitterbeanButtons > nIndex)
+        if (nIndex >= 0 && m_numJitterbeanButtons > nIndex)
         {
             m_jitterbeanPickupShouldBeVisible = bShow;
             if (bShow)
