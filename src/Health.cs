@@ -38,7 +38,7 @@ public class Health : CBaseComponent
 	protected virtual void vReset()
 	{
 		m_Health = m_HealthInitial;
-		m_HealthMax = m_HealthMaxInitial;
+		m_HealthMax = Mathf.Max(1f, m_HealthMaxInitial);
 	}
 	
 	public float fGetHealth()
