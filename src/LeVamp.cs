@@ -2277,6 +2277,10 @@ public class LeVamp : CBaseComponent, ICallbackListener, IStateMachineOwner
         if (fDistanceNow >= fDistanceGoal && fDistanceNow <= (fDistanceGoal + 500.0f))
         {
             MissionManager.vSetComplete(ref m_MissionGetCaughtDistance, "MissionGetCaughtDistance");
+        }
+        float fChallengeDistanceGoal = ChallengeManager.fGetGoal(ref m_ChallengeGetCaughtDistance, "MissionGetCaughtDistance");
+        if (fDistanceNow >= fChallengeDistanceGoal && fDistanceNow <= (fChallengeDistanceGoal + 500.0f))
+        {
             ChallengeManager.vSetComplete(ref m_ChallengeGetCaughtDistance, "MissionGetCaughtDistance");
         }
 
