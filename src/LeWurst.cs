@@ -87,6 +87,7 @@ public class LeWurst : CBaseComponent, ICallbackListener, IStateMachineOwner, IT
 	Transform[]	m_VFXInstanceHypnosisSmall;
 
 	float	m_PinTimer;
+	bool	m_Pinned;
 	bool	m_Attacked;
 	float	m_SwingLandY;
 	Vector3	m_SwingVelocity;
@@ -168,6 +169,7 @@ public class LeWurst : CBaseComponent, ICallbackListener, IStateMachineOwner, IT
 		// happens before it reaches zero, the achievement is earned in vStateInitDie.
 		m_PinTimer = (float)SocialManager.fGetAchievementGoal (ref m_AchievementUnderYourThumb, EAchievement.UnderYourThumb);
 		m_Attacked = false;
+		m_Pinned = false;
 		m_DropSoundPlayed = false;
 		m_FramesAlive = 0;
 	}
@@ -724,6 +726,8 @@ public class LeWurst : CBaseComponent, ICallbackListener, IStateMachineOwner, IT
 			m_TriggerKillMe.gameObject.SetActive(true);
 		}
 
+		m_Pinned = true;
+
 		// The pinned state runs the timer coroutine, not vStateUpdatePinned.
 		m_StateMachine.vSetStateUpdateCoroutine("vUpdatePinTimer");
 	}
@@ -827,7 +831,7 @@ public class LeWurst : CBaseComponent, ICallbackListener, IStateMachineOwner, IT
 		
 		// A positive remainder means the kill came within the goal time of being pinned. Because
 		// vReset reloads the timer on every enable, pooled instances start fresh.
-		if (m_PinTimer > 0)
+		if (m_Pinned && m_PinTimer > 0)
 		{
 			SocialManager.vEarnAchievement (ref m_AchievementUnderYourThumb, EAchievement.UnderYourThumb);
 		}
