@@ -9,12 +9,16 @@ public class LoopAnimations : CBaseComponent
 	/** @see CBaseComponent */
 	void Start()
 	{
-		// The component-level wrap mode is set, so clips without their own mode loop.
+		// The component-level wrap mode and each clip's own mode are set to loop.
 		Animation oAnimation = this.animation;
 		
 		if( oAnimation )
 		{
 			oAnimation.wrapMode = WrapMode.Loop;
+			foreach( AnimationState oState in oAnimation )
+			{
+				oState.wrapMode = WrapMode.Loop;
+			}
 		}
 	}
 	
