@@ -42,11 +42,12 @@ public class MissionCompletePopup : IgnoreTimeScale
 
 	void Update()
 	{
+		float realTimeDelta = UpdateRealTimeDelta();
 		if (m_missionDisplayTimer > 0)
 		{
 			// Real-time delta keeps the countdown running while Time.timeScale is zero, so popups
 			// still hide during pause.
-			m_missionDisplayTimer -= UpdateRealTimeDelta();
+			m_missionDisplayTimer -= realTimeDelta;
 			if (m_missionDisplayTimer <= 0)
 			{
 				HidePopupMission();
@@ -55,7 +56,7 @@ public class MissionCompletePopup : IgnoreTimeScale
 
 		if (m_challengeDisplayTimer > 0)
 		{
-			m_challengeDisplayTimer -= UpdateRealTimeDelta();
+			m_challengeDisplayTimer -= realTimeDelta;
 			if (m_challengeDisplayTimer <= 0)
 			{
 				HidePopupChallenge();
