@@ -220,7 +220,8 @@ public class MissionCompleteScreen : CBaseComponent
 	
 	void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.Escape))
+		if (Input.GetKeyDown(KeyCode.Escape) &&
+			(m_continueButton == null || m_continueButton.gameObject.activeSelf))
 		{
 			Continue();
 			return;
