@@ -55,6 +55,11 @@ public class Mob : CBaseComponent
 
     }
 
+    void OnDestroy()
+    {
+        m_MobCharacters.Remove(this);
+    }
+
     void OnEnable()
     {
         vReset();
