@@ -144,7 +144,7 @@ public class Model : CBaseComponent
             m_ModelTransform.parent = m_Transform;
 
             // Find our desired position/rotation
-            Vector3 vecDesiredPos = m_Transform.position + m_OriginalLocalPosition;
+            Vector3 vecDesiredPos = m_Transform.TransformPoint(m_OriginalLocalPosition);
             // Uses the offsets captured when the model was built, so a reused model lands as it
             // did the first time.
             Quaternion quatDesiredRot = m_Transform.rotation * m_OriginalLocalRotation;
@@ -196,12 +196,11 @@ public class Model : CBaseComponent
                 GameObject poModelInHierarchy = GameObject.Find(m_ModelInHierarchy);
                 if (poModelInHierarchy)
                 {
-                    // Set before the child count is checked. If the count is wrong, the next
-                    // OnEnable sees a transform here and reports ready without building.
-                    m_ModelTransform = poModelInHierarchy.transform;
-                    if (m_ModelTransform.childCount == 1)
+                    // The model transform is only stored once a model instance exists below.
+                    Transform poHierarchyTransform = poModelInHierarchy.transform;
+                    if (poHierarchyTransform.childCount == 1)
                     {
-                        poModelInHierarchy = m_ModelTransform.GetChild(0).gameObject;
+                        poModelInHierarchy = poHierarchyTransform.GetChild(0).gameObject;
                         if (m_Instantiate)
                         {
                             poModelInstance = Instantiate(poModelInHierarchy) as GameObject;
