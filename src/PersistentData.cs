@@ -142,9 +142,12 @@ public class PersistentData : CBaseComponent
 		szDataDirectory  = Application.persistentDataPath + SaveLoadProcess.Path;
 		szDataDirectory += SaveLoadProcess.Filename;
 
-		if (File.Exists(szDataDirectory))
+		foreach (String szExt in new String[] { String.Empty, SaveLoadProcess.NewExt, SaveLoadProcess.NewBackupExt, SaveLoadProcess.Ext, SaveLoadProcess.BackupExt })
 		{
-			File.Delete(szDataDirectory);
+			if (File.Exists(szDataDirectory + szExt))
+			{
+				File.Delete(szDataDirectory + szExt);
+			}
 		}
 
 		vReset();
