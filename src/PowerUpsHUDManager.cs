@@ -12,7 +12,7 @@ public class PowerUpsHUDManager : CBaseComponent
     public Color m_flashTweenColor;
     public UISprite m_backingSprite;
 
-    private float m_backgroundFlashTimerThreshold;
+    private float[] m_backgroundFlashTimerThresholds;
 
     private bool[] m_isFlashTweenPlaying;
     private bool[] m_isPowerupActive;
@@ -49,6 +49,7 @@ public class PowerUpsHUDManager : CBaseComponent
         // line up with them.
         s_poSingleton.m_isPowerupActive = new bool[iPowerupCount];
         s_poSingleton.m_isFlashTweenPlaying = new bool[iPowerupCount];
+        s_poSingleton.m_backgroundFlashTimerThresholds = new float[iPowerupCount];
     }
 
     public void vResetHudPowerups()
@@ -122,7 +123,7 @@ public class PowerUpsHUDManager : CBaseComponent
 
                     // Flashing starts once, when time left drops below a quarter of what was left
                     // at activation. Example: 12 s gives a flash below 3 s.
-                    if (fTimeRemaining < m_backgroundFlashTimerThreshold && !m_isFlashTweenPlaying[iPowerupSlot] && m_isPowerupActive[iPowerupSlot])
+                    if (fTimeRemaining < m_backgroundFlashTimerThresholds[iPowerupSlot] && !m_isFlashTweenPlaying[iPowerupSlot] && m_isPowerupActive[iPowerupSlot])
                     {
                         m_isFlashTweenPlaying[iPowerupSlot] = true;
                         TweenColor tween = pcPowerupSlot.m_powerUpFlashColor;
@@ -177,7 +178,7 @@ public class PowerUpsHUDManager : CBaseComponent
             if (PowerUpManager.bUsePowerUp(iSlotIndex))
             {
                 // After activating a power-up, time until the slot will flash near expiration.
-                m_backgroundFlashTimerThreshold = PowerUpManager.fGetPowerUpTimeRemaining(iSlotIndex) / 4.0f;
+                m_backgroundFlashTimerThresholds[iSlotIndex] = PowerUpManager.fGetPowerUpTimeRemaining(iSlotIndex) / 4.0f;
                 selectedSlot.animation.Stop();
                 m_isPowerupActive[iSlotIndex] = true;
 
