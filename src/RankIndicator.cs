@@ -87,8 +87,8 @@ public class RankIndicator : CBaseComponent
 	public void UpdatePoints()
 	{
 		int moddedRank = RankManager.nGetModdedRank();
-		// For any other rank each call adds one point, so repeated calls keep growing the count
-		// until OnDisable resets it.
+		// For any other rank each call adds one point, so repeated calls keep growing the count,
+		// up to the marker count, until OnDisable resets it.
 		if(moddedRank != m_rankValue)
 		{
 			m_currentPoints += 1;
@@ -97,6 +97,7 @@ public class RankIndicator : CBaseComponent
 		{
 			m_currentPoints = RankManager.nGetPoints();
 		}
+		m_currentPoints = Mathf.Min(m_currentPoints, m_pointMarkers.Length);
 
 		for(int i = 0; i < m_pointMarkers.Length; i++)
 		{
