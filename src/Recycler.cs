@@ -131,7 +131,8 @@ public class Recycler : CBaseComponent
             poRecycled = poTransform.gameObject.AddComponent<Recycled>();
             poRecycled.vInit();
         }
-        else if ( (poTransform.parent == m_Transform) && !poTransform.gameObject.activeInHierarchy )
+        else if ( (poTransform.parent == m_Transform) && !poTransform.gameObject.activeInHierarchy &&
+                bInPool(poTransform) )
             return;
         vRecycle(poRecycled);
     }
@@ -156,10 +157,15 @@ public class Recycler : CBaseComponent
             poModel.vOnPreRecycle();
         poTransform.gameObject.SetActive(false);
     }
+    static bool    bInPool(Transform poTransform)
+    {
+        List<Transform> objectList = null;
+        return m_ObjectDictionary.TryGetValue(poTransform.name, out objectList) && objectList.Contains(poTransform);
+    }
     public static void    vQueueRecycle(Transform poTransform)
     {
         if ( (poTransform == null) || (m_RecycleQueue == null) ||
-                (poTransform.parent == m_Transform) )
+                ((poTransform.parent == m_Transform) && bInPool(poTransform)) )
             return;
         m_RecycleQueue.Add(poTransform);
     }
