@@ -41,7 +41,7 @@ public class ShadowCard : CBaseComponent
 	/// </summary>
 	void OnDisable()
 	{
-		if(m_ShadowTransform && m_ShadowTransform.gameObject.activeInHierarchy)
+		if(m_ShadowTransform && m_ShadowTransform.gameObject.activeSelf)
 			Recycler.vRecycle(m_ShadowTransform);
 		m_ShadowTransform = null;
 	}
