@@ -42,9 +42,9 @@ public class SpawnBucketCoin : SpawnBucket
 
 	public override void vInit()
 	{
-		// Shared static buffer sized by the last bucket to init; every coin bucket must carry the
-		// same m_CoinData length or indexing overruns.
-		m_TempWeight = new float[ m_CoinData.Length ];
+		// Shared static buffer sized by the largest bucket to init, so every coin bucket's
+		// m_CoinData fits within it.
+		m_TempWeight = ( m_TempWeight != null && m_TempWeight.Length >= m_CoinData.Length ) ? m_TempWeight : new float[ m_CoinData.Length ];
 		base.vInit();
 	}
 
