@@ -57,15 +57,15 @@ public class Stat
 	}
 
 	/// <summary>
-	/// Uses m_Stat, not m_Category, to build the lookup key, so two stats sharing a category get
-	/// different keys.
+	/// Uses m_Category to build the lookup key, so two stats sharing a category get
+	/// the same key.
 	/// </summary>
 	public string m_CategoryText
 	{
 		get
 		{
-			return Localization.instance ? Localization.instance.Get(m_CategoryLocalizationPrefix + m_Stat.ToString()) :
-											m_CategoryLocalizationPrefix + m_Stat.ToString();
+			return Localization.instance ? Localization.instance.Get(m_CategoryLocalizationPrefix + m_Category.ToString()) :
+											m_CategoryLocalizationPrefix + m_Category.ToString();
 		}
 	}
 
