@@ -16,8 +16,7 @@ public class ChaseManager : CBaseComponent
 	}
 
 	/// <summary>
-	/// The save file writes each string of m_WhippingBoyMobMember with its length and nothing for a
-	/// null one, which would shift every field read after it, so each entry starts empty.
+	/// Each entry of m_WhippingBoyMobMember starts empty.
 	/// </summary>
 	public static void vInitPersistentData()
 	{

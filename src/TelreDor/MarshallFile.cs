@@ -153,7 +153,7 @@ public class MarshallFile {
 		private void AppendString(string p_Str) {
 			if(p_Str == null)
 			{
-				return;
+				p_Str = String.Empty;
 			}
 			UTF8Encoding utf8Encoding = new UTF8Encoding();
 			byte[] byteStr = utf8Encoding.GetBytes(p_Str);
@@ -393,6 +393,10 @@ public class MarshallFile {
 		}
 
 		public void vMarshallArray<T>(System.Object oValue, TypeCode eTypeCode) {
+			if(oValue == null) {
+				Append(BitConverter.GetBytes(0));
+				return;
+			}
 			if(eTypeCode == TypeCode.String) {
 				String [] oList = (String[]) oValue;
 				byte [] oByteBuffer = BitConverter.GetBytes(oList.Length);
