@@ -48,8 +48,8 @@ public class TextDatabase : CBaseComponent
                 szValue = szLine.Substring(nComma + 1, (szLine.Length - nComma - 1));
 
                 string szKeyTrimmed = szValue.Trim(aszTrim);
-                // A duplicate key in one file throws and stops building the rest of that file.
-                m_Dictionary.Add(szKey, szKeyTrimmed);
+                // A duplicate key in one file keeps the value from the later line.
+                m_Dictionary[szKey] = szKeyTrimmed;
             }
         }
     }
