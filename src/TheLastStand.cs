@@ -858,6 +858,7 @@ public class FadeController : CBaseComponent
 	{
 		fCurrentLerp = UpperThreshold;
 		fCurrentDelta = -Delta;
+		bFading = true;
 	}
 	
 	public void FadeOn()
@@ -952,6 +953,7 @@ public class LeCryptCounter : CBaseComponent
 	
 	void OnEnable()
 	{
+		if (m_label == null) { m_label = GetComponentInChildren<UILabel>(); }
 		UpdateCounter();
 	}
 #endregion // CBaseComponent
