@@ -152,7 +152,7 @@ public class Treadmill : CBaseComponent
 				m_Transform.GetChild( j ).position += vecPositionChange;
 			}
 		}	
-		else
+		else if ( m_GameplayAnchorTransform )
 		{
 			vecPositionChange = m_vecLastGameplayAnchorPos - m_GameplayAnchorTransform.position;
 			m_vecLastGameplayAnchorPos = m_GameplayAnchorTransform.position;
