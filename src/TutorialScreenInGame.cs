@@ -226,6 +226,7 @@ public class TutorialScreenInGame : IgnoreTimeScale
 		
 		if (m_reset) 
 		{ 
+			m_ghostOutroAnimTimer = m_ghostOutroAnimDuration;
 			StartTutorial();
 			m_reset = false;
 		}
