@@ -157,7 +157,7 @@ public class UpgradeManager : CBaseComponent
 
     static public bool bUpgradeMaxed(Upgrade poUpgrade)
     {
-        return poUpgrade != null && poUpgrade.nGetLevel() >= poUpgrade.m_Levels.Length;
+        return poUpgrade != null && poUpgrade.nGetLevel() >= poUpgrade.m_Levels.Length - 1;
     }
 
     static public bool bUpgradeLocked(Upgrade poUpgrade)
