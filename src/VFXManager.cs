@@ -74,14 +74,13 @@ public class VFXManager: CBaseComponent
 			return null;
 		}
 		
-		// The effect spawns at the parent's position, so vecPosition acts as an offset from it.
-		poObjectTransform.position += vecPosition;
+		// The effect spawns at the parent's position, so it is moved to vecPosition in world space.
+		poObjectTransform.position = vecPosition;
 		
-		// The rotation is likewise applied on top of the parent's rotation.
-		Quaternion oQuaternion = poObjectTransform.rotation * oRotation; 
-		if( poObjectTransform.rotation != oQuaternion )
+		// The rotation is likewise set to oRotation in world space.
+		if( poObjectTransform.rotation != oRotation )
 		{
-			poObjectTransform.rotation = oQuaternion;
+			poObjectTransform.rotation = oRotation;
 		}
 		
 		return poObjectTransform;
