@@ -398,7 +398,9 @@ public class Spudzy : CBaseComponent, ICallbackListener, IStateMachineOwner, ITo
 	private void vReset()
 	{
 		m_bWarned				= false;
+		Recycler.vRecycle(m_VFXInstanceHypnosis);
 		m_VFXInstanceHypnosis	= null;
+		Recycler.vRecycle(m_VFXInstanceStars);
 		m_VFXInstanceStars		= null;
 		m_VFXInstanceWarn		= null;
 		m_ShouldPlayHypnosisVFX	= false;
