@@ -355,6 +355,9 @@ public class PowerUpManager : CBaseComponent
 			if ( Treadmill.poGetInstance().fGetTotalDistance() >= MissionManager.fGetGoal( ref m_MissionJitterbeanNDistance, "MissionJitterbeanNDistance" ) )
 			{
 				MissionManager.vSetComplete( ref m_MissionJitterbeanNDistance, "MissionJitterbeanNDistance" );
+			}
+			if ( Treadmill.poGetInstance().fGetTotalDistance() >= ChallengeManager.fGetGoal( ref m_ChallengeJitterbeanNDistance, "MissionJitterbeanNDistance" ) )
+			{
 				ChallengeManager.vSetComplete( ref m_ChallengeJitterbeanNDistance, "MissionJitterbeanNDistance" );
 			}
         }
