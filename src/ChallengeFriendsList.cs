@@ -95,6 +95,18 @@ public class ChallengeFriendsList : CBaseComponent {
 	// General initialization.
 	private void Init()
 	{
+		// Rows and checks of an earlier enable are cleared first.
+		for (int i = m_table.transform.childCount - 1; i >= 0; i--)
+		{
+			GameObject oldRow = m_table.transform.GetChild(i).gameObject;
+			if (oldRow != m_itemPrefab)
+			{
+				oldRow.transform.parent = null;
+				Destroy(oldRow);
+			}
+		}
+		m_checkedFriendIDs.Clear();
+
 		string[] friendIDs = FacebookManager.GetChallengeFriendIDList ();
 		string[] friendNames = FacebookManager.GetChallengeFriendNameList ();
 
@@ -131,8 +143,8 @@ public class ChallengeFriendsList : CBaseComponent {
 	// Gets all current online player's friend name and id.
 	public void SetFriendsDict(Dictionary<string, string> p_dict)
 	{ 
-		// Replaces the dictionary but adds rows without removing earlier ones, so every enable
-		// adds another set of rows.
+		// Replaces the dictionary and adds a row for each friend; Init has cleared the rows of an
+		// earlier enable.
 		m_friendsDict = p_dict;
 		foreach (KeyValuePair<string, string> kp in m_friendsDict) 
 		{ 
