@@ -52,5 +52,22 @@ namespace Game.Tests
 			Assert.False(menu.activeSelf);
 			Assert.True(main.activeSelf);
 		}
+
+		/// The gameplay camera (BatsGameplayCamera) with its target already set in the scene.
+		[Fact]
+		public void GameplayCameraTurnedOnWithItsTargetStartsBesideIt()
+		{
+			apoStartGame();
+			GameObject gameplay = CameraManager.Instance().transform.Find("Gameplay Camera").gameObject;
+			gameplay.AddComponent<Animation>();
+			BatsGameplayCamera follow = gameplay.AddComponent<BatsGameplayCamera>();
+			follow.xOffset = 3f;
+			follow.yOffset = 2f;
+			follow.target = new GameObject("Anchor").transform;
+			follow.target.position = new Vector3(12f, 5f, 0f);
+
+			CameraManager.Instance().SetActiveCamera("Gameplay Camera");
+			Assert.Equal(new Vector3(15f, 2f, 0f), gameplay.transform.position);
+		}
 	}
 }

@@ -85,6 +85,8 @@ namespace Game.Tests
 		public void MissionsDealtByRankAreCompletedByGameplayAndAnnounced()
 		{
 			StartGame();
+			// A while passes with nothing to announce.
+			FrameLoop.Run(120);
 
 			// The first rank deals two one-point missions, one to each slot.
 			Assert.Equal(1, MissionManager.nGetReward(0));
@@ -113,6 +115,8 @@ namespace Game.Tests
 			Assert.Equal(CollectFrancs + "Icon", details.m_Icon.spriteName);
 			Assert.Equal(CollectFrancs, details.m_Text.text);
 			Assert.Equal(1, details.GetCurrentPointValue());
+			FrameLoop.Run(30);
+			Assert.True(details.gameObject.activeSelf);
 
 			// After its display time and the slide out, the popup is gone.
 			Assert.True(FrameLoop.RunUntil(() => !details.gameObject.activeSelf, 120));

@@ -65,6 +65,8 @@ namespace Game.Tests
 		{
 			apoStartGame();
 			SetProgress();
+			// An entry left null, as the array's initializer leaves it, is saved as an empty one.
+			PersistentData.m_WhippingBoyMobMember[5] = null;
 
 			PersistentData.vSave();
 			Assert.True(File.Exists(MainFile));
