@@ -173,17 +173,17 @@ public class DeviceManager : CBaseComponent
 	
 	public static string szGetDevice()
 	{
-		string sztDeviceModel = SystemInfo.deviceModel.ToString();
+		string szDeviceModel = SystemInfo.deviceModel.ToString();
 		
 		// This keeps the text before the first comma, so "Name,2" becomes "Name". With no comma,
 		// the whole model string is returned.
-		int nComma = sztDeviceModel.IndexOf(',');
+		int nComma = szDeviceModel.IndexOf(',');
 		
 		if (nComma >= 0)
 		{
-			sztDeviceModel = sztDeviceModel.Substring(0, nComma);
+			szDeviceModel = szDeviceModel.Substring(0, nComma);
 		}
 		
-		return sztDeviceModel;
+		return szDeviceModel;
 	}	
 }

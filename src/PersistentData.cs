@@ -138,15 +138,15 @@ public class PersistentData : CBaseComponent
 	/// </summary>
 	public static void vDelete()
 	{
-		String szDataDirectory = String.Empty;
-		szDataDirectory  = Application.persistentDataPath + SaveLoadProcess.Path;
-		szDataDirectory += SaveLoadProcess.Filename;
+		String szFilename = String.Empty;
+		szFilename  = Application.persistentDataPath + SaveLoadProcess.Path;
+		szFilename += SaveLoadProcess.Filename;
 
 		foreach (String szExt in new String[] { String.Empty, SaveLoadProcess.NewExt, SaveLoadProcess.NewBackupExt, SaveLoadProcess.Ext, SaveLoadProcess.BackupExt })
 		{
-			if (File.Exists(szDataDirectory + szExt))
+			if (File.Exists(szFilename + szExt))
 			{
-				File.Delete(szDataDirectory + szExt);
+				File.Delete(szFilename + szExt);
 			}
 		}
 
@@ -301,17 +301,17 @@ public class PersistentData : CBaseComponent
 			
 			if (poFile.Marshall(poObjectData, true, null))
 			{
-				int anErrorSaving = 0;
+				int nErrorsSaving = 0;
 				foreach(var obj in poActualObjects)
 				{
 					if ( !poFile.Marshall(obj, true, null) )
 					{
 						Debug.LogError ("ERROR SAVING!");
-						++anErrorSaving;
+						++nErrorsSaving;
 					}
 				}
 				poFile.Finish();
-				if(anErrorSaving == 0)
+				if(nErrorsSaving == 0)
 				{
 					// The backup is only refreshed after every object was written and the file
 					// finished, so a failed save never overwrites the last good backup.
@@ -397,15 +397,15 @@ public class PersistentData : CBaseComponent
 
 			string szUnityVersion = Application.dataPath.Substring(0, Application.dataPath.LastIndexOf('/'));
 			
-			string szDataDirectory = String.Empty;
-			szDataDirectory = Application.persistentDataPath + SaveLoadProcess.Path;
-			szDataDirectory += SaveLoadProcess.Filename + SaveLoadProcess.Ext;
+			string szFilename = String.Empty;
+			szFilename = Application.persistentDataPath + SaveLoadProcess.Path;
+			szFilename += SaveLoadProcess.Filename + SaveLoadProcess.Ext;
 
-			poFile = new TelreDor.MarshallFile(szDataDirectory, TelreDor.MarshallFile.StreamType.STREAM_IN, GetKey(false), true);
+			poFile = new TelreDor.MarshallFile(szFilename, TelreDor.MarshallFile.StreamType.STREAM_IN, GetKey(false), true);
 
 			if( poFile == null || !poFile.Valid)
 			{
-				Debug.Log ("Old Save Invalid file: " + szDataDirectory);
+				Debug.Log ("Old Save Invalid file: " + szFilename);
 				if( poFile != null )
 				{
 					poFile.Destroy();
@@ -415,7 +415,7 @@ public class PersistentData : CBaseComponent
 				return;
 			}
 			
-			Debug.Log("Old Save Opened: " + szDataDirectory);
+			Debug.Log("Old Save Opened: " + szFilename);
 			
 			String[] szList = 
 				new String[]

@@ -47,9 +47,9 @@ public class TextDatabase : CBaseComponent
                 // Only the first comma separates key and value, so values may contain commas.
                 szValue = szLine.Substring(nComma + 1, (szLine.Length - nComma - 1));
 
-                string szKeyTrimmed = szValue.Trim(aszTrim);
+                string szValueTrimmed = szValue.Trim(aszTrim);
                 // A duplicate key in one file keeps the value from the later line.
-                m_Dictionary[szKey] = szKeyTrimmed;
+                m_Dictionary[szKey] = szValueTrimmed;
             }
         }
     }

@@ -22,7 +22,7 @@ public class MarshallFile {
 		List <Byte>         m_oData = new List<Byte>();  //!< Stream data
 		int                 m_nReadOffset = 4; //!< Current stream read position. first four bytes always checksum
 	
-		MarshallEncrypt     m_bEncoder;
+		MarshallEncrypt     m_oEncoder;
 
 		public enum StreamType {
 			STREAM_IN,
@@ -49,7 +49,7 @@ public class MarshallFile {
 			}
 
 			if(oEncryptKey != null) {
-				m_bEncoder = new MarshallEncrypt(oEncryptKey);
+				m_oEncoder = new MarshallEncrypt(oEncryptKey);
 			}
 			m_oFile = File.Open(sFileName, eStreamType == StreamType.STREAM_IN ? FileMode.Open : FileMode.Create);
 
@@ -71,8 +71,8 @@ public class MarshallFile {
 				m_oFile.Close();
 				m_oFile = null;
 
-				if(m_bEncoder != null) {
-					m_bEncoder.DecodeBytes(oByteBuffer);
+				if(m_oEncoder != null) {
+					m_oEncoder.DecodeBytes(oByteBuffer);
 				}
 
 				m_oData.AddRange(oByteBuffer);
@@ -117,11 +117,11 @@ public class MarshallFile {
 		public void Finish() {
 			if(m_oFile != null && m_eStreamType == StreamType.STREAM_OUT) {
 				// Pad the buffer with additional bytes to meet the encyrption block size requirement
-				int nLookUp = m_oData.Count;
-				if(4 - nLookUp % 4 != 4) {
+				int nDataLength = m_oData.Count;
+				if(4 - nDataLength % 4 != 4) {
 					System.Random oRandom = new System.Random();
-					int nBounds = 4 - nLookUp % 4;
-					while(nBounds-- != 0) {
+					int nPadBytes = 4 - nDataLength % 4;
+					while(nPadBytes-- != 0) {
 						m_oData.Add((byte)oRandom.Next(0, 255));
 					}
 				}
@@ -129,8 +129,8 @@ public class MarshallFile {
 				byte[] oGenHash = FNV_Hash(m_oData.ToArray());
 				m_oData.InsertRange(0, oGenHash);
 				byte [] oByteBuffer = m_oData.ToArray();
-				if(m_bEncoder != null) {
-					m_bEncoder.EncodeBytes(oByteBuffer);
+				if(m_oEncoder != null) {
+					m_oEncoder.EncodeBytes(oByteBuffer);
 				}
 				m_oFile.Write(oByteBuffer, 0, oByteBuffer.Length);
 				m_oFile.Flush();
@@ -504,15 +504,15 @@ public class MarshallFile {
 			}
 
 			oGenType     = FNV_Hash(oGenType); // Hash the signature data
-			byte [] oGetType   = Read(4);
-			if(oGetType == null) { return false; }
+			byte [] oSavedType   = Read(4);
+			if(oSavedType == null) { return false; }
 
 			// Validate buffer contents to ensure it hasn't been mangled by invalid serialization or tampering
 			for(int i = 0; i < 4; ++i) {
-				if(oGetType[i] != oGenType[i] && p_isRecovery == false) {
+				if(oSavedType[i] != oGenType[i] && p_isRecovery == false) {
 					DebugPrint("Signature Mismatch reading class: " + type.Name);
 					Debug.Log ("Signature Mismatch reading class: " + type.Name);
-					Debug.Log ("Signature A: " + BitConverter.ToString(oGetType));
+					Debug.Log ("Signature A: " + BitConverter.ToString(oSavedType));
 					Debug.Log ("Signature B: " + BitConverter.ToString(oGenType));
 					return false;
 				}
@@ -582,9 +582,9 @@ public class MarshallFile {
 							oField.SetValue (wObj, s32ReadInt32);
 						} else {
 
-							int s32ReadInt322 =  Convert.ToInt32(oField.GetValue(wObj));
+							int s32CurrentInt32 =  Convert.ToInt32(oField.GetValue(wObj));
 							if((oField.Name == "m_Coins")||(oField.Name == "m_RankManagerPoints")) {
-								oField.SetValue (wObj, s32ReadInt32 + s32ReadInt322);
+								oField.SetValue (wObj, s32ReadInt32 + s32CurrentInt32);
 							}
 							else if((oField.Name == "m_RankManagerRank") && (s32ReadInt32 > PersistentData.m_RankManagerRank)) {
 								oField.SetValue (wObj, s32ReadInt32);
