@@ -179,8 +179,8 @@ public class AARScreen : CBaseComponent
 
         // A grounded message is drawn at random on each visit; the array must have at least one
         // entry or indexing fails.
-        int m_IndexText = UnityEngine.Random.Range(0, m_possibleGroundedText.Length);
-        m_groundedText = m_possibleGroundedText[m_IndexText];
+        int nTextIndex = UnityEngine.Random.Range(0, m_possibleGroundedText.Length);
+        m_groundedText = m_possibleGroundedText[nTextIndex];
         m_groundedText = Localization.instance.Get(m_groundedText);
 
         // This first choice of message may later be overwritten by the leaderboard once scores
@@ -311,9 +311,9 @@ public class AARScreen : CBaseComponent
         Debug.Log("Facebook Post");
         ELREBEX_Analytics.track("FacebookPost");
 
-        Stat test_score = null;
+        Stat poScoreStat = null;
 
-        string currentScore = ((int)StatManager.fGetStatSession(ref test_score, EStat.Score)).ToString();
+        string currentScore = ((int)StatManager.fGetStatSession(ref poScoreStat, EStat.Score)).ToString();
         // The localized texts carry a <P> placeholder that is replaced with the session score.
         string postTitle = Localization.instance.Get("FacebookPostTitle").Replace("<P>", currentScore);
         string postCaption = Localization.instance.Get("FacebookPostCaption").Replace("<P>", currentScore);

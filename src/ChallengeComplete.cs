@@ -68,13 +68,13 @@ public class ChallengeComplete : CBaseComponent
 		if (itemInstance != null)
 		{
 			// Get component.
-			ChallengeCompletePanel db = itemInstance.GetComponent<ChallengeCompletePanel>();
+			ChallengeCompletePanel panel = itemInstance.GetComponent<ChallengeCompletePanel>();
 
 			// Init component.
-			if (db != null)
+			if (panel != null)
 			{
 				// Init challenge.
-				db.Init(p_challenge, nSlot);
+				panel.Init(p_challenge, nSlot);
 
 				// Add panel to the list.
 				m_panelList.Add(itemInstance);

@@ -91,19 +91,19 @@ public class ComboMultiplierNotification : CBaseComponent
                     break;
             }
 
-            int temp1 = Mathf.Clamp((int)this.m_currentValue - 1, 0, this.m_bonusColors.Length - 1);
+            int nColorIndex = Mathf.Clamp((int)this.m_currentValue - 1, 0, this.m_bonusColors.Length - 1);
             // At the top rank there is no next colour, so the background and foreground both use
             // the last one.
-            if (temp1 > this.m_bonusColors.Length - 2)
+            if (nColorIndex > this.m_bonusColors.Length - 2)
             {
-                temp1 = this.m_bonusColors.Length - 1;
-                this.m_SliderBackground.GetComponent<UISprite>().color = this.m_comboBackgroundColors[temp1];
-                this.m_SliderForeground.GetComponent<UIFilledSprite>().color = this.m_comboBackgroundColors[temp1];
+                nColorIndex = this.m_bonusColors.Length - 1;
+                this.m_SliderBackground.GetComponent<UISprite>().color = this.m_comboBackgroundColors[nColorIndex];
+                this.m_SliderForeground.GetComponent<UIFilledSprite>().color = this.m_comboBackgroundColors[nColorIndex];
             }
             else
             {
-                this.m_SliderBackground.GetComponent<UISprite>().color = this.m_comboBackgroundColors[temp1];
-                this.m_SliderForeground.GetComponent<UIFilledSprite>().color = this.m_comboBackgroundColors[temp1 + 1];
+                this.m_SliderBackground.GetComponent<UISprite>().color = this.m_comboBackgroundColors[nColorIndex];
+                this.m_SliderForeground.GetComponent<UIFilledSprite>().color = this.m_comboBackgroundColors[nColorIndex + 1];
             }
         }
         else
@@ -120,16 +120,16 @@ public class ComboMultiplierNotification : CBaseComponent
         // While the player is dead and the label is visible, the display freezes.
         if (!LeVamp.poGetHealth().bAlive() && this.m_isVisible) return;
 
-        int tempVar = 0;
+        int nColorIndex = 0;
         switch (this.m_Mode)
         {
             case ComboMultiplierMode.Standard:
                 this.m_currentValue = SessionData.fGetStandardMultiplier();
                 // The second check below cannot fire after this clamp. It is only a guard on the
                 // index.
-                tempVar = Mathf.Clamp((int)this.m_currentValue - 1, 0, this.m_bonusColors.Length - 1);
-                if (tempVar >= m_bonusColors.Length) tempVar = m_bonusColors.Length - 1;
-                m_cCurMultColor = this.m_bonusColors[tempVar];
+                nColorIndex = Mathf.Clamp((int)this.m_currentValue - 1, 0, this.m_bonusColors.Length - 1);
+                if (nColorIndex >= m_bonusColors.Length) nColorIndex = m_bonusColors.Length - 1;
+                m_cCurMultColor = this.m_bonusColors[nColorIndex];
                 break;
             case ComboMultiplierMode.CharmsCurses:
                 break;
@@ -164,10 +164,10 @@ public class ComboMultiplierNotification : CBaseComponent
             // A full step moves the foreground colour to the background, shows the next rank's
             // colour, replays the rank-up VFX and resets the stepper. This only happens if a next
             // colour exists.
-            if (currentStepResult >= 1.0f && tempVar < m_comboBackgroundColors.Length - 1)
+            if (currentStepResult >= 1.0f && nColorIndex < m_comboBackgroundColors.Length - 1)
             {
                 this.m_SliderBackground.GetComponent<UISprite>().color = this.m_SliderForeground.GetComponent<UIFilledSprite>().color;
-                this.m_SliderForeground.GetComponent<UIFilledSprite>().color = this.m_comboBackgroundColors[tempVar + 1];
+                this.m_SliderForeground.GetComponent<UIFilledSprite>().color = this.m_comboBackgroundColors[nColorIndex + 1];
                 this.m_rankUpVFX.gameObject.SetActive(true);
                 UITweener[] tweens = this.m_rankUpVFX.GetComponents<UITweener>();
                 for (int i = 0; i < tweens.Length; i++)

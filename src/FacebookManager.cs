@@ -837,9 +837,9 @@ public class FacebookManager : CBaseComponent
 		}
 	}
 	
-	public static void SetCheckConnectionStatus(bool p_bool)
+	public static void SetCheckConnectionStatus(bool p_bIsFetchingComplete)
 	{
-		s_poSingleton.m_bIsFetchingComplete = p_bool;
+		s_poSingleton.m_bIsFetchingComplete = p_bIsFetchingComplete;
 	}
 	
 	public static bool IsLoggedIn()

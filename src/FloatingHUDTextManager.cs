@@ -42,7 +42,7 @@ public class FloatingHUDTextManager : CBaseComponent
 		if (FloatingHUDTextManager.instance)
 		{
 			GameObject hudTextObject;
-			UIFollowTarget[] foundHudTextObjects;
+			UIFollowTarget[] foundFollowTargets;
 			HUDText hudTextScript = null;
 		
 			bool bDone = false;
@@ -54,8 +54,8 @@ public class FloatingHUDTextManager : CBaseComponent
 			
 				// Any earlier follow target is removed first, so the text follows only the new
 				// transform.
-				foundHudTextObjects = hudTextObject.GetComponents<UIFollowTarget>();
-                foreach (UIFollowTarget scriptFound in foundHudTextObjects)
+				foundFollowTargets = hudTextObject.GetComponents<UIFollowTarget>();
+                foreach (UIFollowTarget scriptFound in foundFollowTargets)
                 {
                     Object.Destroy(scriptFound);
                 }

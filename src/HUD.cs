@@ -435,9 +435,9 @@ public class HUD : CBaseComponent
         {
             m_fCharmCurseMenuShowing = true;
             CharmCurseTween.Play(true);
-            foreach (var temp in ActiveCharms)
+            foreach (var activeCharm in ActiveCharms)
             {
-                temp.gameObject.SetActive(false);
+                activeCharm.gameObject.SetActive(false);
             }
             InitializeCharmCurseSelection();
         }
@@ -480,9 +480,9 @@ public class HUD : CBaseComponent
         }
 
         //! since the list can be of variable size, need to call reposition each time.
-        float fTemp = CharmCurseGrid.cellWidth * m_nCCCount;
+        float fGridWidth = CharmCurseGrid.cellWidth * m_nCCCount;
         // Centres the visible items. For example, 3 cells of width 100 give x = -150 + 100 = -50.
-        CharmCurseGrid.transform.localPosition = new Vector3(-fTemp / 2 + 100, CharmCurseGrid.transform.localPosition.y, 0f);
+        CharmCurseGrid.transform.localPosition = new Vector3(-fGridWidth / 2 + 100, CharmCurseGrid.transform.localPosition.y, 0f);
 		CharmCurseGrid.Reposition ();
     }
 

@@ -62,10 +62,10 @@ public class InboxItem : CBaseComponent
 			// A Life gift always grants the PowerUpDoubler item. It is then counted as a purchased
 			// charm or purchased curse, depending on which kind that item is.
 			case (GiftType.Life):
-				int charmOrCurseIntDontCare = (int)ECharmCurse.PowerUpDoubler;
-				CharmCurseManager.vIncrementItem((ECharmCurse)charmOrCurseIntDontCare);
+				ECharmCurse eCharmCurse = ECharmCurse.PowerUpDoubler;
+				CharmCurseManager.vIncrementItem(eCharmCurse);
 				Stat stat = null;
-				if (CharmCurseManager.bIsCharm((ECharmCurse)charmOrCurseIntDontCare))
+				if (CharmCurseManager.bIsCharm(eCharmCurse))
 				{
 					StatManager.vAdjustStat(ref stat, EStat.PurchasedCharm, 1);
 				}
@@ -78,10 +78,10 @@ public class InboxItem : CBaseComponent
 				// Integer Random.Range excludes its upper bound. So a roll of 0 (1 in 6) gives 500
 				// coins, 1 or 2 (2 in 6) give 300, and 3 to 5 (3 in 6) give 100.
 				int numCoins = 100;
-				int probability = UnityEngine.Random.Range(0, 6);
-				if (probability == 0)
+				int nRoll = UnityEngine.Random.Range(0, 6);
+				if (nRoll == 0)
 					numCoins *= 5;
-				else if (probability == 1 || probability == 2)
+				else if (nRoll == 1 || nRoll == 2)
 					numCoins *= UnityEngine.Random.Range(3, 4);
 				else
 					numCoins *= UnityEngine.Random.Range(1, 2);
@@ -90,8 +90,7 @@ public class InboxItem : CBaseComponent
 			case (GiftType.PowerUp):
 				// Picks one of the first four EPowerUp values, 0 to 3, so this relies on the enum
 				// order.
-				int temp = UnityEngine.Random.Range(0, 4);
-				EPowerUp powerUp = (EPowerUp) temp;
+				EPowerUp powerUp = (EPowerUp)UnityEngine.Random.Range(0, 4);
 				PowerUpManager.vAddPowerUp(powerUp);
 				break;
 			default:

@@ -171,10 +171,10 @@ public class MainMenuScreen : CBaseComponent
 		{
 			ELREBEXDebug.vLogWarning("MainMenuScreen's m_subMenuListContainer is null; attempting to initialize in Awake()...");
 			
-			GameObject buttonObj = GameObject.Find(m_subMenusListContainerName);
-			if((buttonObj != null) && (buttonObj.transform != null))
+			GameObject containerObj = GameObject.Find(m_subMenusListContainerName);
+			if((containerObj != null) && (containerObj.transform != null))
 			{
-				m_subMenusListContainer = buttonObj.transform as Transform;
+				m_subMenusListContainer = containerObj.transform as Transform;
 				return;
 			}
 			
@@ -317,8 +317,8 @@ public class MainMenuScreen : CBaseComponent
 		
 		// Only tweens starting from alpha 1 are played, which fades the missions button the
 		// opposite way from BeginMissionButtonToggle, which plays those starting from 0.
-		TweenAlpha[] bArray = m_missionsButton.GetComponentsInChildren<TweenAlpha>();
-		foreach ( TweenAlpha myTween in bArray )
+		TweenAlpha[] tweenAlphas = m_missionsButton.GetComponentsInChildren<TweenAlpha>();
+		foreach ( TweenAlpha myTween in tweenAlphas )
 		{
 			if ( myTween.from == 1 )
 				myTween.Play( true );
@@ -1340,8 +1340,8 @@ public class MainMenuScreen : CBaseComponent
 				msg.functionName = "ToggleMissionListVisibility";
 			}
 		}
-		TweenAlpha[] bArray = m_missionsButton.GetComponentsInChildren<TweenAlpha>();
-		foreach ( TweenAlpha myTween in bArray )
+		TweenAlpha[] tweenAlphas = m_missionsButton.GetComponentsInChildren<TweenAlpha>();
+		foreach ( TweenAlpha myTween in tweenAlphas )
 		{
 			if ( myTween.from == 0 )
 				myTween.Play( true );
@@ -1350,8 +1350,8 @@ public class MainMenuScreen : CBaseComponent
 	
 	public void ToggleMissionsButton()
 	{
-		TweenAlpha[] bArray = m_missionsButton.GetComponentsInChildren<TweenAlpha>();
-		foreach ( TweenAlpha myTween in bArray )
+		TweenAlpha[] tweenAlphas = m_missionsButton.GetComponentsInChildren<TweenAlpha>();
+		foreach ( TweenAlpha myTween in tweenAlphas )
 		{
 			if ( myTween.from == 1 )
 				myTween.Play( true );

@@ -402,12 +402,12 @@ public class MissionCompleteScreen : CBaseComponent
 		
 		SetRewardCounterActive(true);
 
-		UITweener[] m_tweenArray = m_missionRewardCounter.transform.parent.gameObject.GetComponentsInChildren<UITweener>();
+		UITweener[] tweenArray = m_missionRewardCounter.transform.parent.gameObject.GetComponentsInChildren<UITweener>();
 
-		for(int i = 0; i < m_tweenArray.Length; i++)
+		for(int i = 0; i < tweenArray.Length; i++)
 		{
-			m_tweenArray[i].enabled = true;
-			m_tweenArray[i].Reset();
+			tweenArray[i].enabled = true;
+			tweenArray[i].Reset();
 		}
 		
 		SetRewardCounterValue(m_currentRankReward);

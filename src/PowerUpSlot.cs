@@ -101,9 +101,9 @@ public class PowerUpSlot : CBaseComponent
 
         if (m_boxCollider)
         {
-            float posX = image.cachedTransform.lossyScale.x;
-            float posY = image.cachedTransform.lossyScale.y;
-            m_boxCollider.size = new Vector3(posX, posY, 0);
+            float scaleX = image.cachedTransform.lossyScale.x;
+            float scaleY = image.cachedTransform.lossyScale.y;
+            m_boxCollider.size = new Vector3(scaleX, scaleY, 0);
         }
     }
 

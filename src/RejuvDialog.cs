@@ -98,10 +98,10 @@ public class RejuvDialog : IgnoreTimeScale {
 		if(t_nNeededPotions > 0){
 			ConfirmButton.functionName = "vConfirmBuy";
 			ConfirmLabel.text = Localization.instance.Get( "RejuvMenuBuy" ) + ' ' + m_nCoinsNeeded.ToString();
-			float t_nLabelSize = ConfirmLabel.font.CalculatePrintedSize(ConfirmLabel.text, false, UIFont.SymbolStyle.None).x;
+			float t_rLabelSize = ConfirmLabel.font.CalculatePrintedSize(ConfirmLabel.text, false, UIFont.SymbolStyle.None).x;
 			// Places the coin icon just past the printed text; the factor 10 matches the label
 			// scale assumed here.
-			ConfirmButtonCoinSprite.transform.localPosition = new Vector3(t_nLabelSize*10f + 2f, 0f, -25f);
+			ConfirmButtonCoinSprite.transform.localPosition = new Vector3(t_rLabelSize*10f + 2f, 0f, -25f);
 			ConfirmButtonCoinSprite.gameObject.SetActive( true );
 			return; }
 
@@ -241,9 +241,9 @@ public class RejuvDialog : IgnoreTimeScale {
 		enabled = false;
 	}
 
-	private IEnumerator ieUnload(float t_rFloat) {
+	private IEnumerator ieUnload(float t_rDuration) {
 		float t_rStart = Time.realtimeSinceStartup;
-		do { yield return null; } while( (Time.realtimeSinceStartup - t_rStart) < t_rFloat );
+		do { yield return null; } while( (Time.realtimeSinceStartup - t_rStart) < t_rDuration );
 		SceneManager.UnloadScene( mc_sceneName );
 	}
 }

@@ -294,12 +294,12 @@ public class TutorialScreenInGame : IgnoreTimeScale
 	{
 		if( m_gestureGuide )
 		{
-			bool bUsesCollider = false;
+			bool bNoCollider = false;
 			Collider tutorialCollider = null;
 			
 			if (tutorialSubject == null)
 			{
-				bUsesCollider = true;
+				bNoCollider = true;
 			}
 			else
 			{
@@ -315,26 +315,26 @@ public class TutorialScreenInGame : IgnoreTimeScale
 				if (tutorialCollider == null)
 				{
 					ELREBEXDebug.vLogWarning(@"Tutorial subject's children GameObjects do not have a collider!");
-					bUsesCollider = true;
+					bNoCollider = true;
 				}
 			}
 			
 			Vector3 worldPosition = Vector3.zero;
 			Vector3 viewportPosition = Vector3.zero;
 			
-			if (!bUsesCollider)
+			if (!bNoCollider)
 			{
 				// The guide is placed at the centre of the collider's bounds, moved by the
 				// configured offset for light shafts.
-				Vector3 highestPoint = tutorialCollider.bounds.center;
+				Vector3 guidePosition = tutorialCollider.bounds.center;
 				
 				if (m_currentSubjectEnum == ETutorialObject.LightShaft)
 				{
-					highestPoint.x += m_LightShaftPositionOffset.x;
-					highestPoint.y += m_LightShaftPositionOffset.y;
+					guidePosition.x += m_LightShaftPositionOffset.x;
+					guidePosition.y += m_LightShaftPositionOffset.y;
 				}
 				
-				viewportPosition = Camera.main.WorldToViewportPoint(highestPoint);
+				viewportPosition = Camera.main.WorldToViewportPoint(guidePosition);
 			}
 			else if (m_currentSubjectEnum == ETutorialObject.Bat ||
 					 m_currentSubjectEnum == ETutorialObject.CoinMultiplier ||
