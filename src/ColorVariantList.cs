@@ -22,10 +22,10 @@ public class ColorVariant
 		
 		if (m_ColorSwap != null)
 		{
-			foreach (ColorSwap vSwap in m_ColorSwap)
+			foreach (ColorSwap oSwap in m_ColorSwap)
 			{
-				vSwap.vInit(m_GameObject);
-				vSwap.m_Color.a = 1.0f;
+				oSwap.vInit(m_GameObject);
+				oSwap.m_Color.a = 1.0f;
 			}
 		}
 	}
@@ -36,9 +36,9 @@ public class ColorVariant
 		
 		if (m_ColorSwap != null)
 		{
-			foreach (ColorSwap vSwap in m_ColorSwap)
+			foreach (ColorSwap oSwap in m_ColorSwap)
 			{
-				vSwap.vActivate();
+				oSwap.vActivate();
 			}
 		}
 	}
@@ -47,9 +47,9 @@ public class ColorVariant
 	{
 		if (!m_Initialized) { vInit(); }
 		
-		foreach (ColorSwap vSwap in m_ColorSwap)
+		foreach (ColorSwap oSwap in m_ColorSwap)
 		{
-			vSwap.vRestore();
+			oSwap.vRestore();
 		}
 	}
 	

@@ -311,11 +311,11 @@ public class IXTERENEnvironmentManager : MonoBehaviour
 		Vector3 pos = Vector3.zero;
 
 		// The new piece is already appended, so the piece before it sits at Count - 2.
-		int searchEnv = m_EnvironmentOrder.Count;
+		int nEnvCount = m_EnvironmentOrder.Count;
 
-		if ( searchEnv >= 2 )
+		if ( nEnvCount >= 2 )
 		{
-			ELREBEXEnvironment roPrevious = m_EnvironmentOrder[searchEnv - 2];
+			ELREBEXEnvironment roPrevious = m_EnvironmentOrder[nEnvCount - 2];
 
 			pos = roPrevious.poGetTransform().position;
 			// Butts the new piece against the right edge of the previous one.

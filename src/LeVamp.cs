@@ -1175,10 +1175,10 @@ public class LeVamp : CBaseComponent, ICallbackListener, IStateMachineOwner
             // instead of moving by speed.
             if (m_FromFrontEnd && !m_IntroComplete)
             {
-                float oldIntroAnchorX = m_IntroCameraTransform.position.x;
-                if (m_GameplayAnchorTransform.position.x != oldIntroAnchorX)
+                float fIntroCameraX = m_IntroCameraTransform.position.x;
+                if (m_GameplayAnchorTransform.position.x != fIntroCameraX)
                 {
-                    m_GameplayAnchorTransform.position = new Vector3(oldIntroAnchorX, m_GameplayAnchorTransform.position.y, m_GameplayAnchorTransform.position.z);
+                    m_GameplayAnchorTransform.position = new Vector3(fIntroCameraX, m_GameplayAnchorTransform.position.y, m_GameplayAnchorTransform.position.z);
                 }
             }
             else

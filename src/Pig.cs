@@ -700,10 +700,10 @@ public class Pig : CBaseComponent, IStateMachineOwner, ITouchable, ITriggerListe
             }
             vecVelocity.Scale(new Vector3(vecScreenToMeters.x, vecScreenToMeters.y, 0.0f));
             // Clamp X to minumum of ground moving direction (Only irrelevant if we launch pigs backward).
-            float fMinVelocityX = Mathf.Clamp(Mathf.Abs(vecVelocity.x), vecMinFlickVelocity.x, vecMaxFlickVelocity.x);
+            float fClampedVelocityX = Mathf.Clamp(Mathf.Abs(vecVelocity.x), vecMinFlickVelocity.x, vecMaxFlickVelocity.x);
             if( vecVelocity.x < 0.0f )
-                fMinVelocityX = -fMinVelocityX;
-            vecVelocity.x = fMinVelocityX;
+                fClampedVelocityX = -fClampedVelocityX;
+            vecVelocity.x = fClampedVelocityX;
             // Add Velocity of Walk or Treadmill to X.
             if( SessionData.poGetInstance().m_MoveTreadmill ) {
                 if( Treadmill.poGetInstance() )
@@ -1161,10 +1161,10 @@ public class Pig : CBaseComponent, IStateMachineOwner, ITouchable, ITriggerListe
     private IEnumerator vStateUpdateDrown() {
         while( m_StateMachine.eGetCurrentState() == EStateMachineState.Drown ) {
             m_BatsCharacterMotor.Update();
-            float fDistance = (m_Transform.position - m_vecDrownStartPosition).sqrMagnitude;
+            float fDistanceSq = (m_Transform.position - m_vecDrownStartPosition).sqrMagnitude;
             // Squared lengths are compared to avoid a square root. A distance of 3 compares
             // against 9.
-            if( fDistance >= m_DrownDisableDistance * m_DrownDisableDistance ) {
+            if( fDistanceSq >= m_DrownDisableDistance * m_DrownDisableDistance ) {
                 vDisable();
                 break;
             }

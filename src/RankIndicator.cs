@@ -44,9 +44,9 @@ public class RankIndicator : CBaseComponent
 		
 		if ( m_rankName )
 		{
-			int moddedRank = RankManager.nGetRank();
+			int nRank = RankManager.nGetRank();
 			// The shown number is one more than nGetRank, so a zero-based rank reads as 1.
-			m_rankName.text = (moddedRank+1).ToString() + ". " + rank;
+			m_rankName.text = (nRank+1).ToString() + ". " + rank;
 			m_rankName.effectDistance = new Vector2(2, 2);
 		}
 	}

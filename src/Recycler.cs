@@ -192,7 +192,7 @@ public class Recycler : CBaseComponent
             poModel.vOnPostSpawn();
     }
 
-    public static Transform    poGetObject( String szName, Vector3 vecWorldPos, Quaternion vecWorldRotation, Transform poParentTransform)
+    public static Transform    poGetObject( String szName, Vector3 vecWorldPos, Quaternion qWorldRotation, Transform poParentTransform)
     {
         /* Get the object */
         Transform poTransform = poGetGameObject( szName );
@@ -203,8 +203,8 @@ public class Recycler : CBaseComponent
         if ( poParentTransform )
             poTransform.parent = poParentTransform;
         poTransform.position = vecWorldPos;
-        if ( poTransform.rotation != vecWorldRotation)
-            poTransform.rotation = vecWorldRotation;
+        if ( poTransform.rotation != qWorldRotation)
+            poTransform.rotation = qWorldRotation;
         poTransform.gameObject.SetActive( true );
         vPostSpawn(poTransform);
         return poTransform;

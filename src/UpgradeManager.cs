@@ -175,10 +175,10 @@ public class UpgradeManager : CBaseComponent
             UpgradeLevel poCurrentStartingHealthLevel = poGetCurrentUpgradeLevel(poUpgrade);
             if (poCurrentStartingHealthLevel != null)
             {
-                int nUpgradeLevel = poUpgrade.m_Levels.Length;
+                int nLevelCount = poUpgrade.m_Levels.Length;
 
                 // Once starting health is on its last level it is never reported as locked.
-                if (poCurrentStartingHealthLevel == poUpgrade.m_Levels[nUpgradeLevel-1])
+                if (poCurrentStartingHealthLevel == poUpgrade.m_Levels[nLevelCount-1])
                 {
                     return isLocked;
                 }

@@ -61,14 +61,14 @@ public class VFXAutoDestruct : CBaseComponent
   {
     m_Transform = _transform;
 
-    TrailRenderer[] apoTrailRendererData = m_Transform.GetComponentsInChildren< TrailRenderer >( true );
-    if ( apoTrailRendererData != null )
+    TrailRenderer[] apoTrailRenderer = m_Transform.GetComponentsInChildren< TrailRenderer >( true );
+    if ( apoTrailRenderer != null )
     {
-      m_nTrailRenderers = apoTrailRendererData.Length;
+      m_nTrailRenderers = apoTrailRenderer.Length;
       m_apoTrailRendererData = new TrailRendererData[ m_nTrailRenderers ];
       for( int nTrailRenderer = 0; nTrailRenderer < m_nTrailRenderers; nTrailRenderer++ )
       {
-        TrailRenderer oTrailRenderer = apoTrailRendererData[ nTrailRenderer ];
+        TrailRenderer oTrailRenderer = apoTrailRenderer[ nTrailRenderer ];
         TrailRendererData oTrailRendererData = new TrailRendererData();
         m_apoTrailRendererData[ nTrailRenderer ] = oTrailRendererData;
         oTrailRendererData.m_TrailRenderer = oTrailRenderer;
