@@ -274,7 +274,7 @@ public class AARScreen : CBaseComponent
 		AdsManager.displayBanner();
 		AdsManager.requestInterstitial();
 		EnvironmentManager.poGetInstance().vReset();
-		((EnvironmentManager)EnvironmentManager.poGetInstance()).gameObject.SetActive(true);
+		EnvironmentManager.poGetInstance().gameObject.SetActive(true);
 		AudioManager.vPlayLoopingMusicCue(AudioManager.LoopingMusicCue.Gameplay);
 	}
 	
@@ -290,7 +290,7 @@ public class AARScreen : CBaseComponent
 		CameraManager.Instance().SetActiveCamera("Menu Camera");
 		AdsManager.displayInterstitial();
 		EnvironmentManager.poGetInstance().vReset();
-		((EnvironmentManager)EnvironmentManager.poGetInstance()).gameObject.SetActive(true);
+		EnvironmentManager.poGetInstance().gameObject.SetActive(true);
 	}
 
 	public void OnAddFriendActivate()

@@ -86,7 +86,7 @@ public class CliffBoulder : CBaseComponent, IStateMachineOwner, ITouchable, ITri
 		t = m_Transform.FindChild("TouchC");
 		m_ColliderTouchObjectC = (t ? t.gameObject : null);
 		
-		m_StateMachine = GetComponent<CliffBouldersStateMachine>() as CliffBouldersStateMachine;
+		m_StateMachine = GetComponent<CliffBouldersStateMachine>();
 		m_StateMachine.vSetOwner(this, this);
 		
 		m_TriggerTripLeVamp = TriggerDirect.poSetListener("Trigger_TripLeVamp", m_Transform, this, false);

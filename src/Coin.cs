@@ -533,7 +533,7 @@ public class Coin : CBaseComponent, IStateMachineOwner, ITouchable, ITriggerList
 		
 		// Only levels 0 to 2 map to a magnet trigger. Any other level leaves triggerMagnet null,
 		// and no magnet pull starts.
-		int nCoinGrabUpgradeLevel = (int)m_UpgradeCoinGrab.nGetLevel();
+		int nCoinGrabUpgradeLevel = m_UpgradeCoinGrab.nGetLevel();
 		
 		switch(nCoinGrabUpgradeLevel)
 		{

@@ -173,7 +173,7 @@ public class DeviceManager : CBaseComponent
 	
 	public static string szGetDevice()
 	{
-		string szDeviceModel = SystemInfo.deviceModel.ToString();
+		string szDeviceModel = SystemInfo.deviceModel;
 		
 		// This keeps the text before the first comma, so "Name,2" becomes "Name". With no comma,
 		// the whole model string is returned.

@@ -174,7 +174,7 @@ public class MainMenuScreen : CBaseComponent
 			GameObject containerObj = GameObject.Find(m_subMenusListContainerName);
 			if((containerObj != null) && (containerObj.transform != null))
 			{
-				m_subMenusListContainer = containerObj.transform as Transform;
+				m_subMenusListContainer = containerObj.transform;
 				return;
 			}
 			
@@ -191,7 +191,7 @@ public class MainMenuScreen : CBaseComponent
 			GameObject buttonObj = GameObject.Find(m_showSubMenusButtonName);
 			if((buttonObj != null) && (buttonObj.transform != null))
 			{
-				m_showSubMenusButton = buttonObj.transform as Transform;
+				m_showSubMenusButton = buttonObj.transform;
 				return;
 			}
 			

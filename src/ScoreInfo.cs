@@ -82,12 +82,12 @@ public class ScoreInfo : IComparable, IScore
 	
 	public static IComparer sortScoreAscending()
 	{
-		return (IComparer)new sortScoreAscendingHelper();
+		return new sortScoreAscendingHelper();
 	}
 	
 	public static IComparer sortScoreDescending()
 	{
-		return (IComparer)new sortScoreDescendingHelper();
+		return new sortScoreDescendingHelper();
 	}
 	
 	public string leaderboardID {get; set; }

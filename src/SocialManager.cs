@@ -520,7 +520,7 @@ public class SocialManager : CBaseComponent
 
 		for ( int i = 0; i < nExternalAchievements; i++ )
 		{
-			IAchievement	externalAchievement = (IAchievement)m_ExternalAchievements[i];
+			IAchievement	externalAchievement = m_ExternalAchievements[i];
 			
 			if ( externalAchievement.id == szGameCenterID )
 			{

@@ -261,7 +261,7 @@ public class StoreListItem : CBaseComponent {
 			// UILocalize is turned off so it does not overwrite the name given here with its own
 			// key's text.
 			if (m_name.GetComponent<UILocalize>() != null)
-				(m_name.GetComponent<UILocalize>() as MonoBehaviour).enabled = false;
+				m_name.GetComponent<UILocalize>().enabled = false;
 			m_name.text = name;
 			m_bHasChanged = true;
 		}
@@ -277,7 +277,7 @@ public class StoreListItem : CBaseComponent {
 		if(m_description)
 		{
 			if (m_description.GetComponent<UILocalize>() != null)
-				(m_description.GetComponent<UILocalize>() as MonoBehaviour).enabled = false;
+				m_description.GetComponent<UILocalize>().enabled = false;
 			m_description.text = desc;
 			m_bHasChanged = true;
 		}
@@ -427,8 +427,8 @@ public class StoreListItem : CBaseComponent {
 			// The looked-up text is then used as the UILocalize key, so the label is localized a
 			// second time from that text.
 			label.text = Localization.instance.Get(lookup);
-			(label.GetComponent<UILocalize>() as UILocalize).key = label.text;
-			(label.GetComponent<UILocalize>() as UILocalize).Localize();
+			label.GetComponent<UILocalize>().key = label.text;
+			label.GetComponent<UILocalize>().Localize();
 		}
 	}
 	

@@ -70,7 +70,7 @@ public class ChallengeCompletePopup : IgnoreTimeScale
 			// Only the head of the queue is on screen; a challenge queued behind it waits until
 			// the current popup finishes hiding. The reference compare means the details are shown
 			// only when this challenge is the sole entry.
-			if((object)m_completedChallengeQueue.Peek() == (object)completedChallenge)
+			if(m_completedChallengeQueue.Peek() == completedChallenge)
 			{
 				SetCompletedChallengeDetails(completedChallenge);
 			}
@@ -709,7 +709,7 @@ public class Coins : CBaseComponent
 				{
 					// The rise in persistent coins since the last seen value is treated as a
 					// purchase. For example, 100 to 600 shows "+500" and counts up over 2 seconds.
-					m_purchasedAmount = persistVal - Mathf.FloorToInt(m_previousStoreCoinCount);
+					m_purchasedAmount = persistVal - m_previousStoreCoinCount;
 					DisplayCoinsPurchase( m_purchasedAmount );
 					
 					m_previousStoreCoinCount = persistVal;
