@@ -83,10 +83,9 @@ public class AARScreen : CBaseComponent
             m_storeTutorialCompleted = true;
 		}
 
-        float dt = Time.deltaTime;
         // The remaining time keeps falling while idle, so a show or hide asked for when it is at
         // or below zero starts at once.
-        m_CurAnimationTimeLeft -= dt;
+        m_CurAnimationTimeLeft -= Time.deltaTime;
         {
             if (m_CurAnimationTimeLeft <= 0)
             {

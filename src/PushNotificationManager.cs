@@ -164,11 +164,7 @@ public class PushNotificationManager : MonoBehaviour
     // Used in the editor build to serve a sample device token
     public string getDeviceTokenString()
     {
-        string val = string.Empty;
-
-        val = "EditorTestToken";
-
-        return val;
+        return "EditorTestToken";
     }
 
     private void registerForPushNotifs()

@@ -169,9 +169,7 @@ public class MarshallFile {
 				return null;
 			}
 			
-			byte [] oByteBuffer = new byte[nSize];
-			List<byte> oReadBytes    = m_oData.GetRange(m_nReadOffset, nSize);
-			oByteBuffer              = oReadBytes.ToArray();
+			byte [] oByteBuffer      = m_oData.GetRange(m_nReadOffset, nSize).ToArray();
 			
 			m_nReadOffset           += nSize;
 			return oByteBuffer;
