@@ -648,10 +648,10 @@ public class Pig : CBaseComponent, IStateMachineOwner, ITouchable, ITriggerListe
         bool bFrontPlane = LeVamp.bInFrontPlane(m_Transform);
         // Flick units have not been flicked yet, and Swipe is downward and towards user
         if( bFrontPlane && m_Flicks == 0 && vecNormalizedScreenVelocity.y < 0.0f ) {
-            // Angle of the swipe away from straight down, in degrees (57.29578 = 180/π). A swipe
+            // Angle of the swipe away from straight down, in degrees. A swipe
             // of (0.5, -0.5) gives 45; a perfectly vertical downward swipe gives 0 and is rejected
             // when below m_DownwardSwipeAngleMin.
-            float fDownwardSwipeAngle = Mathf.Abs(57.29578f * Mathf.Atan(vecNormalizedScreenVelocity.x / vecNormalizedScreenVelocity.y));
+            float fDownwardSwipeAngle = Mathf.Abs(Mathf.Rad2Deg * Mathf.Atan(vecNormalizedScreenVelocity.x / vecNormalizedScreenVelocity.y));
             if( fDownwardSwipeAngle < m_DownwardSwipeAngleMin ) { // Too few degrees from straight down - flick not detected.
                 return;
             }

@@ -24,7 +24,7 @@ public class PowerUpManager : CBaseComponent
         }
 
     }
-    public PowerUpData[] m_PowerUpData = new PowerUpData[5];			//Array of alll power up data
+    public PowerUpData[] m_PowerUpData = new PowerUpData[(int)EPowerUp.Count];			//Array of alll power up data
 
 	//power up data variables
     public int m_CoinMultiplierValue;

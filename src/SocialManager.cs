@@ -379,7 +379,7 @@ public class SocialManager : CBaseComponent
 
 		double fPreviousProgress = poAchievementDefinition.fGetProgress();
 
-		if ( fPreviousProgress >= 100.0f )
+		if ( fPreviousProgress >= AchievementDefinition.c_fAchievementMaxValue )
 		{
 			return;
 		}
@@ -392,7 +392,7 @@ public class SocialManager : CBaseComponent
 		
 		string[] achievementsInfo = new string[2];
 		
-		if ( fPreviousProgress < 100.0f && fProgress >= 100.0f)
+		if ( fPreviousProgress < AchievementDefinition.c_fAchievementMaxValue && fProgress >= AchievementDefinition.c_fAchievementMaxValue)
 		{
 			achievementsInfo[0] = "Achievement";
 			achievementsInfo[1] = poAchievementDefinition.m_AchievementEnum.ToString();

@@ -233,10 +233,10 @@ public class Spudzy : CBaseComponent, ICallbackListener, IStateMachineOwner, ITo
 			return;
 		}
 		
-		// Angle of the swipe from straight up, in degrees (57.29578 converts radians). The y <= 0
+		// Angle of the swipe from straight up, in degrees. The y <= 0
 		// return above rules out division by zero and downward swipes. For example, x = 1 and y =
 		// 1 gives 45, so with m_SwipeAngleMax = 30 that swipe is ignored.
-		float fAngleDegrees = Mathf.Abs(57.29578f * Mathf.Atan(vecNormalizedScreenVelocity.x / vecNormalizedScreenVelocity.y));
+		float fAngleDegrees = Mathf.Abs(Mathf.Rad2Deg * Mathf.Atan(vecNormalizedScreenVelocity.x / vecNormalizedScreenVelocity.y));
 	
 		if(fAngleDegrees > m_SwipeAngleMax)
 		{

@@ -254,7 +254,7 @@ public class TreeBridge : CBaseComponent, ICallbackListener, IStateMachineOwner,
 			return;
 		}
 		
-		float fAngle = 57.29578f * Mathf.Atan( Mathf.Abs( vecNormalizedScreenVelocity.y / vecNormalizedScreenVelocity.x ) );
+		float fAngle = Mathf.Rad2Deg * Mathf.Atan( Mathf.Abs( vecNormalizedScreenVelocity.y / vecNormalizedScreenVelocity.x ) );
 		if ( fAngle > m_SwipeAngleMax )
 		{
 			return;

@@ -36,9 +36,8 @@ public class TutorialManager : CBaseComponent
 	// Initialize persistent tutorial complete data.
 	public static void vInitPersistentData()
 	{
-		// Resets seventeen completion slots by index, which assumes the persistent array holds at
-		// least that many entries; a shorter array would throw here.
-		for (int i = 0; i < 17; i++)
+		// Resets every completion slot.
+		for (int i = 0; i < PersistentData.m_TutorialComplete.Length; i++)
 		{
 			PersistentData.m_TutorialComplete[i] = false;
 		}
