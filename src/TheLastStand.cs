@@ -942,18 +942,13 @@ public class LeCryptCounter : CBaseComponent
 #endregion // Members
 	
 #region CBaseComponent
-	// Use this for initialization
-	void Start ()
+	void OnEnable()
 	{
+		// OnEnable runs before Start, so an unassigned label is looked up here.
 		if (m_label == null)
 		{
 			m_label = GetComponentInChildren<UILabel>();
 		}
-	}
-	
-	void OnEnable()
-	{
-		if (m_label == null) { m_label = GetComponentInChildren<UILabel>(); }
 		UpdateCounter();
 	}
 #endregion // CBaseComponent
