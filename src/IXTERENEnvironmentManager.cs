@@ -63,8 +63,7 @@ public class IXTERENEnvironmentManager : MonoBehaviour
 
 		if ( m_EnvironmentOrder.Contains( poEnvironment ) )
 		{
-			// The width is subtracted here and again inside vDestroyEnvironment.
-			m_TotalWidth -= poEnvironment.m_Width;
+			// The width is subtracted inside vDestroyEnvironment.
 			s_poSingleton.vDestroyEnvironment( poEnvironment );
 		}
 	}
